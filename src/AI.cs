@@ -1,0 +1,876 @@
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using OpenQA.Selenium;
+using OpenQA.Selenium.Chrome;
+using OpenQA.Selenium.Interactions;
+using OpenQA.Selenium.Support.UI;
+using RestSharp;
+using System;
+using System.Collections.Generic;
+using System.Configuration;
+using System.Data.OleDb;
+using System.Data.SqlClient;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Web;
+
+namespace AutomationStudioAPI
+{
+    public class AI
+    {
+        public static string dirpath = string.Concat(System.Web.Configuration.WebConfigurationManager.AppSettings["RectjsDir"], @"WEB\");
+
+        public JObject AI_GetStepsDefinition(string stepInfo)
+        {
+            JObject obj = new JObject();
+            obj["action"] = "";
+            obj["value"] = "";
+            obj["locatorproperty"] = "";
+            string length = "";
+            try
+            {
+                bool isCheckIfNotContains = true;
+                // Only ASCII letters, digits and spaces survive, lowercased. "Get-Text" becomes
+                // "gettext", which misses the two-word "get text" case and is picked up later by
+                // the single-word "gettext" branch.
+                string a = fnRemoveSpecialCharacters(stepInfo).ToLower();
+                // Cases are tried top to bottom and the first match wins, so a longer phrase must
+                // stay above any shorter phrase it contains. For example, "match element text"
+                // sits above "element text", and "match url text" above "url text".
+                switch (a)
+                {
+                    case string s when s.Contains("js click"):
+                        {
+                            obj["action"] = "JSClick";
+                            length = "js click";
+                            break;
+                        }
+                    case string s when s.Contains("get text"):
+                        {
+                            obj["action"] = "GetText";
+                            length = "get text";
+                            break;
+                        }
+                    case string s when s.Contains("element count"):
+                        {
+                            obj["action"] = "GetElementCount";
+                            length = "element count";
+                            break;
+                        }
+                    case string s when s.Contains("get attribute"):
+                        {
+                            obj["action"] = "GetAttribute";
+                            length = "get attribute";
+                            break;
+                        }
+                    case string s when s.Contains("right click"):
+                        {
+                            obj["action"] = "RightClick";
+                            length = "right click";
+                            break;
+                        }
+                    case string s when s.Contains("select by value"):
+                        {
+                            obj["action"] = "SelectByValue";
+                            length = "select by value";
+                            break;
+                        }
+                    case string s when s.Contains("select by index"):
+                        {
+                            obj["action"] = "SelectByIndex";
+                            length = "select by index";
+                            break;
+                        }
+                    case string s when s.Contains("double click"):
+                        {
+                            obj["action"] = "DoubleClick";
+                            length = "double click";
+                            break;
+                        }
+                    case string s when s.Contains("wait for element"):
+                        {
+                            obj["action"] = "WaitForElement";
+                            length = "wait for element";
+                            break;
+                        }
+                    case string s when s.Contains("match element text"):
+                        {
+                            obj["action"] = "MatchElementText";
+                            length = "match element text";
+                            break;
+                        }
+                    case string s when s.Contains("element text"):
+                        {
+                            obj["action"] = "MatchElementText";
+                            length = "element text";
+                            break;
+                        }
+                    case string s when s.Contains("swith to frame"):
+                        {
+                            obj["action"] = "SwithToFrame";
+                            length = "swith to frame";
+                            break;
+                        }
+                    case string s when s.Contains("switch to window"):
+                        {
+                            obj["action"] = "SwitchToWindow";
+                            length = "switch to window";
+                            break;
+                        }
+                    case string s when s.Contains("match url text"):
+                        {
+                            obj["action"] = "MatchURLText";
+                            length = "match url text";
+                            break;
+                        }
+                    case string s when s.Contains("url text"):
+                        {
+                            obj["action"] = "MatchURLText";
+                            length = "url text";
+                            break;
+                        }
+                    case string s when s.Contains("url value"):
+                        {
+                            obj["action"] = "MatchURLText";
+                            length = "url value";
+                            break;
+                        }
+                    case string s when s.Contains("match title text"):
+                        {
+                            obj["action"] = "MatchTitleText";
+                            length = "match title text";
+                            break;
+                        }
+                    case string s when s.Contains("browser title"):
+                        {
+                            obj["action"] = "MatchTitleText";
+                            length = "browser title";
+                            break;
+                        }
+                    case string s when s.Contains("get element index"):
+                        {
+                            obj["action"] = "GetElementIndex";
+                            length = "get element index";
+                            break;
+                        }
+                    case string s when s.Contains("element index"):
+                        {
+                            obj["action"] = "GetElementIndex";
+                            length = "element index";
+                            break;
+                        }
+                    case string s when s.Contains("click on dynamic element"):
+                        {
+                            obj["action"] = "ClickOnDynamicObject";
+                            length = "click on dynamic element";
+                            break;
+                        }
+                    case string s when s.Contains("is selected"):
+                        {
+                            obj["action"] = "IsSelected";
+                            length = "is selected";
+                            break;
+                        }
+                    case string s when s.Contains("tab key"):
+                        {
+                            obj["action"] = "KeyBoradAction";
+                            length = "tab key";
+                            obj["value"] = "TAB";
+                            break;
+                        }
+                    case string s when s.Contains("enter key"):
+                        {
+                            obj["action"] = "KeyBoradAction";
+                            length = "enter key";
+                            obj["value"] = "ENTER";
+                            break;
+                        }
+                    case string s when s.Contains("escape key"):
+                        {
+                            obj["action"] = "KeyBoradAction";
+                            length = "escape key";
+                            obj["value"] = "escape";
+                            break;
+                        }
+                    case string s when s.Contains("esc key"):
+                        {
+                            obj["action"] = "KeyBoradAction";
+                            length = "esc key";
+                            obj["value"] = "escape";
+                            break;
+                        }
+                    default:
+                        isCheckIfNotContains = false;
+                        break;
+                }
+                bool IsCheckDefaultAction = true;
+                    if (!isCheckIfNotContains)
+                    {
+                        string keyword = stepInfo;
+                        keyword = keyword.ToLower();
+                        string[] len = keyword.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                        // Words are split from the raw lowercased step, not the stripped one, so a
+                        // word with punctuation attached ("click,") is not a key here. Distinct is
+                        // needed because ToDictionary throws on a duplicate key. Each key and
+                        // value is simply the word itself.
+                        Dictionary<string, string> gettesttypes = (from s in len select s).Distinct().ToDictionary((string s) => s.Split(new char[] { ' ' })[0], (string s) => s.Split(new char[] { ' ' })[0]);
+                        // Whole words are checked in this fixed order and the first hit wins. A
+                        // step holding both "click" and "check" becomes Click, and one holding
+                        // "enter" and "enterkey" becomes Type.
+                        if (gettesttypes.ContainsKey("launch"))
+                        {
+                            // length stays empty here, so the locator split below has no keyword
+                            // to split on.
+                            obj["action"] = "LaunchApplication";
+                        }
+                        else if (gettesttypes.ContainsKey("click"))
+                        {
+                            obj["action"] = "Click";
+                            length = "click";
+                        }
+                        else if (gettesttypes.ContainsKey("jsclick"))
+                        {
+                            obj["action"] = "JSClick";
+                            length = "jsclick";
+                        }
+                        else if (gettesttypes.ContainsKey("gettext"))
+                        {
+                            obj["action"] = "GetText";
+                            length = "gettext";
+                        }
+                        else if (gettesttypes.ContainsKey("count"))
+                        {
+                            obj["action"] = "GetElementCount";
+                            length = "count";
+                        }
+                        else if (gettesttypes.ContainsKey("attribute"))
+                        {
+                            obj["action"] = "GetAttribute";
+                            length = "attribute";
+                        }
+                        else if (gettesttypes.ContainsKey("type"))
+                        {
+                            obj["action"] = "Type";
+                            length = "type";
+                        }
+                        else if (gettesttypes.ContainsKey("fill"))
+                        {
+                            obj["action"] = "Type";
+                            length = "fill";
+                        }
+                        else if (gettesttypes.ContainsKey("enter"))
+                        {
+                            obj["action"] = "Type";
+                            length = "enter";
+                        }
+                        else if (gettesttypes.ContainsKey("select"))
+                        {
+                            obj["action"] = "SelectByText";
+                            length = "select";
+                        }
+                        else if (gettesttypes.ContainsKey("verify"))
+                        {
+                            obj["action"] = "Exist";
+                            length = "verify";
+                        }
+                        else if (gettesttypes.ContainsKey("display"))
+                        {
+                            obj["action"] = "Exist";
+                            length = "display";
+                        }
+                        else if (gettesttypes.ContainsKey("exist"))
+                        {
+                            obj["action"] = "Exist";
+                            length = "exist";
+                        }
+                        else if (gettesttypes.ContainsKey("rightclick"))
+                        {
+                            obj["action"] = "RightClick";
+                            length = "rightclick";
+                        }
+                        else if (gettesttypes.ContainsKey("getelementcount"))
+                        {
+                            obj["action"] = "GetElementCount";
+                            length = "getelementcount";
+                        }
+                        else if (gettesttypes.ContainsKey("elementcount"))
+                        {
+                            obj["action"] = "GetElementCount";
+                            length = "elementcount";
+                        }
+                        else if (gettesttypes.ContainsKey("getattribute"))
+                        {
+                            obj["action"] = "GetAttribute";
+                            length = "getattribute";
+                        }
+                        else if (gettesttypes.ContainsKey("selectbyvalue"))
+                        {
+                            obj["action"] = "SelectByValue";
+                            length = "selectbyvalue";
+                        }
+                        else if (gettesttypes.ContainsKey("selectbyindex"))
+                        {
+                            obj["action"] = "SelectByIndex";
+                            length = "selectbyindex";
+                        }
+                        else if (gettesttypes.ContainsKey("doubleclick"))
+                        {
+                            obj["action"] = "DoubleClick";
+                            length = "doubleclick";
+                        }
+                        else if (gettesttypes.ContainsKey("focus"))
+                        {
+                            obj["action"] = "Focus";
+                            length = "focus";
+                        }
+                        else if (gettesttypes.ContainsKey("waitforelement"))
+                        {
+                            obj["action"] = "WaitForElement";
+                            length = "waitforelement";
+                        }
+                        else if (gettesttypes.ContainsKey("matchelementtext"))
+                        {
+                            obj["action"] = "MatchElementText";
+                            length = "matchelementtext";
+                        }
+                        else if (gettesttypes.ContainsKey("elementtext"))
+                        {
+                            obj["action"] = "MatchElementText";
+                            length = "elementtext";
+                        }
+                        else if (gettesttypes.ContainsKey("swithtoframe"))
+                        {
+                            obj["action"] = "SwithToFrame";
+                            length = "swithtoframe";
+                        }
+                        else if (gettesttypes.ContainsKey("switchtowindow"))
+                        {
+                            obj["action"] = "SwitchToWindow";
+                            length = "switchtowindow";
+                        }
+                        else if (gettesttypes.ContainsKey("matchurltext"))
+                        {
+                            obj["action"] = "MatchURLText";
+                            length = "matchurltext";
+                        }
+                        else if (gettesttypes.ContainsKey("urltext"))
+                        {
+                            obj["action"] = "MatchURLText";
+                            length = "urltext";
+                        }
+                        else if (gettesttypes.ContainsKey("urlvalue"))
+                        {
+                            obj["action"] = "MatchURLText";
+                            length = "urlvalue";
+                        }
+                        else if (gettesttypes.ContainsKey("matchtitletext"))
+                        {
+                            obj["action"] = "MatchTitleText";
+                            length = "matchtitletext";
+                        }
+                        else if (gettesttypes.ContainsKey("titletext"))
+                        {
+                            obj["action"] = "MatchTitleText";
+                            length = "titletext";
+                        }
+                        else if (gettesttypes.ContainsKey("clickondynamicelement"))
+                        {
+                            obj["action"] = "ClickOnDynamicObject";
+                            length = "clickondynamicelement";
+                        }
+                        else if (gettesttypes.ContainsKey("getelementindex"))
+                        {
+                            obj["action"] = "GetElementIndex";
+                            length = "getelementindex";
+                        }
+                        else if (gettesttypes.ContainsKey("elementindex"))
+                        {
+                            obj["action"] = "GetElementIndex";
+                            length = "elementindex";
+                        }
+                        else if (gettesttypes.ContainsKey("isselected"))
+                        {
+                            obj["action"] = "IsSelected";
+                            length = "isselected";
+                        }
+                        else if (gettesttypes.ContainsKey("check"))
+                        {
+                            obj["action"] = "Check";
+                            length = "check";
+                        }
+                        else if (gettesttypes.ContainsKey("uncheck"))
+                        {
+                            obj["action"] = "UnCheck";
+                            length = "uncheck";
+                        }
+                        else if (gettesttypes.ContainsKey("highlight"))
+                        {
+                            obj["action"] = "HighLight";
+                            length = "highlight";
+                        }
+                        else if (gettesttypes.ContainsKey("mouseover"))
+                        {
+                            obj["action"] = "Mousehover";
+                            length = "mouseover";
+                        }
+                        else if (gettesttypes.ContainsKey("tabkey"))
+                        {
+                            obj["action"] = "KeyBoradAction";
+                            length = "tabkey";
+                            obj["value"] = "TAB";
+                        }
+                        else if (gettesttypes.ContainsKey("enterkey"))
+                        {
+                            obj["action"] = "KeyBoradAction";
+                            length = "enterkey";
+                            obj["value"] = "ENTER";
+                        }
+                        else if (gettesttypes.ContainsKey("escapekey"))
+                        {
+                            obj["action"] = "KeyBoradAction";
+                            length = "escape";
+                            obj["value"] = "escape";
+                        }
+                        else if (gettesttypes.ContainsKey("esckey"))
+                        {
+                            obj["action"] = "KeyBoradAction";
+                            length = "esckey";
+                            obj["value"] = "escape";
+                        }
+                        else
+                        {
+                            obj["action"] = "";
+                            length = "";
+                            IsCheckDefaultAction = false;
+                        }
+                    }
+                    // The locator text is taken only when some action was found. Otherwise
+                    // locatorproperty stays empty.
+                    if (IsCheckDefaultAction || isCheckIfNotContains)
+                    {
+                        stepInfo = stepInfo.ToLower().Trim();
+                        // Takes the text after the first occurrence of the keyword. "Click on the
+                        // Login button" splits on "click" into "" and " on the login button". The
+                        // removals below leave "login". If the keyword was matched in the stripped
+                        // text but does not occur in the raw text (e.g. "get, text"), index 1 does
+                        // not exist. The exception is swallowed and locatorproperty stays empty.
+                        string str3 = (from s in stepInfo.Split(new string[] { length }, StringSplitOptions.None)
+                                       select s)
+                                                .ToList<string>()[1];
+                        // Each removal matches a space plus the word anywhere, not only whole
+                        // words, so " on" is also cut from the front of " online".
+                        str3 = str3.Replace(" on", "").Replace(" from", "");
+                        str3 = str3.Replace(" the", "").Replace(" button", "");
+                        str3 = str3.Replace(" link", "").Replace(" textbox", "");
+                        str3 = str3.Replace(" listbox", "").Replace(" textbox", "");
+                        str3 = str3.Replace(" page", "");
+                        str3 = str3.Replace(" section", "");
+                        str3 = str3.Trim();
+                        obj["locatorproperty"] = str3;
+                    }
+            }
+            catch (Exception)
+            {
+            }
+            return obj;
+        }
+
+        public string fnRemoveSpecialCharacters(string str)
+        {
+            // A new string is returned and the input is unchanged. A null input throws.
+            string str1 = Regex.Replace(str, "[^0-9a-zA-Z ]+", "", RegexOptions.Compiled);
+            return str1;
+        }
+
+        public JObject AI_ConvertAISteps(JObject TestStepItem)
+        {
+            JObject resObj = new JObject();
+            JArray res = new JArray();
+            JObject OuputTestDataObj = new JObject();
+            JObject OutPutSessionVariableObj = new JObject();
+            JObject checkObject = new JObject();
+            string stepDescription = "";
+            try
+            {
+                // The shared object repository is read once per call. If it is missing or not
+                // valid JSON, the outer catch returns an empty result.
+                string path = dirpath + "OR//AI_OR.json";
+                string TestDataDirect = System.IO.File.ReadAllText(path);
+                JObject OrJsonFormat = JObject.Parse(TestDataDirect);
+
+                // count is kept apart from i because GetText and GetAttribute each emit an extra
+                // session-variable step, so output ids run ahead of input positions.
+                int count = 1;
+                // Steps must be keyed "1" to "N" with no gaps, since the count of properties
+                // drives the loop. A missing key throws into the outer catch, and every step built
+                // so far is lost because resObj is filled only after the loop.
+                for (int i = 0; i < TestStepItem.Count; i++)
+                {
+                    stepDescription = TestStepItem[(i + 1).ToString()]["StepDesc"].ToString();
+                    JObject outputteststep = new JObject();
+                    outputteststep["teststepid"] = count.ToString();
+                    outputteststep["stepdescription"] = stepDescription;
+                    outputteststep["locator"] = "";
+                    outputteststep["exitIfFail"] = "Y";
+                    try
+                    {
+                        // testdata is optional per step. A missing entry makes ToString throw on
+                        // null, which yields an empty value.
+                        outputteststep["value"] = TestStepItem[(i + 1).ToString()]["testdata"].ToString();
+                    }
+                    catch (Exception)
+                    {
+                        outputteststep["value"] = "";
+                    }
+
+                    JObject checkStep = AI_GetStepsDefinition(stepDescription);
+                    outputteststep["action"] = checkStep["action"];
+                    string ValueofLocator = checkStep["locatorproperty"].ToString();
+                    // The same key names the repository entry, the test data entry and the session
+                    // variable. "User name" becomes "USERNAME".
+                    string keyName = fnRemoveSpecialCharacters(ValueofLocator).Trim().Replace(" ", "").ToUpper();
+                    // translate lowercases the attribute values or text so that contains() matches
+                    // regardless of case against the lowercased locator text.
+                    string PrimaryXpath = "//*[contains(translate(@*, 'ABCDEFGHIJKLMNOPQRSTUVWXYZ', 'abcdefghijklmnopqrstuvwxyz'),'" + ValueofLocator.ToLower() + "')]";//primary
+                    string SecondaryXPath = "//*[contains(translate(text(), 'ABCDEFGHIJKLMNOPQRSTUVWXYZ', 'abcdefghijklmnopqrstuvwxyz'),'" + ValueofLocator.ToLower() + "')]"; //secondary
+
+                    // The link check runs after this one, so a step mentioning both a button and a
+                    // link gets the link XPaths. The leading space means "button" must be a
+                    // separate word.
+                    if (stepDescription.ToLower().Contains(" button"))
+                    {
+                        PrimaryXpath = "//button[contains(translate(text(), 'ABCDEFGHIJKLMNOPQRSTUVWXYZ', 'abcdefghijklmnopqrstuvwxyz'),'" + ValueofLocator.ToLower() + "')]";//primary
+                        SecondaryXPath = "//*[contains(translate(@*, 'ABCDEFGHIJKLMNOPQRSTUVWXYZ', 'abcdefghijklmnopqrstuvwxyz'),'" + ValueofLocator.ToLower() + "')]/input"; //secondary
+                    }
+
+                    if (stepDescription.ToLower().Contains(" link") || stepDescription.ToLower().Contains(" hyperlink"))
+                    {
+                        PrimaryXpath = "//a[contains(translate(@*, 'ABCDEFGHIJKLMNOPQRSTUVWXYZ', 'abcdefghijklmnopqrstuvwxyz'),'" + ValueofLocator.ToLower() + "')]";//primary
+                        SecondaryXPath = "//a[contains(translate(text(), 'ABCDEFGHIJKLMNOPQRSTUVWXYZ', 'abcdefghijklmnopqrstuvwxyz'),'" + ValueofLocator.ToLower() + "')]";
+                    }
+                    // The action detected here, not any later overwrite of
+                    // outputteststep["action"], is what reaches SaveElementPropertyinOR, which
+                    // only checks it for being empty.
+                    string action = checkStep["action"].ToString();
+                    switch (checkStep["action"].ToString())
+                    {
+                        case "LaunchApplication":
+                            // "c.", "t.", "Session." and "OR." are reference prefixes written into
+                            // step values and locators instead of literal data.
+                            outputteststep["value"] = "c.ApplicationURL";
+                            outputteststep["locatorproperty"] = "";
+                            res.Add(outputteststep);
+                            count = count + 1;
+                            break;
+
+                        case "Type":
+                            outputteststep["locatorproperty"] = "";
+                            // Reuses an existing test data key when the same value was already
+                            // stored, or a session variable of the same key name.
+                            JObject TestDataReadFirstValue = CheckValueisPresetinTestDataorSessionvariable(OuputTestDataObj, OutPutSessionVariableObj, outputteststep["value"].ToString(), keyName);
+                            if (TestDataReadFirstValue.Count > 0)
+                            {
+                                outputteststep["value"] = TestDataReadFirstValue["key"].ToString();
+                            }
+                            else
+                            {
+                                // JObject.Add throws when keyName is already present. That happens
+                                // when two steps share a key name but carry different values. The
+                                // throw reaches the outer catch and the whole call returns an
+                                // empty object.
+                                OuputTestDataObj.Add(keyName, outputteststep["value"]);
+                                outputteststep["value"] = "t." + keyName;
+                            }
+                            outputteststep["locatorproperty"] = "OR." + keyName;
+
+                            // Input fields are located through a label whose text contains the
+                            // locator, then any input (or textarea) under the label's parent.
+                            PrimaryXpath = "//label[contains(translate(text(), 'ABCDEFGHIJKLMNOPQRSTUVWXYZ', 'abcdefghijklmnopqrstuvwxyz'),'" + ValueofLocator.ToLower() + "')]/..//input";
+                            SecondaryXPath = "//label[contains(translate(text(), 'ABCDEFGHIJKLMNOPQRSTUVWXYZ', 'abcdefghijklmnopqrstuvwxyz'),'" + ValueofLocator.ToLower() + "')]/..//textarea";
+                            res.Add(outputteststep);
+
+                            SaveElementPropertyinOR(keyName, PrimaryXpath, SecondaryXPath, OrJsonFormat, path, action);
+                            count++;
+                            break;
+
+                        case "MatchElementText":
+                            outputteststep["locatorproperty"] = "";
+                            TestDataReadFirstValue = CheckValueisPresetinTestDataorSessionvariable(OuputTestDataObj, OutPutSessionVariableObj, outputteststep["value"].ToString(), keyName);
+                            if (TestDataReadFirstValue.Count > 0)
+                            {
+                                outputteststep["value"] = TestDataReadFirstValue["key"].ToString();
+                            }
+                            else
+                            {
+                                OuputTestDataObj.Add(keyName, outputteststep["value"]);
+                                outputteststep["value"] = "t." + keyName;
+                            }
+
+                            outputteststep["locatorproperty"] = "OR." + keyName;
+
+                            res.Add(outputteststep);
+                            SaveElementPropertyinOR(keyName, PrimaryXpath, SecondaryXPath, OrJsonFormat, path, action);
+                            count++;
+                            break;
+
+                        case "Exist":
+                            outputteststep["locatorproperty"] = "";
+                            // An Exist step with test data becomes a text match against that data.
+                            // Without data it stays a plain existence check with an empty value.
+                            if (outputteststep["value"].ToString().Trim() != "")
+                            {
+                                TestDataReadFirstValue = CheckValueisPresetinTestDataorSessionvariable(OuputTestDataObj, OutPutSessionVariableObj, outputteststep["value"].ToString(), keyName);
+                                if (TestDataReadFirstValue.Count > 0)
+                                {
+                                    outputteststep["value"] = TestDataReadFirstValue["key"].ToString();
+                                }
+                                else
+                                {
+                                    OuputTestDataObj.Add(keyName, outputteststep["value"]);
+                                    outputteststep["value"] = "t." + keyName;
+                                }
+                                outputteststep["action"] = "MatchElementText";
+                            }
+
+                            // The primary locator is the label's parent container, not the label
+                            // itself.
+                            PrimaryXpath = "//label[contains(translate(text(), 'ABCDEFGHIJKLMNOPQRSTUVWXYZ', 'abcdefghijklmnopqrstuvwxyz'),'" + ValueofLocator.ToLower() + "')]/..";
+                            SecondaryXPath = "//*[contains(translate(@*, 'ABCDEFGHIJKLMNOPQRSTUVWXYZ', 'abcdefghijklmnopqrstuvwxyz'),'" + ValueofLocator.ToLower() + "')]";
+
+                            outputteststep["locatorproperty"] = "OR." + keyName;
+                            res.Add(outputteststep);
+                            SaveElementPropertyinOR(keyName, PrimaryXpath, SecondaryXPath, OrJsonFormat, path, action);
+                            count++;
+                            break;
+
+                        case "SelectByText":
+                        case "SelectByValue":
+                            outputteststep["locatorproperty"] = "";
+                            TestDataReadFirstValue = CheckValueisPresetinTestDataorSessionvariable(OuputTestDataObj, OutPutSessionVariableObj, outputteststep["value"].ToString(), keyName);
+                            if (TestDataReadFirstValue.Count > 0)
+                            {
+                                outputteststep["value"] = TestDataReadFirstValue["key"].ToString();
+                            }
+                            else
+                            {
+                                OuputTestDataObj.Add(keyName, outputteststep["value"]);
+                                outputteststep["value"] = "t." + keyName;
+                            }
+                            outputteststep["locatorproperty"] = "OR." + keyName;
+
+                            PrimaryXpath = "//label[contains(translate(text(), 'ABCDEFGHIJKLMNOPQRSTUVWXYZ', 'abcdefghijklmnopqrstuvwxyz'),'" + ValueofLocator.ToLower() + "')]/..//select";
+                            // The secondary XPath selects an attribute node of a select element
+                            // whose value contains the locator, not the element.
+                            SecondaryXPath = "//select//@*[contains(translate(., 'ABCDEFGHIJKLMNOPQRSTUVWXYZ', 'abcdefghijklmnopqrstuvwxyz'),'" + ValueofLocator.ToLower() + "')]";
+
+                            res.Add(outputteststep);
+                            SaveElementPropertyinOR(keyName, PrimaryXpath, SecondaryXPath, OrJsonFormat, path, action);
+                            count++;
+                            break;
+
+                        case "GetText":
+                            outputteststep["locatorproperty"] = "OR." + keyName;
+                            outputteststep["value"] = "";
+                            res.Add(outputteststep);
+                            SaveElementPropertyinOR(keyName, PrimaryXpath, SecondaryXPath, OrJsonFormat, path, action);
+                            count++;
+
+                            JObject mySess = new JObject();
+                            mySess["teststepid"] = count.ToString();
+                            mySess["stepdescription"] = "Save value in Session variable.";
+                            mySess["locator"] = "";
+                            mySess["exitIfFail"] = "Y";
+                            // The value read by the previous step is stored under Session.KEY, and
+                            // OutPutSessionVariableObj records the key so later steps can refer to
+                            // it.
+                            mySess["action"] = "SaveYourSessionVariable";
+                            mySess["value"] = "Session." + keyName;
+                            res.Add(mySess);
+                            count++;
+                            // Add throws if the same key name was already saved as a session
+                            // variable, ending the whole conversion through the outer catch.
+                            OutPutSessionVariableObj.Add(keyName, "");
+                            break;
+
+                        case "GetAttribute":
+                            outputteststep["locatorproperty"] = "OR." + keyName;
+                            res.Add(outputteststep);
+                            SaveElementPropertyinOR(keyName, PrimaryXpath, SecondaryXPath, OrJsonFormat, path, action);
+                            count++;
+
+                            JObject mySess2 = new JObject();
+                            mySess2["teststepid"] = count.ToString();
+                            mySess2["stepdescription"] = "Save value in Session variable.";
+                            mySess2["locator"] = "";
+                            mySess2["exitIfFail"] = "Y";
+                            mySess2["action"] = "SaveYourSessionVariable";
+                            mySess2["value"] = "Session." + keyName;
+                            res.Add(mySess2);
+
+                            OutPutSessionVariableObj.Add(keyName, "");
+                            count++;
+                            break;
+
+                        default:
+                            // Every other action carries no value, even if test data was given.
+                            outputteststep["value"] = "";
+                            outputteststep["locatorproperty"] = "OR." + keyName;
+                            res.Add(outputteststep);
+                            SaveElementPropertyinOR(keyName, PrimaryXpath, SecondaryXPath, OrJsonFormat, path, action);
+                            count++;
+                            break;
+                    }
+                }
+
+                // Session variables are tracked only for lookups during the loop and are not
+                // returned.
+                resObj["AllTestStep"] = res;
+                resObj["TestData"] = OuputTestDataObj;
+            }
+            catch (Exception ex)
+            {
+                // The message is not used. The caller gets an empty object.
+                var exp = ex.Message;
+
+            }
+            return resObj;
+        }
+
+        private OleDbConnection ExcelDBConnection(string sExcelNameWithPath)
+        {
+            // Every process named EXCEL on the machine is terminated before the workbook is used.
+            KillObjectInstances("EXCEL");
+            // Connection object to Excel
+            OleDbConnection AppConnection = null;
+
+            // Check whether filename exists
+            if (!System.IO.File.Exists(sExcelNameWithPath))
+            {
+                // Check whether filename exists with .xlsx
+                sExcelNameWithPath = sExcelNameWithPath.Replace(".xls", ".xlsx");
+                if (!System.IO.File.Exists(sExcelNameWithPath))
+                {
+                    // Returns null when neither the given path nor its ".xlsx" variant exists.
+                    return AppConnection;
+                }
+            }
+            try
+            {
+                // Create Connection to Excel Workbook
+                AppConnection = new OleDbConnection
+                ("Provider=Microsoft.ACE.OLEDB.12.0;Data Source=" + sExcelNameWithPath + ";Extended Properties=Excel 12.0");
+
+            }
+            catch (Exception)
+            {
+                return AppConnection;
+            }
+            return AppConnection;
+        }
+
+        public void KillObjectInstances(string ProcessName)
+        {
+            // The name is matched without the ".exe" extension.
+            Process[] workers = Process.GetProcessesByName(ProcessName);
+            if (workers.Length > 0)
+            {
+                foreach (Process proc in workers)
+                {
+                    try
+                    {
+                        // Processes that already exited or cannot be killed are skipped silently.
+                        proc.Kill();
+                    }
+                    catch
+                    {
+
+                    }
+                }
+            }
+            workers = null;
+        }
+
+        /// <summary>
+        /// Adds one repository entry shaped as KEY: [ {Primary:{XPath}}, {Secondary:{XPath}} ] and
+        /// rewrites the whole file. An existing key is never overwritten, so the first locator
+        /// saved for a name wins.
+        /// </summary>
+        public void SaveElementPropertyinOR(string SaveInOR, string PrimaryXpath, string secondaryXPath, JObject OrJsonFormat, string ORPath, string ActionName)
+        {
+            // Steps with no recognised action never create repository entries.
+            if (ActionName.Trim() == "")
+            {
+                return;
+            }
+            if (SaveInOR != "")
+            {
+                bool checkIfKeyExists = OrJsonFormat.ContainsKey(SaveInOR);
+                if (checkIfKeyExists == false)
+                {
+                    try
+                    {
+                        JObject Primary_XPath = new JObject();
+                        Primary_XPath.Add("XPath", PrimaryXpath);
+                        JObject Primary_XPathObj = new JObject();
+                        Primary_XPathObj.Add("Primary", Primary_XPath);
+
+                        JObject Secondary_XPath = new JObject();
+                        Secondary_XPath.Add("XPath", secondaryXPath);
+                        JObject Secondary_XPathObj = new JObject();
+                        Secondary_XPathObj.Add("Secondary", Secondary_XPath);
+
+                        JArray PropertyValue = new JArray();
+                        PropertyValue.Add(Primary_XPathObj);
+                        PropertyValue.Add(Secondary_XPathObj);
+
+                        // OrJsonFormat is the same instance across all steps of a call, so a key
+                        // added here is seen as existing by later steps.
+                        OrJsonFormat.Add(SaveInOR, PropertyValue);
+
+                        string jsonOutput = Newtonsoft.Json.JsonConvert.SerializeObject(OrJsonFormat, Newtonsoft.Json.Formatting.Indented);
+                        // The write replaces the file with the full in-memory object. Changes made
+                        // to the file by others after it was read in this call are lost. Write
+                        // failures are ignored.
+                        System.IO.File.WriteAllText(ORPath, jsonOutput);
+                    }
+                    catch (Exception)
+                    {
+                    }
+                }
+            }
+        }
+        /// <summary>
+        /// Test data entries are matched by value (trimmed input against the stored value), session
+        /// variables by key name. The first match is returned as "key" (with its t. or Session.
+        /// prefix) and "value". An empty object means no match, and callers test Count for that.
+        /// </summary>
+        public JObject CheckValueisPresetinTestDataorSessionvariable(JObject TestDataItem, JObject SessionVariableItem, string Value, string KeyName)
+        {
+            JObject res = new JObject();
+            foreach (var item in TestDataItem.Properties())
+            {
+                if (item.Value.ToString().Equals(Value.Trim()))
+                {
+                    res.Add("key", "t." + item.Name);
+                    res.Add("value", item.Value);
+                    return res;
+                }
+            }
+
+            // Test data is checked first, so a value match there wins over a session variable with
+            // the same key name.
+            foreach (var item in SessionVariableItem.Properties())
+            {
+                if (item.Name.ToString().Equals(KeyName.Trim()))
+                {
+                    res.Add("key", "Session." + item.Name);
+                    res.Add("value", item.Value);
+                    return res;
+                }
+            }
+            return res;
+        }
+    }
+}
