@@ -5,7 +5,6 @@ using OpenQA.Selenium;
 using OpenQA.Selenium.Interactions;
 using OpenQA.Selenium.Support.UI;
 using Newtonsoft.Json.Linq;
-using SeleniumExtras.WaitHelpers;
 
 namespace AutomationStudioAPI
 {

@@ -1,0 +1,7 @@
+namespace AutomationStudioAPI.Models
+{
+    // Named by ManageInfoViewModel.ExternalLoginProviders.
+    public class ExternalLoginViewModel
+    {
+    }
+}
