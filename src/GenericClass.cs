@@ -43,6 +43,11 @@ namespace AutomationStudioAPI
         public static string ThirdPartyExe = WebConfigurationManager.AppSettings["RectjsDir"] + "WEB\\SeleniumDLL\\";
         public static string dirpath = WebConfigurationManager.AppSettings["RectjsDir"] + "WEB\\";
         public static string apidirpath = WebConfigurationManager.AppSettings["RectjsDir"] + "API\\";
+        // The posted text stands inside JToken.ToString() of {"<text>": ""}: after "{", a line end,
+        // two spaces and a quote, and before a quote, ": \"\"", a line end and "}". The line end is
+        // the platform's (CRLF on Windows, LF here).
+        public static readonly int BodyCutStart = 4 + Environment.NewLine.Length;
+        public static readonly int BodyCutLength = 10 + 2 * Environment.NewLine.Length;
 
         public bool CreateDirectory(string DirectoryName)
         {
@@ -1358,7 +1363,7 @@ namespace AutomationStudioAPI
                 if (commontesteDatatxt.Contains(@"\"))
                 {
                     commontesteDatatxt = commontesteDatatxt.ToString().Replace("\\", "");
-                    commontesteDatatxt = commontesteDatatxt.Substring(6, commontesteDatatxt.Length - 14);
+                    commontesteDatatxt = commontesteDatatxt.Substring(GenericClass.BodyCutStart, commontesteDatatxt.Length - GenericClass.BodyCutLength);
                 }
                 JArrayobj = JArray.Parse(commontesteDatatxt);
 
@@ -1394,7 +1399,7 @@ namespace AutomationStudioAPI
                 if (commontesteDatatxt.Contains(@"\"))
                 {
                     commontesteDatatxt = commontesteDatatxt.ToString().Replace("\\", "");
-                    commontesteDatatxt = commontesteDatatxt.Substring(6, commontesteDatatxt.Length - 14);
+                    commontesteDatatxt = commontesteDatatxt.Substring(GenericClass.BodyCutStart, commontesteDatatxt.Length - GenericClass.BodyCutLength);
                 }
                 JArrayobj = JArray.Parse(commontesteDatatxt);
 
@@ -1431,7 +1436,7 @@ namespace AutomationStudioAPI
                 if (commontesteDatatxt.Contains(@"\"))
                 {
                     commontesteDatatxt = commontesteDatatxt.ToString().Replace("\\", "");
-                    commontesteDatatxt = commontesteDatatxt.Substring(6, commontesteDatatxt.Length - 14);
+                    commontesteDatatxt = commontesteDatatxt.Substring(GenericClass.BodyCutStart, commontesteDatatxt.Length - GenericClass.BodyCutLength);
                 }
                 JArrayobj = JArray.Parse(commontesteDatatxt);
                 joCommonData = JArray.Parse(commontesteDatatxt);
@@ -1555,7 +1560,7 @@ namespace AutomationStudioAPI
                 if (configContents.Contains(@"\"))
                 {
                     configContents = configContents.ToString().Replace("\\", "");
-                    configContents = configContents.Substring(6, configContents.Length - 14);
+                    configContents = configContents.Substring(GenericClass.BodyCutStart, configContents.Length - GenericClass.BodyCutLength);
                 }
                 joconfiguration = JObject.Parse(configContents);
                 string DefaultEnv = joconfiguration["DefaultEnvironment"].ToString();
@@ -1584,7 +1589,7 @@ namespace AutomationStudioAPI
                 if (configContents.Contains(@"\"))
                 {
                     configContents = configContents.ToString().Replace("\\", "");
-                    configContents = configContents.Substring(6, configContents.Length - 14);
+                    configContents = configContents.Substring(GenericClass.BodyCutStart, configContents.Length - GenericClass.BodyCutLength);
                 }
                 joconfiguration = JObject.Parse(configContents);
                 string DefaultEnv = joconfiguration["DefaultEnvironment"].ToString();
@@ -2234,7 +2239,7 @@ namespace AutomationStudioAPI
                 if (testdatacontent.Contains(@"\"))
                 {
                     testdatacontent = testdatacontent.ToString().Replace("\\", "");
-                    testdatacontent = testdatacontent.Substring(6, testdatacontent.Length - 14);
+                    testdatacontent = testdatacontent.Substring(GenericClass.BodyCutStart, testdatacontent.Length - GenericClass.BodyCutLength);
                 }
                 JObject sMasterTestdata = JObject.Parse(testdatacontent);
                 Joobj = (JArray)sMasterTestdata[testID];
@@ -2258,7 +2263,7 @@ namespace AutomationStudioAPI
                 if (testdatacontent.Contains(@"\"))
                 {
                     testdatacontent = testdatacontent.ToString().Replace("\\", "");
-                    testdatacontent = testdatacontent.Substring(6, testdatacontent.Length - 14);
+                    testdatacontent = testdatacontent.Substring(GenericClass.BodyCutStart, testdatacontent.Length - GenericClass.BodyCutLength);
                 }
                 Joobj = JArray.Parse(testdatacontent);
                 joDimension = Joobj[0];
@@ -2283,7 +2288,7 @@ namespace AutomationStudioAPI
                 if (testdatacontent.Contains(@"\"))
                 {
                     testdatacontent = testdatacontent.ToString().Replace("\\", "");
-                    testdatacontent = testdatacontent.Substring(6, testdatacontent.Length - 14);
+                    testdatacontent = testdatacontent.Substring(GenericClass.BodyCutStart, testdatacontent.Length - GenericClass.BodyCutLength);
                 }
                 Joobj = JArray.Parse(testdatacontent);
                 int count = Joobj.Count();

@@ -85,7 +85,7 @@ namespace AutomationStudioAPI.Controllers
             if (input.Contains("\\"))
             {
                 input = json.ToString().Replace(@"\", "");
-                input = input.Substring(6, (input.Length) - 14);
+                input = input.Substring(GenericClass.BodyCutStart, input.Length - GenericClass.BodyCutLength);
             }
             //convert string to jobject
             JObject rss = JObject.Parse(input);
@@ -145,7 +145,7 @@ namespace AutomationStudioAPI.Controllers
             if (input.Contains("\\"))
             {
                 input = json.ToString().Replace(@"\", "");
-                input = input.Substring(6, (input.Length) - 14);
+                input = input.Substring(GenericClass.BodyCutStart, input.Length - GenericClass.BodyCutLength);
             }
             //convert string to jobject
             JObject rss = JObject.Parse(input);
@@ -263,7 +263,7 @@ namespace AutomationStudioAPI.Controllers
 
         private static bool IsInsideFolder(string path, string baseFolder)
         {
-            string root = Path.GetFullPath(baseFolder).TrimEnd('\\') + "\\";
+            string root = Path.GetFullPath(baseFolder).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
             return Path.GetFullPath(path).StartsWith(root, StringComparison.OrdinalIgnoreCase);
         }
     }

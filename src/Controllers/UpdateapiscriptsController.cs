@@ -32,7 +32,7 @@ namespace AutomationStudioAPI.Controllers
             try
             {
                 string Param = testDataContent.ToString();
-                Param = Param.Substring(6, Param.Length - 14);
+                Param = Param.Substring(GenericClass.BodyCutStart, Param.Length - GenericClass.BodyCutLength);
                 Param = Gc.ConvertJsoninactualFormat(Param);
                 JObject Param_json = JObject.Parse(Param);
                 JObject Scriptlist = new JObject();

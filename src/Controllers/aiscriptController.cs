@@ -22,7 +22,7 @@ namespace AutomationStudioAPI.Controllers
                 if (ocr_step.Contains("\\"))
                 {
                     ocr_step = json.ToString().Replace("\\", "");
-                    ocr_step = ocr_step.Substring(6, ocr_step.Length - 14);
+                    ocr_step = ocr_step.Substring(GenericClass.BodyCutStart, ocr_step.Length - GenericClass.BodyCutLength);
                 }
 
                 ocr_step = common.ConvertJsoninactualFormat(ocr_step);

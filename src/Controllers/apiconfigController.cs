@@ -28,7 +28,7 @@ namespace AutomationStudioAPI.Controllers
                 if (scenarioData.Contains("\\"))
                 {
                     scenarioData = scenarioData.ToString().Replace("\\", "");
-                    scenarioData = scenarioData.Substring(6, scenarioData.Length - 14);
+                    scenarioData = scenarioData.Substring(GenericClass.BodyCutStart, scenarioData.Length - GenericClass.BodyCutLength);
                 }
 
                 JObject jsonobjTestData = JObject.Parse(scenarioData);
@@ -38,7 +38,7 @@ namespace AutomationStudioAPI.Controllers
                 if (original.Contains("\\"))
                 {
                     original = original.ToString().Replace("\\", "");
-                    original = original.Substring(6, original.Length - 14);
+                    original = original.Substring(GenericClass.BodyCutStart, original.Length - GenericClass.BodyCutLength);
                 }
                 jsonvariable = JObject.Parse(original);
 
@@ -102,7 +102,7 @@ namespace AutomationStudioAPI.Controllers
                 if (scenarioData.Contains("\\"))
                 {
                     scenarioData = scenarioData.ToString().Replace("\\", "");
-                    scenarioData = scenarioData.Substring(6, scenarioData.Length - 14);
+                    scenarioData = scenarioData.Substring(GenericClass.BodyCutStart, scenarioData.Length - GenericClass.BodyCutLength);
                 }
                 JObject jsonobjTestData = JObject.Parse(scenarioData);
 
@@ -110,7 +110,7 @@ namespace AutomationStudioAPI.Controllers
                 if (original.Contains("\\"))
                 {
                     original = original.ToString().Replace("\\", "");
-                    original = original.Substring(6, original.Length - 14);
+                    original = original.Substring(GenericClass.BodyCutStart, original.Length - GenericClass.BodyCutLength);
                 }
                 jsonvariable = JObject.Parse(original);
 
@@ -155,7 +155,7 @@ namespace AutomationStudioAPI.Controllers
                 if (original.Contains("\\"))
                 {
                     original = original.ToString().Replace("\\", "");
-                    original = original.Substring(6, original.Length - 14);
+                    original = original.Substring(GenericClass.BodyCutStart, original.Length - GenericClass.BodyCutLength);
                 }
                 jsonvariable = JObject.Parse(original);
                 JObject json = JObject.Parse(jsonvariable["ENVIRONMENTSETUP"].ToString());

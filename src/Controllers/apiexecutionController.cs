@@ -51,7 +51,7 @@ namespace AutomationStudioAPI.Controllers
             JObject Report = new JObject();
             string apipath = apidirpath + "APIScripts\\";
             string regName = testDataContent.ToString();
-            regName = regName.Substring(6, regName.Length - 14);
+            regName = regName.Substring(GenericClass.BodyCutStart, regName.Length - GenericClass.BodyCutLength);
             regName = Gc.ConvertJsoninactualFormat(regName);
             JObject testDataContentj = JObject.Parse(regName);
             for (int i = 0; i < testDataContentj.Count; i++)

@@ -23,7 +23,7 @@ namespace AutomationStudioAPI.Controllers
             try
             {
                 string testdatacontent = testDataContent.ToString();
-                testdatacontent = testdatacontent.Substring(6, testdatacontent.Length - 14);
+                testdatacontent = testdatacontent.Substring(GenericClass.BodyCutStart, testdatacontent.Length - GenericClass.BodyCutLength);
                 testdatacontent = generic.ConvertJsoninactualFormat(testdatacontent);
                 JObject getScriptContent = JObject.Parse(testdatacontent);
                 string APIURL = getScriptContent["API"].ToString();
@@ -91,7 +91,7 @@ namespace AutomationStudioAPI.Controllers
                     return Request.CreateResponse(System.Net.HttpStatusCode.OK, result, "application/json");
                 }
                 string testdatacontent = testDataContent.ToString();
-                testdatacontent = testdatacontent.Substring(6, testdatacontent.Length - 14);
+                testdatacontent = testdatacontent.Substring(GenericClass.BodyCutStart, testdatacontent.Length - GenericClass.BodyCutLength);
                 testdatacontent = generic.ConvertJsoninactualFormat(testdatacontent);
                 JObject getfilecontent = JObject.Parse(testdatacontent);
                 string relativeurl = getfilecontent["relativeURL"].ToString();
@@ -152,7 +152,7 @@ namespace AutomationStudioAPI.Controllers
 
         private static bool IsInsideFolder(string path, string folder)
         {
-            string fullFolder = Path.GetFullPath(folder).TrimEnd('\\') + "\\";
+            string fullFolder = Path.GetFullPath(folder).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
             return Path.GetFullPath(path).StartsWith(fullFolder, StringComparison.OrdinalIgnoreCase);
         }
 

@@ -242,7 +242,7 @@ namespace AutomationStudioAPI.Controllers
 
         private static bool IsInsideFolder(string path, string folder)
         {
-            string fullFolder = Path.GetFullPath(folder).TrimEnd('\\') + "\\";
+            string fullFolder = Path.GetFullPath(folder).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
             return Path.GetFullPath(path).StartsWith(fullFolder, StringComparison.OrdinalIgnoreCase);
         }
     }

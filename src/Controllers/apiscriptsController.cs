@@ -62,7 +62,7 @@ namespace AutomationStudioAPI.Controllers
             try
             {
                 string regName = testDataContent.ToString();
-                regName = regName.Substring(6, regName.Length - 14);
+                regName = regName.Substring(GenericClass.BodyCutStart, regName.Length - GenericClass.BodyCutLength);
                 regName = Gc.ConvertJsoninactualFormat(regName);
                 JObject testDataContentj = JObject.Parse(regName);
 

@@ -103,7 +103,7 @@ namespace AutomationStudioAPI.Controllers
                 if (input.Contains("\\"))
                 {
                     input = json.ToString().Replace("\\", "");
-                    input = input.Substring(6, input.Length - 14);
+                    input = input.Substring(GenericClass.BodyCutStart, input.Length - GenericClass.BodyCutLength);
                 }
 
                 input = common.ConvertJsoninactualFormat(input);
@@ -203,7 +203,7 @@ namespace AutomationStudioAPI.Controllers
                 if (input.Contains("\\"))
                 {
                     input = json.ToString().Replace("\\", "");
-                    input = input.Substring(6, input.Length - 14);
+                    input = input.Substring(GenericClass.BodyCutStart, input.Length - GenericClass.BodyCutLength);
                 }
 
                 input = common.ConvertJsoninactualFormat(input);
@@ -278,7 +278,7 @@ namespace AutomationStudioAPI.Controllers
                 if (input.Contains("\\"))
                 {
                     input = json.ToString().Replace("\\", "");
-                    input = input.Substring(6, input.Length - 14);
+                    input = input.Substring(GenericClass.BodyCutStart, input.Length - GenericClass.BodyCutLength);
                 }
 
                 input = common.ConvertJsoninactualFormat(input);
@@ -342,7 +342,7 @@ namespace AutomationStudioAPI.Controllers
                 if (input.Contains("\\"))
                 {
                     input = json.ToString().Replace("\\", "");
-                    input = input.Substring(6, input.Length - 14);
+                    input = input.Substring(GenericClass.BodyCutStart, input.Length - GenericClass.BodyCutLength);
                 }
 
                 input = common.ConvertJsoninactualFormat(input);

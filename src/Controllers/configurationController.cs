@@ -25,7 +25,7 @@ namespace AutomationStudioAPI.Controllers
                 if (jsoncontent.Contains("\\"))
                 {
                     jsoncontent = jsoncontent.ToString().Replace("\\", "");
-                    jsoncontent = jsoncontent.Substring(6, jsoncontent.Length - 14);
+                    jsoncontent = jsoncontent.Substring(GenericClass.BodyCutStart, jsoncontent.Length - GenericClass.BodyCutLength);
                 }
                 JObject jsonObjectRecievedData = JObject.Parse(jsoncontent);
 
@@ -33,7 +33,7 @@ namespace AutomationStudioAPI.Controllers
                 if (json.Contains("\\"))
                 {
                     json = json.ToString().Replace("\\", "");
-                    json = json.Substring(6, json.Length - 14);
+                    json = json.Substring(GenericClass.BodyCutStart, json.Length - GenericClass.BodyCutLength);
                 }
                 jsonObject = JObject.Parse(json);
                 jsonObject["DefaultEnvironment"] = jsonObjectRecievedData["DefaultEnvironment"];
@@ -68,7 +68,7 @@ namespace AutomationStudioAPI.Controllers
                 if (jsoncontent.Contains("\\"))
                 {
                     jsoncontent = jsoncontent.ToString().Replace("\\", "");
-                    jsoncontent = jsoncontent.Substring(6, jsoncontent.Length - 14);
+                    jsoncontent = jsoncontent.Substring(GenericClass.BodyCutStart, jsoncontent.Length - GenericClass.BodyCutLength);
                 }
                 JObject jsonObjectRecievedData = JObject.Parse(jsoncontent);
                 
@@ -76,7 +76,7 @@ namespace AutomationStudioAPI.Controllers
                 if (json.Contains("\\"))
                 {
                     json = json.ToString().Replace("\\", "");
-                    json = json.Substring(6,json.Length-14);
+                    json = json.Substring(GenericClass.BodyCutStart, json.Length - GenericClass.BodyCutLength);
                 }
                 jsonObject = JObject.Parse(json);
                 if (id==1)

@@ -214,7 +214,7 @@ namespace AutomationStudioAPI.Controllers
                 if (scenarioData.Contains("\\"))
                 {
                     scenarioData = json.ToString().Replace("\\", "");
-                    scenarioData = scenarioData.Substring(6, scenarioData.Length - 14);
+                    scenarioData = scenarioData.Substring(GenericClass.BodyCutStart, scenarioData.Length - GenericClass.BodyCutLength);
                 }
                 scenarioData = genericclasobj.ConvertJsoninactualFormat(scenarioData);
                 scenarioData = "[" + scenarioData + "]";
@@ -261,7 +261,7 @@ namespace AutomationStudioAPI.Controllers
                 if (scenarioData.Contains("\\"))
                 {
                     scenarioData = json.ToString().Replace("\\", "");
-                    scenarioData = scenarioData.Substring(6, scenarioData.Length - 14);
+                    scenarioData = scenarioData.Substring(GenericClass.BodyCutStart, scenarioData.Length - GenericClass.BodyCutLength);
                 }
                 scenarioData = genericclasobj.ConvertJsoninactualFormat(scenarioData);
                 scenarioData = "[" + scenarioData + "]";

@@ -83,9 +83,9 @@ namespace AutomationStudioAPI.Controllers
             try
             {
                 string fullBase = System.IO.Path.GetFullPath(dirpath + @"Reports\TestSuiteSummaryfile\");
-                if (!fullBase.EndsWith(@"\"))
+                if (!fullBase.EndsWith(System.IO.Path.DirectorySeparatorChar.ToString()))
                 {
-                    fullBase += @"\";
+                    fullBase += System.IO.Path.DirectorySeparatorChar;
                 }
                 string fullPath = System.IO.Path.GetFullPath(path);
                 return fullPath.StartsWith(fullBase, StringComparison.OrdinalIgnoreCase);

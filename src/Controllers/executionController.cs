@@ -162,7 +162,7 @@ namespace AutomationStudioAPI.Controllers
                 if (input.Contains("\\"))
                 {
                     input = json.ToString().Replace(@"\", "");
-                    input = input.Substring(6, (input.Length) - 14);
+                    input = input.Substring(GenericClass.BodyCutStart, input.Length - GenericClass.BodyCutLength);
                 }
                 input = input.Replace(Environment.NewLine, "")
                                          .Replace("\r\n", "")
@@ -311,7 +311,7 @@ namespace AutomationStudioAPI.Controllers
 
         private static bool IsInsideFolder(string path, string baseFolder)
         {
-            string root = Path.GetFullPath(baseFolder).TrimEnd('\\') + "\\";
+            string root = Path.GetFullPath(baseFolder).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
             return Path.GetFullPath(path).StartsWith(root, StringComparison.OrdinalIgnoreCase);
         }
     }

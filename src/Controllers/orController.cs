@@ -182,7 +182,7 @@ namespace AutomationStudioAPI.Controllers
                     content = content.ToString().Replace("\\", "");
                     // When the body holds a backslash, it is stripped and then the first 6 and
                     // last 8 characters are cut, as in testdata.
-                    content = content.Substring(6, content.Length - 14);
+                    content = content.Substring(GenericClass.BodyCutStart, content.Length - GenericClass.BodyCutLength);
                 }
                 content = gneric_obj.ConvertJsoninactualFormat(content);
 

@@ -89,7 +89,7 @@ namespace AutomationStudioAPI.Controllers
                 if (jsoncontent.Contains("\\"))
                 {
                     jsoncontent = jsoncontent.ToString().Replace("\\", "");
-                    jsoncontent = jsoncontent.Substring(6, jsoncontent.Length - 14);
+                    jsoncontent = jsoncontent.Substring(GenericClass.BodyCutStart, jsoncontent.Length - GenericClass.BodyCutLength);
                 }
                 GenericClass GC = new GenericClass();
                
@@ -156,7 +156,7 @@ namespace AutomationStudioAPI.Controllers
                 if (jsoncontent.Contains("\\"))
                 {
                     jsoncontent = jsoncontent.ToString().Replace("\\", "");
-                    jsoncontent = jsoncontent.Substring(6, jsoncontent.Length - 14);
+                    jsoncontent = jsoncontent.Substring(GenericClass.BodyCutStart, jsoncontent.Length - GenericClass.BodyCutLength);
                 }
                 GenericClass GC = new GenericClass();
                

@@ -48,7 +48,7 @@ namespace AutomationStudioAPI.Controllers
                     // characters are cut from the front and 8 from the end. For example, a
                     // 40-character string keeps characters 6 through 31. A string shorter than 14
                     // characters throws here and ends in the failure response.
-                    content = content.Substring(6, content.Length - 14);
+                    content = content.Substring(GenericClass.BodyCutStart, content.Length - GenericClass.BodyCutLength);
                 }
                 // Parse data in Json Object.
                 JObject jsonObj = JObject.Parse(content);
@@ -62,7 +62,7 @@ namespace AutomationStudioAPI.Controllers
                         // The same cut is applied to the stored file, so a saved file that
                         // contains a backslash loses its first 6 and last 8 characters before it
                         // is parsed.
-                        filecontent = filecontent.Substring(6, filecontent.Length - 14);
+                        filecontent = filecontent.Substring(GenericClass.BodyCutStart, filecontent.Length - GenericClass.BodyCutLength);
                     }
                     // Pasre Data in JsonArray.
                     CommonTestDataJson = JArray.Parse(filecontent);
@@ -141,13 +141,13 @@ namespace AutomationStudioAPI.Controllers
                     testdatacontent = testdatacontent.ToString().Replace("\\", "");
                     // The strip-and-cut step runs twice. After the first pass no backslash is
                     // left, so the second block never runs.
-                    testdatacontent = testdatacontent.Substring(6, testdatacontent.Length - 14);
+                    testdatacontent = testdatacontent.Substring(GenericClass.BodyCutStart, testdatacontent.Length - GenericClass.BodyCutLength);
                 }
                 // Replace with formate that accepted while parse on C#.
                 if (testdatacontent.Contains("\\"))
                 {
                     testdatacontent = testdatacontent.ToString().Replace("\\", "");
-                    testdatacontent = testdatacontent.Substring(6, testdatacontent.Length - 14);
+                    testdatacontent = testdatacontent.Substring(GenericClass.BodyCutStart, testdatacontent.Length - GenericClass.BodyCutLength);
                 }
                 // This drops the first 12 and the last 6 characters, then prepends "[" so the rest
                 // parses as an array. The body must wrap its array in exactly that much text,

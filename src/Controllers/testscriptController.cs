@@ -161,7 +161,7 @@ namespace AutomationStudioAPI.Controllers
                 // Drops 6 leading and 8 trailing characters of the serialized wrapper around the
                 // inner JSON; for a 100-character string the kept part is characters 6 to 91. Any
                 // other wrapper shape yields broken JSON or an exception.
-                str = str.Substring(6, str.Length - 14);
+                str = str.Substring(GenericClass.BodyCutStart, str.Length - GenericClass.BodyCutLength);
             }
 
             // Parse failures here are not caught and escape the action.
@@ -276,7 +276,7 @@ namespace AutomationStudioAPI.Controllers
                 if (jsonString.Contains("\\"))
                 {
                     jsonString = json.ToString().Replace("\\", "");
-                    jsonString = jsonString.Substring(6, jsonString.Length - 14);
+                    jsonString = jsonString.Substring(GenericClass.BodyCutStart, jsonString.Length - GenericClass.BodyCutLength);
                 }
 
                 // Wrapping in brackets turns a single object, or a comma-separated list of
@@ -374,7 +374,7 @@ namespace AutomationStudioAPI.Controllers
                 if (jsonString.Contains("\\"))
                 {
                     jsonString = json.ToString().Replace("\\", "");
-                    jsonString = jsonString.Substring(6, jsonString.Length - 14);
+                    jsonString = jsonString.Substring(GenericClass.BodyCutStart, jsonString.Length - GenericClass.BodyCutLength);
                 }
 
 
@@ -475,7 +475,7 @@ namespace AutomationStudioAPI.Controllers
                 if (jsonString.Contains("\\"))
                 {
                     jsonString = json.ToString().Replace("\\", "");
-                    jsonString = jsonString.Substring(6, jsonString.Length - 14);
+                    jsonString = jsonString.Substring(GenericClass.BodyCutStart, jsonString.Length - GenericClass.BodyCutLength);
                 }
                 jsonString = "[" + jsonString + "]";
                 JArray jsonArray = JArray.Parse(jsonString);

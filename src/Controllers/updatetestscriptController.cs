@@ -98,7 +98,7 @@ namespace AutomationStudioAPI.Controllers
                 if (rss.Contains("\\"))
                 {
                     rss = json.ToString().Replace(@"\", "");
-                    rss = rss.Substring(6, (rss.Length) - 14);
+                    rss = rss.Substring(GenericClass.BodyCutStart, rss.Length - GenericClass.BodyCutLength);
                 }
                 rss = parsetext.ConvertJsoninactualFormat(rss);
                 rss = "[" + rss + "]";
@@ -134,7 +134,7 @@ namespace AutomationStudioAPI.Controllers
 
         private static bool IsInsideFolder(string path, string baseFolder)
         {
-            string root = Path.GetFullPath(baseFolder).TrimEnd('\\') + "\\";
+            string root = Path.GetFullPath(baseFolder).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
             return Path.GetFullPath(path).StartsWith(root, StringComparison.OrdinalIgnoreCase);
         }
 
