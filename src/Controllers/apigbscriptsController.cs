@@ -56,10 +56,10 @@ namespace AutomationStudioAPI.Controllers
         public System.Net.Http.HttpResponseMessage Get(string name)
         {
             JObject result = new JObject();
-            string filePathtosave = dirpath + "APIScripts\\GlobalScripts\\" + name + ".json";
+            string filePathtosave = dirpath + "APIScripts\\Global@" + name + ".json";
             try
             {
-                if (IsInsideFolder(filePathtosave, dirpath + "APIScripts\\GlobalScripts\\") && File.Exists(filePathtosave))
+                if (IsInsideFolder(filePathtosave, dirpath + "APIScripts\\") && File.Exists(filePathtosave))
                 {
                     result["output"] = true;
                 }
@@ -80,10 +80,10 @@ namespace AutomationStudioAPI.Controllers
             var generic = new GenericClass();
             JObject result = new JObject();
             JObject content = new JObject();
-            string filePathtosave = dirpath + "APIScripts\\GlobalScripts\\" + name.Trim() + ".json";
+            string filePathtosave = dirpath + "APIScripts\\Global@" + name.Trim() + ".json";
             try
             {
-                if (!IsInsideFolder(filePathtosave, dirpath + "APIScripts\\GlobalScripts\\")
+                if (!IsInsideFolder(filePathtosave, dirpath + "APIScripts\\")
                     || !IsInsideFolder(dirpath + "TestData\\PostVariable\\" + name.Trim() + ".json", dirpath + "TestData\\PostVariable\\"))
                 {
                     result["success"] = false;
