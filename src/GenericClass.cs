@@ -3549,7 +3549,7 @@ namespace AutomationStudioAPI
 
                 foreach (var item in response.Headers)
                 {
-                    string[] responseheader = item.ToString().Split('=');
+                    string[] responseheader = item.ToString().Split(new[] { '=' }, 2);
                     joresponseHeader.Add(responseheader[0], responseheader[1]);
 
                 }
@@ -3601,7 +3601,7 @@ namespace AutomationStudioAPI
 
                 foreach (var item in response.Headers)
                 {
-                    string[] responseheader = item.ToString().Split('=');
+                    string[] responseheader = item.ToString().Split(new[] { '=' }, 2);
                     joresponseHeader.Add(responseheader[0], responseheader[1]);
 
                 }
@@ -3665,7 +3665,7 @@ namespace AutomationStudioAPI
 
                 foreach (var item in response.Headers)
                 {
-                    string[] responseheader = item.ToString().Split('=');
+                    string[] responseheader = item.ToString().Split(new[] { '=' }, 2);
                     joresponseHeader.Add(responseheader[0], responseheader[1]);
 
                 }
@@ -3725,7 +3725,7 @@ namespace AutomationStudioAPI
 
                 foreach (var item in response.Headers)
                 {
-                    string[] responseheader = item.ToString().Split('=');
+                    string[] responseheader = item.ToString().Split(new[] { '=' }, 2);
                     joresponseHeader.Add(responseheader[0], responseheader[1]);
 
                 }
@@ -3776,7 +3776,7 @@ namespace AutomationStudioAPI
 
                 foreach (var item in response.Headers)
                 {
-                    string[] responseheader = item.ToString().Split('=');
+                    string[] responseheader = item.ToString().Split(new[] { '=' }, 2);
                     joresponseHeader.Add(responseheader[0], responseheader[1]);
 
                 }
@@ -3787,6 +3787,7 @@ namespace AutomationStudioAPI
                 result["ResponseHeader"] = joresponseHeader;
                 result["RequestBody"] = Body;
                 result["RequestHeader"] = HttpHeader;
+                result["success"] = true;
                 return result;
 
             }
@@ -3799,6 +3800,8 @@ namespace AutomationStudioAPI
                 result["ResponseHeader"] = joresponseHeader;
                 result["RequestBody"] = Body;
                 result["RequestHeader"] = HttpHeader;
+
+                result["success"] = false;
             }
 
             return result;
