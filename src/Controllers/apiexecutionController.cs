@@ -168,7 +168,10 @@ namespace AutomationStudioAPI.Controllers
                     }
                     catch (Exception ex)
                     {
-
+                        if ((!avastatus.ContainsKey("FAIL")))
+                        {
+                            avastatus.Add("FAIL", "FAIL");
+                        }
                     }
                 }
                 if (avastatus.ContainsKey("FAIL"))
