@@ -180,8 +180,8 @@ namespace AutomationStudioAPI.Controllers
                 if (content.Contains("\\"))
                 {
                     content = content.ToString().Replace("\\", "");
-                    // When the body holds a backslash, it is stripped and then the first 6 and
-                    // last 8 characters are cut, as in testdata.
+                    // When the body holds a backslash, it is stripped and then the wrapping is
+                    // cut at each end, as in testdata.
                     content = content.Substring(GenericClass.BodyCutStart, content.Length - GenericClass.BodyCutLength);
                 }
                 content = gneric_obj.ConvertJsoninactualFormat(content);

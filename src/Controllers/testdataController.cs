@@ -45,9 +45,9 @@ namespace AutomationStudioAPI.Controllers
                 {
                     content = content.ToString().Replace("\\", "");
                     // When the body holds any backslash, all backslashes are stripped and then 6
-                    // characters are cut from the front and 8 from the end. For example, a
-                    // 40-character string keeps characters 6 through 31. A string shorter than 14
-                    // characters throws here and ends in the failure response.
+                    // characters are cut from the front and 8 from the end (with CRLF line ends;
+                    // 5 and 7 with LF). A string shorter than that throws here and ends in the
+                    // failure response.
                     content = content.Substring(GenericClass.BodyCutStart, content.Length - GenericClass.BodyCutLength);
                 }
                 // Parse data in Json Object.
@@ -60,7 +60,7 @@ namespace AutomationStudioAPI.Controllers
                     {
                         filecontent = filecontent.ToString().Replace("\\", "");
                         // The same cut is applied to the stored file, so a saved file that
-                        // contains a backslash loses its first 6 and last 8 characters before it
+                        // contains a backslash loses as many characters at each end before it
                         // is parsed.
                         filecontent = filecontent.Substring(GenericClass.BodyCutStart, filecontent.Length - GenericClass.BodyCutLength);
                     }
