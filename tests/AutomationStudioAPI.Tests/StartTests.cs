@@ -16,6 +16,14 @@ namespace AutomationStudioAPI.Tests
         [Fact]
         public void OverviewOfAnEmptyDataRootIsAllZeroAndMakesTheFolders()
         {
+            // Other tests share the scratch root: empty it of what they wrote.
+            foreach (string folder in new[] { "Modules", "CustomFunction", "TestSuite", "Reports" })
+            {
+                if (Directory.Exists(StudioApi.Web + folder))
+                {
+                    Directory.Delete(StudioApi.Web + folder, true);
+                }
+            }
             JObject figures = (JObject)JArray.Parse(StudioApi.Get("api/AS").Text())[0];
             foreach (var figure in figures)
             {
