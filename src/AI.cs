@@ -681,6 +681,7 @@ namespace AutomationStudioAPI
                             mySess["teststepid"] = count.ToString();
                             mySess["stepdescription"] = "Save value in Session variable.";
                             mySess["locator"] = "";
+                            mySess["locatorproperty"] = "";
                             mySess["exitIfFail"] = "Y";
                             // The value read by the previous step is stored under Session.KEY, and
                             // OutPutSessionVariableObj records the key so later steps can refer to
@@ -704,6 +705,7 @@ namespace AutomationStudioAPI
                             mySess2["teststepid"] = count.ToString();
                             mySess2["stepdescription"] = "Save value in Session variable.";
                             mySess2["locator"] = "";
+                            mySess2["locatorproperty"] = "";
                             mySess2["exitIfFail"] = "Y";
                             mySess2["action"] = "SaveYourSessionVariable";
                             mySess2["value"] = "Session." + keyName;
