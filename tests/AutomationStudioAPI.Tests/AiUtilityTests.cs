@@ -1,0 +1,110 @@
+using System;
+using System.IO;
+using System.Text.RegularExpressions;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace AutomationStudioAPI.Tests
+{
+    /// <summary>Jobs 18 (AI step conversion) and 19 (utilities and the keyword catalogue).</summary>
+    public class AiUtilityTests
+    {
+        private static readonly string AiOr = StudioApi.Web + "OR/AI_OR.json";
+
+        private static JObject Evaluate(string call)
+        {
+            return JObject.Parse(StudioApi.Get("api/evaluator?funcname=" + Uri.EscapeDataString(call)).Text());
+        }
+
+        [Fact]
+        public void AiConvertsStepsAndAddsTheirKeysToTheRepositoryKeepingOldOnes()
+        {
+            JObject or = JObject.Parse(File.ReadAllText(AiOr));
+            or["AI10KEPT"] = new JArray("kept");
+            File.WriteAllText(AiOr, or.ToString());
+
+            JObject res = JObject.Parse(StudioApi.PostForm("api/aiscript",
+                "{\"1\":{\"StepDesc\":\"Launch application\"},\"2\":{\"StepDesc\":\"Enter Ai10User name\",\"testdata\":\"bob\"},"
+                + "\"3\":{\"StepDesc\":\"Click Ai10Login button\"},\"4\":{\"StepDesc\":\"Get text of Ai10Welcome\"}}").Text());
+
+            JArray steps = (JArray)res["AllTestStep"];
+            Assert.Equal(5, steps.Count);
+            string[] actions = { "LaunchApplication", "Type", "Click", "GetText", "SaveYourSessionVariable" };
+            string[] props = { "", "OR.AI10USERNAME", "OR.AI10LOGIN", "OR.OFAI10WELCOME", "" };
+            string[] values = { "c.ApplicationURL", "t.AI10USERNAME", "", "", "Session.OFAI10WELCOME" };
+            for (int i = 0; i < 5; i++)
+            {
+                JObject step = (JObject)steps[i];
+                // The runner reads all seven keys of every step.
+                foreach (string key in new[] { "teststepid", "stepdescription", "action", "locator", "locatorproperty", "value", "exitIfFail" })
+                {
+                    Assert.True(step[key] != null, "step " + (i + 1) + " lacks " + key);
+                }
+                Assert.Equal((i + 1).ToString(), (string)step["teststepid"]);
+                Assert.Equal(actions[i], (string)step["action"]);
+                Assert.Equal(props[i], (string)step["locatorproperty"]);
+                Assert.Equal(values[i], (string)step["value"]);
+            }
+            Assert.Equal("bob", (string)res["TestData"]["AI10USERNAME"]);
+
+            or = JObject.Parse(File.ReadAllText(AiOr));
+            Assert.Equal("kept", (string)or["AI10KEPT"][0]);
+            Assert.Equal("//label[contains(translate(text(), 'ABCDEFGHIJKLMNOPQRSTUVWXYZ', 'abcdefghijklmnopqrstuvwxyz'),'ai10user name')]/..//input",
+                (string)or["AI10USERNAME"][0]["Primary"]["XPath"]);
+            Assert.StartsWith("//button[", (string)or["AI10LOGIN"][0]["Primary"]["XPath"]);
+            Assert.EndsWith("'ai10login')]/input", (string)or["AI10LOGIN"][1]["Secondary"]["XPath"]);
+            Assert.NotNull(or["OFAI10WELCOME"][1]["Secondary"]["XPath"]);
+        }
+
+        [Fact]
+        public void AStepNamingNoKeywordGetsNoActionAndNoRepositoryKey()
+        {
+            JObject res = JObject.Parse(StudioApi.PostForm("api/aiscript",
+                "{\"1\":{\"StepDesc\":\"Wonder about Ai10Sky\",\"testdata\":\"blue\"}}").Text());
+
+            JObject step = (JObject)res["AllTestStep"][0];
+            Assert.Equal("", (string)step["action"]);
+            Assert.Equal("", (string)step["value"]);
+            Assert.Empty((JObject)res["TestData"]);
+            Assert.Null(JObject.Parse(File.ReadAllText(AiOr))["ABOUTAI10SKY"]);
+        }
+
+        [Fact]
+        public void EvaluatorCallsUtilitiesAndTheCatalogueListsThem()
+        {
+            JObject random = Evaluate("utility.GenerateRandomNumber(100,999)");
+            Assert.Equal("Pass", (string)random["status"]);
+            Assert.InRange(int.Parse((string)random["message"]), 100, 998);
+
+            JObject date = Evaluate("utility.SelectFutureDate(2,yyyy-MM-dd)");
+            Assert.Equal(DateTime.Now.AddDays(2).ToString("yyyy-MM-dd"), (string)date["message"]);
+
+            JObject email = Evaluate("utility.GenerateEmail()");
+            Assert.Matches(new Regex(@"^QAAutomator\d{14}@test\.com$"), (string)email["message"]);
+
+            JObject utilities = JObject.Parse(StudioApi.Get("api/customfunction?utilityid=1").Text());
+            Assert.Contains("Image_comparison(Image1,Image2,AcceptancePerctange)", utilities.PropertyValues().Values<string>());
+            Assert.Contains("SelectFutureDate(nextday,DateTemplate)", utilities.PropertyValues().Values<string>());
+
+            JObject keywords = JObject.Parse(StudioApi.Get("api/customfunction?actionname=x").Text());
+            Assert.Equal("SaveYourSessionVariable", (string)keywords["SaveYourSessionVariable"]);
+            Directory.CreateDirectory(StudioApi.Web + "CustomFunction");
+            File.WriteAllText(StudioApi.Web + "CustomFunction/Ai10Fn.json", "{}");
+            JObject actions = JObject.Parse(StudioApi.Get("api/testscript?actionname=x").Text());
+            File.Delete(StudioApi.Web + "CustomFunction/Ai10Fn.json");
+            Assert.Equal("Click", (string)actions["Click"]);
+            Assert.Equal("Ai10Fn", (string)actions["Ai10Fn"]);
+        }
+
+        [Fact]
+        public void EvaluatorFailsOnAnUnknownUtilityOrTooManyArguments()
+        {
+            foreach (string call in new[] { "utility.Ai10NoSuchFn()", "utility.GenerateRandomNumber(1,2,3)" })
+            {
+                JObject res = Evaluate(call);
+                Assert.Equal("Fail", (string)res["status"]);
+                Assert.Equal("Please pass the correct utility function with correct argument.", (string)res["message"]);
+            }
+        }
+    }
+}
