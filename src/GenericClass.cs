@@ -2380,10 +2380,10 @@ namespace AutomationStudioAPI
                     {
                         string origfilefullname = file.FullName;
                         string origfilename = file.Name;
-                        string newname = origfilename.Replace(partialName, NewName);
+                        string newname = origfilename.Replace(partialName, "_" + NewName + "_");
                         try
                         {
-                            File.Move(origfilefullname, FilePath + NewName);
+                            File.Move(origfilefullname, FilePath + newname);
                         }
                         catch (Exception)
                         {

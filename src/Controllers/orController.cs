@@ -274,7 +274,7 @@ namespace AutomationStudioAPI.Controllers
             // Delete TestData Related SummaryReport Folder i.e. folder under "Reports\\TestSuiteSummaryfile"
             generic_obj.DeleteFolder(reportfolderpathenviornment);
             // Delete AllReports(Html) that related to particular Environment. 
-            generic_obj.DeleteselectedFilebaseonPartialName(reportfolderpath_to_deleteallfile, "TestSummary_" + env + "_");
+            generic_obj.DeleteselectedFilebaseonPartialName(reportfolderpath_to_deleteallfile, env);
             // Set Default environment to first available environment.
             generic_obj.SetConfigurationFileafterDeleteonEnv(pathofconfiguration,env);
             // Remove environment from CommonTestData.json file
@@ -376,6 +376,7 @@ namespace AutomationStudioAPI.Controllers
             generic_obj.RenameFolder(fromfolderpath, tofolderpath);
             // Rename AllReports(Html) that related to particular Environment. 
             generic_obj.RenameFilebaseonPartialName(reportfolderpath_to_renamehtmlfile,oldname,newname);
+            generic_obj.RenameFilebaseonPartialName(reporttofolderpath + "\\", oldname, newname);
             // Rename Environment in Configuration file.
             generic_obj.SetConfigurationFileafterRenameEnv(pathofconfiguration,oldname,newname);
             // Rename environment in CommonTestData.json file
