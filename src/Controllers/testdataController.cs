@@ -149,10 +149,10 @@ namespace AutomationStudioAPI.Controllers
                     testdatacontent = testdatacontent.ToString().Replace("\\", "");
                     testdatacontent = testdatacontent.Substring(GenericClass.BodyCutStart, testdatacontent.Length - GenericClass.BodyCutLength);
                 }
-                // This drops the first 12 and the last 6 characters, then prepends "[" so the rest
-                // parses as an array. The body must wrap its array in exactly that much text,
-                // otherwise parsing fails and failure is reported.
-                testdatacontent = testdatacontent.Substring(12, testdatacontent.Length - 18).Trim();
+                // The form body "{[rows]}" binds as {"{": {"rows]}": ""}}; this drops what is left of
+                // that wrapper around "rows]" (12 and 6 characters with CRLF line ends), then
+                // prepends "[" so the rest parses as an array.
+                testdatacontent = testdatacontent.Substring(10 + Environment.NewLine.Length, testdatacontent.Length - 14 - 2 * Environment.NewLine.Length).Trim();
                 // Convert to json Array.
                 testdatacontent = "["+testdatacontent;
                 // Parse Data in json Array.
