@@ -480,8 +480,8 @@ namespace AutomationStudioAPI.Controllers
                 jsonString = "[" + jsonString + "]";
                 JArray jsonArray = JArray.Parse(jsonString);
                 // As with test scripts, the file is overwritten rather than merged with its
-                // earlier content.
-                string newJsonResult = JsonConvert.SerializeObject(jsonArray, Newtonsoft.Json.Formatting.Indented);
+                // earlier content; it holds the posted object, as the readers expect.
+                string newJsonResult = JsonConvert.SerializeObject(jsonArray[0], Newtonsoft.Json.Formatting.Indented);
                 File.WriteAllText(customfunctionpath, newJsonResult);
 
                 statusstr.Add("success", true.ToString());
