@@ -232,7 +232,7 @@ namespace AutomationStudioAPI.Controllers
                     try
                     {
                         StreamWriter sw = new StreamWriter(dir_to_save_file);
-                        sw.Write("{}");
+                        sw.Write("{\"TestSuite\":[]}");
                         sw.Close();
                         Thread.Sleep(2000);
                     }

@@ -96,7 +96,7 @@ namespace AutomationStudioAPI.Controllers
                     jsonObject["SenderPassword"] = jsonObjectRecievedData["SenderPassword"];
                     jsonObject["ReceiverEmail"] = jsonObjectRecievedData["ReceiverEmail"];
                     string regressionPath = dirpath +@"TestSuite\RegressionSuite.json";
-                    JObject regressionSuiteInfo = JObject.Parse(System.IO.File.ReadAllText(regressionPath));
+                    JObject regressionSuiteInfo = JObject.Parse(System.IO.File.Exists(regressionPath) ? System.IO.File.ReadAllText(regressionPath) : "{\"TestSuite\":[]}");
                     regressionSuiteInfo["EmailOption"] = "YES";
                     regressionSuiteInfo["FormEmailAddress"] = jsonObjectRecievedData["SenderEmail"];
                     regressionSuiteInfo["FEmailPassword"] = jsonObjectRecievedData["SenderPassword"];
