@@ -72,6 +72,7 @@ namespace AutomationStudioAPI.Controllers
             
         }
         [HttpPost]
+        [Route("api/TestCase/PostRawBufferManual")]
         public async Task<String> PostRawBufferManual()
         {
 
