@@ -43,7 +43,7 @@ namespace AutomationStudioAPI.Controllers
             string templatedirpath = apidirpath + "APIScripts\\";
             try
             {
-                Parentlist = Gc.CheckfileExistanceBasedonPartialName(templatedirpath, "*@" + Name + ".JSON");
+                Parentlist = Gc.CheckfileExistanceBasedonPartialName(templatedirpath, "*@" + Name + ".json");
             }
             catch (Exception ex)
             {
