@@ -1515,7 +1515,7 @@ namespace AutomationStudioAPI
             try
             {
                 p.StartInfo.UseShellExecute = false;
-                p.StartInfo.FileName = FilePath;
+                p.StartInfo.FileName = FilePath.Replace('\\', Path.DirectorySeparatorChar);
                 p.StartInfo.CreateNoWindow = true;
                 p.Start();
 

@@ -53,7 +53,7 @@ namespace AutomationStudioAPI.Controllers
                 string value= GC.fnGetResponceFromServer(hubname, hubport);
                 if (value.Trim() == "")
                 {
-                    keyValuePairs.Add("success", true.ToString());
+                    keyValuePairs.Add("success", false.ToString());
                     keyValuePairs.Add("servermessage", "Hub Machine '" + hubname + "' is not UP on Port Number " + hubport);
                     return Request.CreateResponse(HttpStatusCode.OK, keyValuePairs, "application/json");
                 }
@@ -126,7 +126,7 @@ namespace AutomationStudioAPI.Controllers
                         keyValuePairs.Add("servermessage", "Hub Machine '" + hubname + "' is successfully registered on Port Number " + hubport);
                         return Request.CreateResponse(HttpStatusCode.OK, keyValuePairs, "application/json");
                     }
-                    keyValuePairs.Add("success", true.ToString());
+                    keyValuePairs.Add("success", false.ToString());
                     keyValuePairs.Add("servermessage", "Unable to register Hub '" + hubname + "'on Port Number " + hubport);
                     return Request.CreateResponse(HttpStatusCode.OK, keyValuePairs, "application/json");
 
@@ -220,7 +220,7 @@ namespace AutomationStudioAPI.Controllers
                         return Request.CreateResponse(HttpStatusCode.OK, keyValuePairs, "application/json");
 
                     }
-                    keyValuePairs.Add("success", true.ToString());
+                    keyValuePairs.Add("success", false.ToString());
                     keyValuePairs.Add("servermessage", "Unable to register Node '" + nodename + "'on Port Number " + nodeport);
                     return Request.CreateResponse(HttpStatusCode.OK, keyValuePairs, "application/json");
 
