@@ -15,6 +15,12 @@ namespace AutomationStudioAPI.Tests
         private const string Step = "{\"teststepid\":\"1\",\"stepdescription\":\"Open\",\"action\":\"LaunchApplication\",\"locator\":\"\",\"locatorproperty\":\"\",\"value\":\"c.ApplicationURL\",\"exitIfFail\":\"Yes\"}";
         private static readonly string Summaries = StudioApi.Web + "Reports/TestSuiteSummaryfile/";
 
+        public AuthoringTests()
+        {
+            // The client's first page: GET api/AS makes Modules, CustomFunction and TestSuite.
+            StudioApi.Get("api/AS");
+        }
+
         private static JToken J(HttpResponseMessage r) => JToken.Parse(r.Text());
 
         private static bool Ok(HttpResponseMessage r) => string.Equals(J(r)["success"].ToString(), "True", StringComparison.OrdinalIgnoreCase);

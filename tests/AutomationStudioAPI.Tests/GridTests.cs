@@ -103,7 +103,7 @@ namespace AutomationStudioAPI.Tests
         {
             string page = Path.Combine(Path.GetTempPath(), "grid8-page.html");
             File.WriteAllText(page, "<html><head><title>Grid Page</title></head><body><input id='q'></body></html>");
-            using (StartedProgram program = new StartedProgram(5108))
+            using (StartedProgram program = new StartedProgram())
             {
                 try
                 {
@@ -140,86 +140,6 @@ namespace AutomationStudioAPI.Tests
                     KillGrid(StudioApi.Repo + "/src/../data/WEB/Selenium_Grid_Configuration");
                     File.Delete(page);
                 }
-            }
-        }
-    }
-
-    /// <summary>
-    /// The program run by its start command (`./start PORT`) on the checkout's own data root; on
-    /// dispose it is stopped and data/ is put back as it was (files added removed, files changed restored).
-    /// </summary>
-    public sealed class StartedProgram : IDisposable
-    {
-        public readonly string Api;
-        public readonly string Data = StudioApi.Repo + "/data/";
-        private readonly Process process;
-        private readonly Dictionary<string, byte[]> files;
-        private readonly HashSet<string> folders;
-        private readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromMinutes(5) };
-
-        public StartedProgram(int port)
-        {
-            files = Directory.GetFiles(Data, "*", SearchOption.AllDirectories).ToDictionary(f => f, File.ReadAllBytes);
-            folders = new HashSet<string>(Directory.GetDirectories(Data, "*", SearchOption.AllDirectories));
-            Api = "http://127.0.0.1:" + port + "/api/";
-            process = Process.Start(new ProcessStartInfo(StudioApi.Repo + "/start", port.ToString())
-            {
-                UseShellExecute = false, WorkingDirectory = StudioApi.Repo,
-                RedirectStandardOutput = true, RedirectStandardError = true
-            });
-            process.OutputDataReceived += (s, e) => { };
-            process.ErrorDataReceived += (s, e) => { };
-            process.BeginOutputReadLine();
-            process.BeginErrorReadLine();
-            for (int i = 0; i < 120; i++)
-            {
-                try
-                {
-                    if (client.GetAsync(Api + "values").Result.IsSuccessStatusCode)
-                    {
-                        return;
-                    }
-                }
-                catch (Exception)
-                {
-                }
-                Assert.False(process.HasExited, "start ended");
-                Thread.Sleep(2000);
-            }
-        }
-
-        /// <summary>GETs, or with JSON text POSTs it as the React client does (a form-encoded body).</summary>
-        public string Send(string url, string json = null)
-        {
-            HttpRequestMessage request = new HttpRequestMessage(json == null ? HttpMethod.Get : HttpMethod.Post, Api + url);
-            if (json != null)
-            {
-                request.Content = new StringContent(json, Encoding.UTF8, "application/x-www-form-urlencoded");
-            }
-            return client.SendAsync(request).Result.Content.ReadAsStringAsync().Result;
-        }
-
-        public void Dispose()
-        {
-            process.Kill();
-            process.WaitForExit(10000);
-            foreach (string f in Directory.GetFiles(Data, "*", SearchOption.AllDirectories))
-            {
-                if (!files.ContainsKey(f))
-                {
-                    File.Delete(f);
-                }
-            }
-            foreach (string d in Directory.GetDirectories(Data, "*", SearchOption.AllDirectories).OrderByDescending(d => d.Length))
-            {
-                if (!folders.Contains(d))
-                {
-                    Directory.Delete(d, true);
-                }
-            }
-            foreach (var f in files.Where(f => !File.Exists(f.Key) || !File.ReadAllBytes(f.Key).SequenceEqual(f.Value)))
-            {
-                File.WriteAllBytes(f.Key, f.Value);
             }
         }
     }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
@@ -17,89 +18,90 @@ using Xunit;
 namespace AutomationStudioAPI.Tests
 {
     /// <summary>
-    /// The program as the start command serves it: the stand-in host under Mono (MONO_IOMAP=all) on a
-    /// free port, over its own copy of src/ and of the shipped data root (Data), so that nothing it
-    /// writes lands in the checkout. Use it as a class fixture; Dispose kills the host.
+    /// The program run by its start command (`./start PORT`) on the checkout's own data root; on
+    /// dispose it is stopped and data/ is put back as it was (files added removed, files changed restored).
     /// </summary>
     public sealed class StartedProgram : IDisposable
     {
-        public readonly string BaseUrl;
-        public readonly string Data;
-        public readonly HttpClient Client;
-        private readonly Process host;
+        public readonly string Api;
+        public readonly string Data = StudioApi.Repo + "/data/";
+        private readonly Process process;
+        private readonly Dictionary<string, byte[]> files;
+        private readonly HashSet<string> folders;
+        private readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromMinutes(5) };
 
         public StartedProgram()
         {
-            string site = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "scratch", "program");
-            if (Directory.Exists(site))
-            {
-                Directory.Delete(site, true);
-            }
-            Copy(Path.Combine(StudioApi.Repo, "src"), Path.Combine(site, "src"));
-            Data = Path.Combine(site, "data") + "/";
-            Copy(Path.Combine(StudioApi.Repo, "data"), Data);
-            if (File.Exists("/usr/bin/chromedriver"))
-            {
-                File.Copy("/usr/bin/chromedriver", Data + "WEB/SeleniumDLL/chromedriver", true);
-            }
             TcpListener free = new TcpListener(IPAddress.Loopback, 0);
             free.Start();
             int port = ((IPEndPoint)free.LocalEndpoint).Port;
             free.Stop();
-            BaseUrl = "http://127.0.0.1:" + port + "/";
-            string src = Path.Combine(site, "src");
-            ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + src + "/bin/AutomationStudioHost.exe\" " + port + " \"" + src + "\"") { UseShellExecute = false };
-            start.EnvironmentVariables["MONO_IOMAP"] = "all";
-            host = Process.Start(start);
-            Client = new HttpClient { BaseAddress = new Uri(BaseUrl) };
-            for (DateTime end = DateTime.Now.AddMinutes(2); ; Thread.Sleep(500))
+            files = Directory.GetFiles(Data, "*", SearchOption.AllDirectories).ToDictionary(f => f, File.ReadAllBytes);
+            folders = new HashSet<string>(Directory.GetDirectories(Data, "*", SearchOption.AllDirectories));
+            Api = "http://127.0.0.1:" + port + "/api/";
+            process = Process.Start(new ProcessStartInfo(StudioApi.Repo + "/start", port.ToString())
             {
-                if (host.HasExited || DateTime.Now > end)
-                {
-                    Dispose();
-                    throw new InvalidOperationException("The program did not answer at " + BaseUrl);
-                }
+                UseShellExecute = false, WorkingDirectory = StudioApi.Repo,
+                RedirectStandardOutput = true, RedirectStandardError = true
+            });
+            process.OutputDataReceived += (s, e) => { };
+            process.ErrorDataReceived += (s, e) => { };
+            process.BeginOutputReadLine();
+            process.BeginErrorReadLine();
+            for (int i = 0; i < 120; i++)
+            {
                 try
                 {
-                    if (Client.GetAsync("api/values").Result.IsSuccessStatusCode)
+                    if (client.GetAsync(Api + "values").Result.IsSuccessStatusCode)
                     {
                         return;
                     }
                 }
-                catch (AggregateException)
+                catch (Exception)
                 {
                 }
+                Assert.False(process.HasExited, "start ended");
+                Thread.Sleep(2000);
             }
         }
 
         public HttpResponseMessage Get(string url)
         {
-            return Client.GetAsync(url).Result;
+            return client.GetAsync(Api.Substring(0, Api.Length - 4) + url.TrimStart('/')).Result;
+        }
+
+        /// <summary>GETs, or with JSON text POSTs it as the React client does (a form-encoded body).</summary>
+        public string Send(string url, string json = null)
+        {
+            HttpRequestMessage request = new HttpRequestMessage(json == null ? HttpMethod.Get : HttpMethod.Post, Api + url);
+            if (json != null)
+            {
+                request.Content = new StringContent(json, Encoding.UTF8, "application/x-www-form-urlencoded");
+            }
+            return client.SendAsync(request).Result.Content.ReadAsStringAsync().Result;
         }
 
         public void Dispose()
         {
-            Client.Dispose();
-            if (!host.HasExited)
+            process.Kill();
+            process.WaitForExit(10000);
+            foreach (string f in Directory.GetFiles(Data, "*", SearchOption.AllDirectories))
             {
-                host.Kill();
-            }
-            host.WaitForExit();
-        }
-
-        private static void Copy(string from, string to)
-        {
-            Directory.CreateDirectory(to);
-            foreach (string file in Directory.GetFiles(from))
-            {
-                File.Copy(file, Path.Combine(to, Path.GetFileName(file)));
-            }
-            foreach (string dir in Directory.GetDirectories(from))
-            {
-                if (Path.GetFileName(dir) != "obj")
+                if (!files.ContainsKey(f))
                 {
-                    Copy(dir, Path.Combine(to, Path.GetFileName(dir)));
+                    File.Delete(f);
                 }
+            }
+            foreach (string d in Directory.GetDirectories(Data, "*", SearchOption.AllDirectories).OrderByDescending(d => d.Length))
+            {
+                if (!folders.Contains(d))
+                {
+                    Directory.Delete(d, true);
+                }
+            }
+            foreach (var f in files.Where(f => !File.Exists(f.Key) || !File.ReadAllBytes(f.Key).SequenceEqual(f.Value)))
+            {
+                File.WriteAllBytes(f.Key, f.Value);
             }
         }
     }
