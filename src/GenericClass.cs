@@ -40,7 +40,7 @@ namespace AutomationStudioAPI
     {
         public static string WebServerReportsPath = WebConfigurationManager.AppSettings["ReportPublishURL"];
         public static string ReportRootFolder = WebConfigurationManager.AppSettings["RectjsDir"] + "WEB\\Reports\\";
-        public static string ThirdPartyExe = WebConfigurationManager.AppSettings["RectjsDir"] + "WEB\\SeleniumDLL\\";
+        public static string ThirdPartyExe = (WebConfigurationManager.AppSettings["RectjsDir"] + "WEB\\SeleniumDLL\\").Replace('\\', Path.DirectorySeparatorChar);
         public static string dirpath = WebConfigurationManager.AppSettings["RectjsDir"] + "WEB\\";
         public static string apidirpath = WebConfigurationManager.AppSettings["RectjsDir"] + "API\\";
         // The posted text stands inside JToken.ToString() of {"<text>": ""}: after "{", a line end,
