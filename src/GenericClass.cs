@@ -728,7 +728,7 @@ namespace AutomationStudioAPI
                 }
                 else
                 {
-                    if (ScreenShotOption.ToLower().Trim().Equals("For step failure"))
+                    if (ScreenShotOption.ToLower().Trim().Equals("for step failure"))
                     {
                         SaveScreenShot(driver, screenshotpath);
                     }
