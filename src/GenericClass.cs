@@ -3076,7 +3076,7 @@ namespace AutomationStudioAPI
                         if (Evaluatedexpressvalue.Equals("testdatacolumnisnotfound"))
                         {
                             iFailStepCount++;
-                            resultToReturn["iFailStepCount"] = iFailStepCount + 1;
+                            resultToReturn["iFailStepCount"] = iFailStepCount;
                             resultToReturn["TotalFailStepCount"] = iFailStepCount;
                             return resultToReturn;
                         }
@@ -3226,7 +3226,7 @@ namespace AutomationStudioAPI
                                 if (Evaluatedexpressvalue.Equals("testdatacolumnisnotfound"))
                                 {
                                     iFailStepCount++;
-                                    resultToReturn["iFailStepCount"] = iFailStepCount + 1;
+                                    resultToReturn["iFailStepCount"] = iFailStepCount;
                                     resultToReturn["TotalFailStepCount"] = iFailStepCount;
                                     return resultToReturn;
                                 }
