@@ -1337,11 +1337,8 @@ namespace AutomationStudioAPI
         /// <param name="Locator">The locator.</param>
         /// <param name="appValue"></param>
         /// <returns></returns>
-        public bool Mousehover(IWebDriver driver, IWebElement element, By Locator, string appValue)
+        public JObject Mousehover(IWebDriver driver, IWebElement element, By Locator, string appValue)
         {
-            // The JObject built here is never returned; callers receive only the bool, which is
-            // always false, so a caller cannot tell from the result whether the hover happened or
-            // failed.
             JObject functionStatus = new JObject();
             functionStatus["SelError"] = "";
             functionStatus["status"] = "Pass";
@@ -1371,9 +1368,7 @@ namespace AutomationStudioAPI
 
 
 
-            // Always false, whether the mouse move succeeded or threw, so the return value carries
-            // no pass/fail information.
-            return false;
+            return functionStatus;
         }
     }
 }
