@@ -728,7 +728,7 @@ namespace AutomationStudioAPI
                 }
                 else
                 {
-                    if (ScreenShotOption.ToLower().Trim().Equals("For step failure"))
+                    if (ScreenShotOption.ToLower().Trim().Equals("for step failure"))
                     {
                         SaveScreenShot(driver, screenshotpath);
                     }
@@ -3076,7 +3076,7 @@ namespace AutomationStudioAPI
                         if (Evaluatedexpressvalue.Equals("testdatacolumnisnotfound"))
                         {
                             iFailStepCount++;
-                            resultToReturn["iFailStepCount"] = iFailStepCount + 1;
+                            resultToReturn["iFailStepCount"] = iFailStepCount;
                             resultToReturn["TotalFailStepCount"] = iFailStepCount;
                             return resultToReturn;
                         }
@@ -3226,7 +3226,7 @@ namespace AutomationStudioAPI
                                 if (Evaluatedexpressvalue.Equals("testdatacolumnisnotfound"))
                                 {
                                     iFailStepCount++;
-                                    resultToReturn["iFailStepCount"] = iFailStepCount + 1;
+                                    resultToReturn["iFailStepCount"] = iFailStepCount;
                                     resultToReturn["TotalFailStepCount"] = iFailStepCount;
                                     return resultToReturn;
                                 }
