@@ -1,6 +1,5 @@
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using Newtonsoft.Json.Linq;
@@ -140,10 +139,7 @@ namespace AutomationStudioAPI.Tests
 
         private static string StartTarget()
         {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            string prefix = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
-            probe.Stop();
+            string prefix = "http://127.0.0.1:" + StudioApi.FreePort() + "/";
             HttpListener listener = new HttpListener();
             listener.Prefixes.Add(prefix);
             listener.Start();

@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
-using System.Net.Sockets;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -32,10 +31,7 @@ namespace AutomationStudioAPI.Tests
 
         public StartedProgram()
         {
-            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
-            free.Start();
-            int port = ((IPEndPoint)free.LocalEndpoint).Port;
-            free.Stop();
+            int port = StudioApi.FreePort();
             files = Directory.GetFiles(Data, "*", SearchOption.AllDirectories).ToDictionary(f => f, File.ReadAllBytes);
             folders = new HashSet<string>(Directory.GetDirectories(Data, "*", SearchOption.AllDirectories));
             Api = "http://127.0.0.1:" + port + "/api/";

@@ -49,6 +49,16 @@ namespace AutomationStudioAPI.Tests
             return client.PostAsync(url, content).Result;
         }
 
+        /// <summary>A port on 127.0.0.1 that nothing listens on now.</summary>
+        public static int FreePort()
+        {
+            System.Net.Sockets.TcpListener probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
+        }
+
         public static string Text(this HttpResponseMessage response)
         {
             return response.Content.ReadAsStringAsync().Result;
