@@ -2116,7 +2116,7 @@ namespace AutomationStudioAPI
 
 
             }
-            if (OrValue.Trim() != "")
+            if (OrValue.Trim() != "" && !OrValue.Contains("||"))
             {
                 Input = OrValue;
             }

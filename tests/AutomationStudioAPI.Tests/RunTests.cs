@@ -80,6 +80,12 @@ namespace AutomationStudioAPI.Tests
             Assert.Equal("PASS", (string)run["status"]);
             Assert.Equal("4|0", Counts(Report(run)));
 
+            // A step spelled as the repository's key ("Id") reaches the locator its entry is redirected to.
+            Assert.Contains("True", StudioApi.PostForm("api/or", "{\"0\":{\"oldName\":\"Id\",\"oldValue\":\"old\",\"newName\":\"XPath\",\"newValue\":\"//inputaubigopenbracketau@idauequalsignau'user'aubigclosebracketau\"}}").Text());
+            Data(env, "I7Br", "Redirect", "{\"1\":{\"User\":\"dan\"}}");
+            Save("I7Br", "Redirect", "Redirect", "LaunchApplication|||c.ApplicationURL|no", "Type|Id|old|t.User|no", "Click|id|go||no", "MatchTitleText|||Welcome dan|no");
+            Assert.Equal("PASS", (string)Run("I7Br", "Redirect", "Redirect", env, "For each step")["status"]);
+
             // A Mousehover step gets its row, and the steps after it still run.
             Save("I7Br", "Hover", "Hover", "LaunchApplication|||c.ApplicationURL|no", "Mousehover|id|go||no", "MatchTitleText|||Nope|no");
             run = Run("I7Br", "Hover", "Hover", env, "For each step");
@@ -152,6 +158,7 @@ namespace AutomationStudioAPI.Tests
             {
                 File.Copy("/usr/bin/chromedriver", driver);
             }
+            StudioApi.Get("api/AS"); // the client's first page, which makes Modules, CustomFunction and TestSuite
             Assert.Contains("True", StudioApi.Get("api/or?env=QA&envcopy=" + env).Text());
             Assert.Contains("True", StudioApi.PostForm("api/testdata?env=" + env, "{\"Environment\":\"" + env + "\",\"ApplicationURL\":\"file://" + page + "\"}").Text());
             return env;
