@@ -49,6 +49,15 @@ namespace AutomationStudioAPI
         public static readonly int BodyCutStart = 4 + Environment.NewLine.Length;
         public static readonly int BodyCutLength = 10 + 2 * Environment.NewLine.Length;
 
+        // The text of a form-posted body, which Web API binds as {"<text>": ""}, as it was posted;
+        // any other JSON (a plain JSON body, a stored file) is returned unchanged.
+        public static string PostedText(string json)
+        {
+            JObject wrapper = JToken.Parse(json) as JObject;
+            JProperty only = wrapper != null && wrapper.Count == 1 ? wrapper.First as JProperty : null;
+            return only != null && only.Value.Type == JTokenType.String && (string)only.Value == "" ? only.Name : json;
+        }
+
         public bool CreateDirectory(string DirectoryName)
         {
             if (Directory.Exists(DirectoryName))
@@ -1362,8 +1371,7 @@ namespace AutomationStudioAPI
                 string commontesteDatatxt = File.ReadAllText(FilePath);
                 if (commontesteDatatxt.Contains(@"\"))
                 {
-                    commontesteDatatxt = commontesteDatatxt.ToString().Replace("\\", "");
-                    commontesteDatatxt = commontesteDatatxt.Substring(GenericClass.BodyCutStart, commontesteDatatxt.Length - GenericClass.BodyCutLength);
+                    commontesteDatatxt = GenericClass.PostedText(commontesteDatatxt);
                 }
                 JArrayobj = JArray.Parse(commontesteDatatxt);
 
@@ -1398,8 +1406,7 @@ namespace AutomationStudioAPI
                 string commontesteDatatxt = File.ReadAllText(FilePath);
                 if (commontesteDatatxt.Contains(@"\"))
                 {
-                    commontesteDatatxt = commontesteDatatxt.ToString().Replace("\\", "");
-                    commontesteDatatxt = commontesteDatatxt.Substring(GenericClass.BodyCutStart, commontesteDatatxt.Length - GenericClass.BodyCutLength);
+                    commontesteDatatxt = GenericClass.PostedText(commontesteDatatxt);
                 }
                 JArrayobj = JArray.Parse(commontesteDatatxt);
 
@@ -1435,8 +1442,7 @@ namespace AutomationStudioAPI
                 string commontesteDatatxt = File.ReadAllText(FilePath);
                 if (commontesteDatatxt.Contains(@"\"))
                 {
-                    commontesteDatatxt = commontesteDatatxt.ToString().Replace("\\", "");
-                    commontesteDatatxt = commontesteDatatxt.Substring(GenericClass.BodyCutStart, commontesteDatatxt.Length - GenericClass.BodyCutLength);
+                    commontesteDatatxt = GenericClass.PostedText(commontesteDatatxt);
                 }
                 JArrayobj = JArray.Parse(commontesteDatatxt);
                 joCommonData = JArray.Parse(commontesteDatatxt);
@@ -1559,8 +1565,7 @@ namespace AutomationStudioAPI
                 string configContents = File.ReadAllText(FilePath);
                 if (configContents.Contains(@"\"))
                 {
-                    configContents = configContents.ToString().Replace("\\", "");
-                    configContents = configContents.Substring(GenericClass.BodyCutStart, configContents.Length - GenericClass.BodyCutLength);
+                    configContents = GenericClass.PostedText(configContents);
                 }
                 joconfiguration = JObject.Parse(configContents);
                 string DefaultEnv = joconfiguration["DefaultEnvironment"].ToString();
@@ -1588,8 +1593,7 @@ namespace AutomationStudioAPI
                 string configContents = File.ReadAllText(FilePath);
                 if (configContents.Contains(@"\"))
                 {
-                    configContents = configContents.ToString().Replace("\\", "");
-                    configContents = configContents.Substring(GenericClass.BodyCutStart, configContents.Length - GenericClass.BodyCutLength);
+                    configContents = GenericClass.PostedText(configContents);
                 }
                 joconfiguration = JObject.Parse(configContents);
                 string DefaultEnv = joconfiguration["DefaultEnvironment"].ToString();
@@ -2238,8 +2242,7 @@ namespace AutomationStudioAPI
                 string testdatacontent = File.ReadAllText(filename);
                 if (testdatacontent.Contains(@"\"))
                 {
-                    testdatacontent = testdatacontent.ToString().Replace("\\", "");
-                    testdatacontent = testdatacontent.Substring(GenericClass.BodyCutStart, testdatacontent.Length - GenericClass.BodyCutLength);
+                    testdatacontent = GenericClass.PostedText(testdatacontent);
                 }
                 JObject sMasterTestdata = JObject.Parse(testdatacontent);
                 Joobj = (JArray)sMasterTestdata[testID];
@@ -2262,8 +2265,7 @@ namespace AutomationStudioAPI
                 string testdatacontent = File.ReadAllText(filename);
                 if (testdatacontent.Contains(@"\"))
                 {
-                    testdatacontent = testdatacontent.ToString().Replace("\\", "");
-                    testdatacontent = testdatacontent.Substring(GenericClass.BodyCutStart, testdatacontent.Length - GenericClass.BodyCutLength);
+                    testdatacontent = GenericClass.PostedText(testdatacontent);
                 }
                 Joobj = JArray.Parse(testdatacontent);
                 joDimension = Joobj[0];
@@ -2287,8 +2289,7 @@ namespace AutomationStudioAPI
                 string testdatacontent = File.ReadAllText(filename);
                 if (testdatacontent.Contains(@"\"))
                 {
-                    testdatacontent = testdatacontent.ToString().Replace("\\", "");
-                    testdatacontent = testdatacontent.Substring(GenericClass.BodyCutStart, testdatacontent.Length - GenericClass.BodyCutLength);
+                    testdatacontent = GenericClass.PostedText(testdatacontent);
                 }
                 Joobj = JArray.Parse(testdatacontent);
                 int count = Joobj.Count();

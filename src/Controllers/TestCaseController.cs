@@ -85,8 +85,7 @@ namespace AutomationStudioAPI.Controllers
             string input = json.ToString();
             if (input.Contains("\\"))
             {
-                input = json.ToString().Replace(@"\", "");
-                input = input.Substring(GenericClass.BodyCutStart, input.Length - GenericClass.BodyCutLength);
+                input = GenericClass.PostedText(input);
             }
             //convert string to jobject
             JObject rss = JObject.Parse(input);
@@ -145,8 +144,7 @@ namespace AutomationStudioAPI.Controllers
             string input = json.ToString();
             if (input.Contains("\\"))
             {
-                input = json.ToString().Replace(@"\", "");
-                input = input.Substring(GenericClass.BodyCutStart, input.Length - GenericClass.BodyCutLength);
+                input = GenericClass.PostedText(input);
             }
             //convert string to jobject
             JObject rss = JObject.Parse(input);

@@ -21,8 +21,7 @@ namespace AutomationStudioAPI.Controllers
                 string ocr_step = json.ToString();
                 if (ocr_step.Contains("\\"))
                 {
-                    ocr_step = json.ToString().Replace("\\", "");
-                    ocr_step = ocr_step.Substring(GenericClass.BodyCutStart, ocr_step.Length - GenericClass.BodyCutLength);
+                    ocr_step = GenericClass.PostedText(ocr_step);
                 }
 
                 ocr_step = common.ConvertJsoninactualFormat(ocr_step);

@@ -27,8 +27,7 @@ namespace AutomationStudioAPI.Controllers
                 string scenarioData = testDataContent.ToString();
                 if (scenarioData.Contains("\\"))
                 {
-                    scenarioData = scenarioData.ToString().Replace("\\", "");
-                    scenarioData = scenarioData.Substring(GenericClass.BodyCutStart, scenarioData.Length - GenericClass.BodyCutLength);
+                    scenarioData = GenericClass.PostedText(scenarioData);
                 }
 
                 JObject jsonobjTestData = JObject.Parse(scenarioData);
@@ -37,8 +36,7 @@ namespace AutomationStudioAPI.Controllers
                 string original = File.ReadAllText(filepath);
                 if (original.Contains("\\"))
                 {
-                    original = original.ToString().Replace("\\", "");
-                    original = original.Substring(GenericClass.BodyCutStart, original.Length - GenericClass.BodyCutLength);
+                    original = GenericClass.PostedText(original);
                 }
                 jsonvariable = JObject.Parse(original);
 
@@ -101,16 +99,14 @@ namespace AutomationStudioAPI.Controllers
                 string scenarioData = testDataContent.ToString();
                 if (scenarioData.Contains("\\"))
                 {
-                    scenarioData = scenarioData.ToString().Replace("\\", "");
-                    scenarioData = scenarioData.Substring(GenericClass.BodyCutStart, scenarioData.Length - GenericClass.BodyCutLength);
+                    scenarioData = GenericClass.PostedText(scenarioData);
                 }
                 JObject jsonobjTestData = JObject.Parse(scenarioData);
 
                 string original = File.ReadAllText(filepath);
                 if (original.Contains("\\"))
                 {
-                    original = original.ToString().Replace("\\", "");
-                    original = original.Substring(GenericClass.BodyCutStart, original.Length - GenericClass.BodyCutLength);
+                    original = GenericClass.PostedText(original);
                 }
                 jsonvariable = JObject.Parse(original);
 
@@ -154,8 +150,7 @@ namespace AutomationStudioAPI.Controllers
                 string original = File.ReadAllText(filepath);
                 if (original.Contains("\\"))
                 {
-                    original = original.ToString().Replace("\\", "");
-                    original = original.Substring(GenericClass.BodyCutStart, original.Length - GenericClass.BodyCutLength);
+                    original = GenericClass.PostedText(original);
                 }
                 jsonvariable = JObject.Parse(original);
                 JObject json = JObject.Parse(jsonvariable["ENVIRONMENTSETUP"].ToString());

@@ -102,8 +102,7 @@ namespace AutomationStudioAPI.Controllers
                 string input = json.ToString();
                 if (input.Contains("\\"))
                 {
-                    input = json.ToString().Replace("\\", "");
-                    input = input.Substring(GenericClass.BodyCutStart, input.Length - GenericClass.BodyCutLength);
+                    input = GenericClass.PostedText(input);
                 }
 
                 input = common.ConvertJsoninactualFormat(input);
@@ -202,8 +201,7 @@ namespace AutomationStudioAPI.Controllers
                 string input = json.ToString();
                 if (input.Contains("\\"))
                 {
-                    input = json.ToString().Replace("\\", "");
-                    input = input.Substring(GenericClass.BodyCutStart, input.Length - GenericClass.BodyCutLength);
+                    input = GenericClass.PostedText(input);
                 }
 
                 input = common.ConvertJsoninactualFormat(input);
@@ -277,8 +275,7 @@ namespace AutomationStudioAPI.Controllers
                 string input = json.ToString();
                 if (input.Contains("\\"))
                 {
-                    input = json.ToString().Replace("\\", "");
-                    input = input.Substring(GenericClass.BodyCutStart, input.Length - GenericClass.BodyCutLength);
+                    input = GenericClass.PostedText(input);
                 }
 
                 input = common.ConvertJsoninactualFormat(input);
@@ -341,8 +338,7 @@ namespace AutomationStudioAPI.Controllers
                 string input = json.ToString();
                 if (input.Contains("\\"))
                 {
-                    input = json.ToString().Replace("\\", "");
-                    input = input.Substring(GenericClass.BodyCutStart, input.Length - GenericClass.BodyCutLength);
+                    input = GenericClass.PostedText(input);
                 }
 
                 input = common.ConvertJsoninactualFormat(input);

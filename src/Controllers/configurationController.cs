@@ -24,16 +24,14 @@ namespace AutomationStudioAPI.Controllers
                 string jsoncontent = CommonTestDatacontent.ToString();
                 if (jsoncontent.Contains("\\"))
                 {
-                    jsoncontent = jsoncontent.ToString().Replace("\\", "");
-                    jsoncontent = jsoncontent.Substring(GenericClass.BodyCutStart, jsoncontent.Length - GenericClass.BodyCutLength);
+                    jsoncontent = GenericClass.PostedText(jsoncontent);
                 }
                 JObject jsonObjectRecievedData = JObject.Parse(jsoncontent);
 
                 string json = System.IO.File.ReadAllText(path);
                 if (json.Contains("\\"))
                 {
-                    json = json.ToString().Replace("\\", "");
-                    json = json.Substring(GenericClass.BodyCutStart, json.Length - GenericClass.BodyCutLength);
+                    json = GenericClass.PostedText(json);
                 }
                 jsonObject = JObject.Parse(json);
                 jsonObject["DefaultEnvironment"] = jsonObjectRecievedData["DefaultEnvironment"];
@@ -67,16 +65,14 @@ namespace AutomationStudioAPI.Controllers
                 string jsoncontent = CommonTestDatacontent.ToString();
                 if (jsoncontent.Contains("\\"))
                 {
-                    jsoncontent = jsoncontent.ToString().Replace("\\", "");
-                    jsoncontent = jsoncontent.Substring(GenericClass.BodyCutStart, jsoncontent.Length - GenericClass.BodyCutLength);
+                    jsoncontent = GenericClass.PostedText(jsoncontent);
                 }
                 JObject jsonObjectRecievedData = JObject.Parse(jsoncontent);
                 
                 string json = System.IO.File.ReadAllText(path);
                 if (json.Contains("\\"))
                 {
-                    json = json.ToString().Replace("\\", "");
-                    json = json.Substring(GenericClass.BodyCutStart, json.Length - GenericClass.BodyCutLength);
+                    json = GenericClass.PostedText(json);
                 }
                 jsonObject = JObject.Parse(json);
                 if (id==1)

@@ -213,8 +213,7 @@ namespace AutomationStudioAPI.Controllers
                 string scenarioData = json.ToString();
                 if (scenarioData.Contains("\\"))
                 {
-                    scenarioData = json.ToString().Replace("\\", "");
-                    scenarioData = scenarioData.Substring(GenericClass.BodyCutStart, scenarioData.Length - GenericClass.BodyCutLength);
+                    scenarioData = GenericClass.PostedText(scenarioData);
                 }
                 scenarioData = genericclasobj.ConvertJsoninactualFormat(scenarioData);
                 scenarioData = "[" + scenarioData + "]";
@@ -260,8 +259,7 @@ namespace AutomationStudioAPI.Controllers
                 string scenarioData = json.ToString();
                 if (scenarioData.Contains("\\"))
                 {
-                    scenarioData = json.ToString().Replace("\\", "");
-                    scenarioData = scenarioData.Substring(GenericClass.BodyCutStart, scenarioData.Length - GenericClass.BodyCutLength);
+                    scenarioData = GenericClass.PostedText(scenarioData);
                 }
                 scenarioData = genericclasobj.ConvertJsoninactualFormat(scenarioData);
                 scenarioData = "[" + scenarioData + "]";

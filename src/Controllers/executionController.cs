@@ -1,4 +1,5 @@
 using System;
+using System.Text.RegularExpressions;
 using System.Net;
 using System.Net.Http;
 using System.Threading;
@@ -161,15 +162,14 @@ namespace AutomationStudioAPI.Controllers
                 string input = json.ToString();
                 if (input.Contains("\\"))
                 {
-                    input = json.ToString().Replace(@"\", "");
-                    input = input.Substring(GenericClass.BodyCutStart, input.Length - GenericClass.BodyCutLength);
+                    input = GenericClass.PostedText(input);
                 }
                 input = input.Replace(Environment.NewLine, "")
                                          .Replace("\r\n", "")
                                          .Replace("\r", "")
-                                         .Replace("\n", "")
-                                         .Replace(@"\r", "")
-                                         .Replace(@"\n", "");
+                                         .Replace("\n", "");
+                // Escaped line ends in values are dropped; an escaped backslash is kept as it is.
+                input = Regex.Replace(input, @"\\[\\rn]", m => m.Value == @"\\" ? m.Value : "");
                 GenericClass genericObject = new GenericClass();
                 string suitereportfolderpath = "";
                 string reportspath = "";

@@ -179,10 +179,7 @@ namespace AutomationStudioAPI.Controllers
                 string content = orcontent.ToString();
                 if (content.Contains("\\"))
                 {
-                    content = content.ToString().Replace("\\", "");
-                    // When the body holds a backslash, it is stripped and then the wrapping is
-                    // cut at each end, as in testdata.
-                    content = content.Substring(GenericClass.BodyCutStart, content.Length - GenericClass.BodyCutLength);
+                    content = GenericClass.PostedText(content);
                 }
                 content = gneric_obj.ConvertJsoninactualFormat(content);
 

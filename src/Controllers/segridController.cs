@@ -88,8 +88,7 @@ namespace AutomationStudioAPI.Controllers
                 string jsoncontent = hubcontent.ToString();
                 if (jsoncontent.Contains("\\"))
                 {
-                    jsoncontent = jsoncontent.ToString().Replace("\\", "");
-                    jsoncontent = jsoncontent.Substring(GenericClass.BodyCutStart, jsoncontent.Length - GenericClass.BodyCutLength);
+                    jsoncontent = GenericClass.PostedText(jsoncontent);
                 }
                 GenericClass GC = new GenericClass();
                
@@ -155,8 +154,7 @@ namespace AutomationStudioAPI.Controllers
                 string jsoncontent = hubcontent.ToString();
                 if (jsoncontent.Contains("\\"))
                 {
-                    jsoncontent = jsoncontent.ToString().Replace("\\", "");
-                    jsoncontent = jsoncontent.Substring(GenericClass.BodyCutStart, jsoncontent.Length - GenericClass.BodyCutLength);
+                    jsoncontent = GenericClass.PostedText(jsoncontent);
                 }
                 GenericClass GC = new GenericClass();
                

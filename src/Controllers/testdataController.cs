@@ -43,12 +43,7 @@ namespace AutomationStudioAPI.Controllers
                 // Replace with formate that accepted while parse on C#.
                 if (content.Contains("\\"))
                 {
-                    content = content.ToString().Replace("\\", "");
-                    // When the body holds any backslash, all backslashes are stripped and then 6
-                    // characters are cut from the front and 8 from the end (with CRLF line ends;
-                    // 5 and 7 with LF). A string shorter than that throws here and ends in the
-                    // failure response.
-                    content = content.Substring(GenericClass.BodyCutStart, content.Length - GenericClass.BodyCutLength);
+                    content = GenericClass.PostedText(content);
                 }
                 // Parse data in Json Object.
                 JObject jsonObj = JObject.Parse(content);
@@ -58,11 +53,7 @@ namespace AutomationStudioAPI.Controllers
                     // Replace with formate that accepted while parse on C#.
                     if (filecontent.Contains("\\"))
                     {
-                        filecontent = filecontent.ToString().Replace("\\", "");
-                        // The same cut is applied to the stored file, so a saved file that
-                        // contains a backslash loses as many characters at each end before it
-                        // is parsed.
-                        filecontent = filecontent.Substring(GenericClass.BodyCutStart, filecontent.Length - GenericClass.BodyCutLength);
+                        filecontent = GenericClass.PostedText(filecontent);
                     }
                     // Pasre Data in JsonArray.
                     CommonTestDataJson = JArray.Parse(filecontent);

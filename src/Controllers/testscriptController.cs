@@ -153,15 +153,10 @@ namespace AutomationStudioAPI.Controllers
                 return Request.CreateResponse(HttpStatusCode.OK, statusstr, "application/json");
             }
             string str = json.ToString();
-            // A body that arrives as an escaped JSON string is unescaped by stripping every
-            // backslash, which also strips legitimate backslashes inside values.
+            // A form-posted body is taken as the text that was posted.
             if (str.Contains("\\"))
             {
-                str = json.ToString().Replace("\\", "");
-                // Drops 6 leading and 8 trailing characters of the serialized wrapper around the
-                // inner JSON; for a 100-character string the kept part is characters 6 to 91. Any
-                // other wrapper shape yields broken JSON or an exception.
-                str = str.Substring(GenericClass.BodyCutStart, str.Length - GenericClass.BodyCutLength);
+                str = GenericClass.PostedText(str);
             }
 
             // Parse failures here are not caught and escape the action.
@@ -275,8 +270,7 @@ namespace AutomationStudioAPI.Controllers
                 string jsonString = json.ToString();
                 if (jsonString.Contains("\\"))
                 {
-                    jsonString = json.ToString().Replace("\\", "");
-                    jsonString = jsonString.Substring(GenericClass.BodyCutStart, jsonString.Length - GenericClass.BodyCutLength);
+                    jsonString = GenericClass.PostedText(jsonString);
                 }
 
                 // Wrapping in brackets turns a single object, or a comma-separated list of
@@ -373,8 +367,7 @@ namespace AutomationStudioAPI.Controllers
 
                 if (jsonString.Contains("\\"))
                 {
-                    jsonString = json.ToString().Replace("\\", "");
-                    jsonString = jsonString.Substring(GenericClass.BodyCutStart, jsonString.Length - GenericClass.BodyCutLength);
+                    jsonString = GenericClass.PostedText(jsonString);
                 }
 
 
@@ -474,8 +467,7 @@ namespace AutomationStudioAPI.Controllers
                 string jsonString = json.ToString();
                 if (jsonString.Contains("\\"))
                 {
-                    jsonString = json.ToString().Replace("\\", "");
-                    jsonString = jsonString.Substring(GenericClass.BodyCutStart, jsonString.Length - GenericClass.BodyCutLength);
+                    jsonString = GenericClass.PostedText(jsonString);
                 }
                 jsonString = "[" + jsonString + "]";
                 JArray jsonArray = JArray.Parse(jsonString);

@@ -97,8 +97,7 @@ namespace AutomationStudioAPI.Controllers
                 string rss = json.ToString();
                 if (rss.Contains("\\"))
                 {
-                    rss = json.ToString().Replace(@"\", "");
-                    rss = rss.Substring(GenericClass.BodyCutStart, rss.Length - GenericClass.BodyCutLength);
+                    rss = GenericClass.PostedText(rss);
                 }
                 rss = parsetext.ConvertJsoninactualFormat(rss);
                 rss = "[" + rss + "]";

@@ -24,7 +24,7 @@ namespace AutomationStudioAPI.Tests
             File.WriteAllText(AiOr, or.ToString());
 
             JObject res = JObject.Parse(StudioApi.PostForm("api/aiscript",
-                "{\"1\":{\"StepDesc\":\"Launch application\"},\"2\":{\"StepDesc\":\"Enter Ai10User name\",\"testdata\":\"bob\"},"
+                "{\"1\":{\"StepDesc\":\"Launch application\"},\"2\":{\"StepDesc\":\"Enter Ai10User name\",\"testdata\":\"C:\\\\bob\"},"
                 + "\"3\":{\"StepDesc\":\"Click Ai10Login button\"},\"4\":{\"StepDesc\":\"Get text of Ai10Welcome\"}}").Text());
 
             JArray steps = (JArray)res["AllTestStep"];
@@ -45,7 +45,7 @@ namespace AutomationStudioAPI.Tests
                 Assert.Equal(props[i], (string)step["locatorproperty"]);
                 Assert.Equal(values[i], (string)step["value"]);
             }
-            Assert.Equal("bob", (string)res["TestData"]["AI10USERNAME"]);
+            Assert.Equal("C:\\bob", (string)res["TestData"]["AI10USERNAME"]);
 
             or = JObject.Parse(File.ReadAllText(AiOr));
             Assert.Equal("kept", (string)or["AI10KEPT"][0]);

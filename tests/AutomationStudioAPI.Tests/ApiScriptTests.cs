@@ -26,13 +26,14 @@ namespace AutomationStudioAPI.Tests
             Ok(StudioApi.PostForm("api/apiconfig/0", "{\"DefaultEnvironment\":\"I9T\",\"DashboardHistoryCount\":\"3\",\"DashboardTotalDayCount\":\"9\"}"));
             Ok(StudioApi.PostForm("api/apiconfig/1", "{\"I9T\":{\"Tgt\":\"" + Target + "\"},\"I9Gone\":{\"Tgt\":\"x\"}}"));
             Ok(StudioApi.PostForm("api/apiconfig/2", "{\"Accept\":\"application/json\"}"));
-            Ok(StudioApi.PostForm("api/apiconfig/3", "{\"ReportingHeaderName\":\"I9\",\"HeaderColorCode\":\"#1\",\"SubHeaderColorCode\":\"#2\"}"));
+            Ok(StudioApi.PostForm("api/apiconfig/3", "{\"ReportingHeaderName\":\"I9\\\\Team\",\"HeaderColorCode\":\"#1\",\"SubHeaderColorCode\":\"#2\"}"));
             Ok(StudioApi.PostForm("api/apiconfig/4", "{\"SenderEmail\":\"a@b.c\",\"SenderPassword\":\"p\",\"ReceiverEmail\":\"d@e.f\"}"));
             JObject config = JObject.Parse(StudioApi.Get("api/apiconfig").Text());
             Assert.Equal("9", (string)config["EXECUTIONSETUP"]["DashboardTotalDayCount"]);
             Assert.Equal(Target, (string)config["ENVIRONMENTSETUP"]["I9T"]["Tgt"]);
             Assert.Equal("application/json", (string)config["HTTPHEADER"]["Accept"]);
             Assert.Equal("#2", (string)config["REPORTINGSETUP"]["SubHeaderColorCode"]);
+            Assert.Equal("I9\\Team", (string)config["REPORTINGSETUP"]["ReportingHeaderName"]);
             Assert.Equal("d@e.f", (string)config["EMAILSETUP"]["ReceiverEmail"]);
 
             Ok(StudioApi.Get("api/apiconfig?env=I9Gone"));

@@ -103,9 +103,9 @@ namespace AutomationStudioAPI.Tests
         {
             string common = StudioApi.Web + "TestData/CommonTestData.json";
             Assert.True(Ok(StudioApi.Get("api/or?env=QA&envcopy=AuA")));
-            Assert.True(Ok(StudioApi.PostForm("api/testdata?env=AuA", "{\"ApplicationURL\":\"http://127.0.0.1/\",\"User\":\"bob\"}")));
+            Assert.True(Ok(StudioApi.PostForm("api/testdata?env=AuA", "{\"ApplicationURL\":\"http://127.0.0.1/\",\"User\":\"bob\",\"Dir\":\"C:\\\\au\"}")));
             Assert.True(Ok(StudioApi.PostForm("api/testscript?environment=AuA", "{\"User\":\"zzz\",\"Pass\":\"pw\"}")));
-            Assert.Equal("{\"ApplicationURL\":\"http://127.0.0.1/\",\"User\":\"bob\",\"Pass\":\"pw\"}", StudioApi.Get("api/testscript?commonitem=AuA").Text());
+            Assert.Equal("{\"ApplicationURL\":\"http://127.0.0.1/\",\"User\":\"bob\",\"Dir\":\"C:\\\\au\",\"Pass\":\"pw\"}", StudioApi.Get("api/testscript?commonitem=AuA").Text());
 
             Assert.True(Ok(StudioApi.PostForm("api/testscript?environment=AuA&module=AuM&testId=AuT1", "{\"1\":{\"Col\":\"v\"}}")));
             Assert.Equal("v", (string)J(StudioApi.Get("api/updatetestscript?env=AuA&module=AuM&testid=AuT1"))[0]["1"]["Col"]);
@@ -165,10 +165,10 @@ namespace AutomationStudioAPI.Tests
             HttpContent or = new StringContent("[{\"Id\":{\"auq\":\"\",\"aur\":\"XPath||//a\"}}]", Encoding.UTF8, "application/json");
             Assert.Equal("{\"auq\":\"auq\"}", StudioApi.Post("api/or?ilocatorname=Id", or).Text());
 
-            Assert.True(Ok(StudioApi.PostForm("api/or", "{\"0\":{\"oldName\":\"Id\",\"oldValue\":\"auq\",\"newName\":\"XPath\",\"newValue\":\"//inputaubigopenbracketau@idauequalsignau'auq'aubigclosebracketau\"}}")));
+            Assert.True(Ok(StudioApi.PostForm("api/or", "{\"0\":{\"oldName\":\"Id\",\"oldValue\":\"auq\",\"newName\":\"XPath\",\"newValue\":\"//inputaubigopenbracketau@idauequalsignau\\\"auq\\\"aubigclosebracketau\"}}")));
             JToken repo = JArray.Parse(File.ReadAllText(StudioApi.Web + "OR/OR.json"))[0];
-            Assert.Equal("XPath||//input[@id='auq']", (string)repo["Id"]["auq"]);
-            Assert.Equal("", (string)repo["XPath"]["//input[@id='auq']"]);
+            Assert.Equal("XPath||//input[@id=\"auq\"]", (string)repo["Id"]["auq"]);
+            Assert.Equal("", (string)repo["XPath"]["//input[@id=\"auq\"]"]);
             Assert.Null(J(StudioApi.Get("api/or/0?ilocatorname=Id"))["locatorlist"]["auq"]);
         }
 
@@ -208,12 +208,12 @@ namespace AutomationStudioAPI.Tests
                 File.Delete(suite);
                 Assert.True(Ok(StudioApi.PostForm("api/configuration", "{\"DefaultEnvironment\":\"QA\",\"DefaultBrowser\":\"chrome\",\"DashboardHistoryCount\":\"3\",\"DashboardTotalDayCount\":\"9\"}")));
                 Assert.True(Ok(StudioApi.PostForm("api/configuration/1", "{\"HUBMachineName\":\"127.0.0.1\",\"HUBPort\":\"4999\"}")));
-                Assert.True(Ok(StudioApi.PostForm("api/configuration/2", "{\"ReportingHeaderName\":\"Au Studio\",\"HeaderColorCode\":\"#112233\",\"SubHeaderColorCode\":\"#445566\"}")));
+                Assert.True(Ok(StudioApi.PostForm("api/configuration/2", "{\"ReportingHeaderName\":\"Au\\\\Studio\",\"HeaderColorCode\":\"#112233\",\"SubHeaderColorCode\":\"#445566\"}")));
                 Assert.True(Ok(StudioApi.PostForm("api/configuration/3", "{\"SenderEmail\":\"a@127.0.0.1\",\"SenderPassword\":\"pw\",\"ReceiverEmail\":\"b@127.0.0.1\"}")));
                 Assert.Equal("YES", (string)JObject.Parse(File.ReadAllText(suite))["EmailOption"]);
 
                 JToken saved = J(StudioApi.Get("api/dashboard"))["Configuration"];
-                Assert.Equal(new[] { "3", "9", "4999", "Au Studio", "#445566", "b@127.0.0.1" },
+                Assert.Equal(new[] { "3", "9", "4999", "Au\\Studio", "#445566", "b@127.0.0.1" },
                     new[] { "DashboardHistoryCount", "DashboardTotalDayCount", "HUBPort", "ReportingHeaderName", "SubHeaderColorCode", "ReceiverEmail" }.Select(k => (string)saved[k]));
                 Assert.Contains(J(StudioApi.Get("api/dashboard"))["CommonTestData"], e => (string)e["Environment"] == "QA");
             }

@@ -203,6 +203,12 @@ namespace AutomationStudioAPI.Tests
                 new StringContent("{\"1\":{\"User\":\"plain\"}}", Encoding.UTF8, "application/json"))));
             Assert.Equal(JObject.Parse("{'TC01':[{'1':{'User':'form'}}],'TC02':[{'1':{'User':'plain'}}]}"),
                 JObject.Parse(File.ReadAllText(StudioApi.Web + "TestData/TestCaseData/I345Env/I345Form.json")));
+
+            // A backslash in a posted value is kept, in test data and in steps.
+            Assert.True(Succeeded(StudioApi.PostForm("api/testscript?environment=I345Env&module=I345Form&testId=TC03", "{\"1\":{\"Dir\":\"C:\\\\i345\"}}")));
+            Assert.Contains("C:\\\\i345", File.ReadAllText(StudioApi.Web + "TestData/TestCaseData/I345Env/I345Form.json"));
+            Assert.True(Succeeded(StudioApi.PostForm("api/testscript?module=I345Form&testId=TC01&testcasename=Dir&test=1", "{\"1\":{\"value\":\"C:\\\\i345\"}}")));
+            Assert.Contains("C:\\\\i345", File.ReadAllText(StudioApi.Web + "Modules/I345Form/TC01/Dir.json"));
         }
 
         [Fact]

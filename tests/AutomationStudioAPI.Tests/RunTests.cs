@@ -107,6 +107,7 @@ namespace AutomationStudioAPI.Tests
             Assert.Equal(1, Count(summary, "tdborder_1_Pass"));
             Assert.Equal(1, Count(summary, "tdborder_1_Fail"));
             Assert.Contains(">I7SumB</td>", summary);
+            Assert.Contains("I7SumB\\case", summary);
 
             // Mail on: the mail is not sent here (an empty receiver stops it before any host is
             // called); the summary is written all the same.
@@ -201,7 +202,7 @@ namespace AutomationStudioAPI.Tests
             for (int i = 0; i < results.Length; i++)
             {
                 string[] r = results[i].Split('|');
-                body[(i + 1).ToString()] = new JObject { { "Module", r[0] }, { "testid", "TC01" }, { "testcasename", r[0] + " case" }, { "status", r[1] },
+                body[(i + 1).ToString()] = new JObject { { "Module", r[0] }, { "testid", "TC01" }, { "testcasename", r[0] + "\\case" }, { "status", r[1] },
                     { "reportpath", Published + "run.html" }, { "duration", r[2] } };
             }
             return JObject.Parse(StudioApi.PostForm("api/execution?env=" + env + "&executionnature=Functional&clientmachineid=i7", body.ToString(Formatting.None)).Text());
