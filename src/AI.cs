@@ -107,10 +107,10 @@ namespace AutomationStudioAPI
                             length = "element text";
                             break;
                         }
-                    case string s when s.Contains("swith to frame"):
+                    case string s when s.Contains("switch to frame"):
                         {
                             obj["action"] = "SwithToFrame";
-                            length = "swith to frame";
+                            length = "switch to frame";
                             break;
                         }
                     case string s when s.Contains("switch to window"):
@@ -340,10 +340,10 @@ namespace AutomationStudioAPI
                             obj["action"] = "MatchElementText";
                             length = "elementtext";
                         }
-                        else if (gettesttypes.ContainsKey("swithtoframe"))
+                        else if (gettesttypes.ContainsKey("switchtoframe"))
                         {
                             obj["action"] = "SwithToFrame";
-                            length = "swithtoframe";
+                            length = "switchtoframe";
                         }
                         else if (gettesttypes.ContainsKey("switchtowindow"))
                         {
@@ -576,12 +576,10 @@ namespace AutomationStudioAPI
                             }
                             else
                             {
-                                // JObject.Add throws when keyName is already present. That happens
-                                // when two steps share a key name but carry different values. The
-                                // throw reaches the outer catch and the whole call returns an
-                                // empty object.
-                                OuputTestDataObj.Add(keyName, outputteststep["value"]);
-                                outputteststep["value"] = "t." + keyName;
+                                // A second value for the same key name gets its own key.
+                                string dataKey = OuputTestDataObj[keyName] == null ? keyName : keyName + count;
+                                OuputTestDataObj.Add(dataKey, outputteststep["value"]);
+                                outputteststep["value"] = "t." + dataKey;
                             }
                             outputteststep["locatorproperty"] = "OR." + keyName;
 
@@ -604,8 +602,9 @@ namespace AutomationStudioAPI
                             }
                             else
                             {
-                                OuputTestDataObj.Add(keyName, outputteststep["value"]);
-                                outputteststep["value"] = "t." + keyName;
+                                string dataKey = OuputTestDataObj[keyName] == null ? keyName : keyName + count;
+                                OuputTestDataObj.Add(dataKey, outputteststep["value"]);
+                                outputteststep["value"] = "t." + dataKey;
                             }
 
                             outputteststep["locatorproperty"] = "OR." + keyName;
@@ -628,8 +627,9 @@ namespace AutomationStudioAPI
                                 }
                                 else
                                 {
-                                    OuputTestDataObj.Add(keyName, outputteststep["value"]);
-                                    outputteststep["value"] = "t." + keyName;
+                                    string dataKey = OuputTestDataObj[keyName] == null ? keyName : keyName + count;
+                                    OuputTestDataObj.Add(dataKey, outputteststep["value"]);
+                                    outputteststep["value"] = "t." + dataKey;
                                 }
                                 outputteststep["action"] = "MatchElementText";
                             }
@@ -655,15 +655,16 @@ namespace AutomationStudioAPI
                             }
                             else
                             {
-                                OuputTestDataObj.Add(keyName, outputteststep["value"]);
-                                outputteststep["value"] = "t." + keyName;
+                                string dataKey = OuputTestDataObj[keyName] == null ? keyName : keyName + count;
+                                OuputTestDataObj.Add(dataKey, outputteststep["value"]);
+                                outputteststep["value"] = "t." + dataKey;
                             }
                             outputteststep["locatorproperty"] = "OR." + keyName;
 
                             PrimaryXpath = "//label[contains(translate(text(), 'ABCDEFGHIJKLMNOPQRSTUVWXYZ', 'abcdefghijklmnopqrstuvwxyz'),'" + ValueofLocator.ToLower() + "')]/..//select";
-                            // The secondary XPath selects an attribute node of a select element
-                            // whose value contains the locator, not the element.
-                            SecondaryXPath = "//select//@*[contains(translate(., 'ABCDEFGHIJKLMNOPQRSTUVWXYZ', 'abcdefghijklmnopqrstuvwxyz'),'" + ValueofLocator.ToLower() + "')]";
+                            // The secondary XPath is a select element with an attribute whose
+                            // value contains the locator.
+                            SecondaryXPath = "//select[.//@*[contains(translate(., 'ABCDEFGHIJKLMNOPQRSTUVWXYZ', 'abcdefghijklmnopqrstuvwxyz'),'" + ValueofLocator.ToLower() + "')]]";
 
                             res.Add(outputteststep);
                             SaveElementPropertyinOR(keyName, PrimaryXpath, SecondaryXPath, OrJsonFormat, path, action);
@@ -690,9 +691,7 @@ namespace AutomationStudioAPI
                             mySess["value"] = "Session." + keyName;
                             res.Add(mySess);
                             count++;
-                            // Add throws if the same key name was already saved as a session
-                            // variable, ending the whole conversion through the outer catch.
-                            OutPutSessionVariableObj.Add(keyName, "");
+                            OutPutSessionVariableObj[keyName] = "";
                             break;
 
                         case "GetAttribute":
@@ -711,13 +710,21 @@ namespace AutomationStudioAPI
                             mySess2["value"] = "Session." + keyName;
                             res.Add(mySess2);
 
-                            OutPutSessionVariableObj.Add(keyName, "");
+                            OutPutSessionVariableObj[keyName] = "";
                             count++;
                             break;
 
                         default:
-                            // Every other action carries no value, even if test data was given.
-                            outputteststep["value"] = "";
+                            // A keyboard step carries its key, and a select-by-index, URL or title
+                            // step its test data; every other action carries no value.
+                            if (action == "KeyBoradAction")
+                            {
+                                outputteststep["value"] = checkStep["value"];
+                            }
+                            else if (action != "SelectByIndex" && action != "MatchURLText" && action != "MatchTitleText")
+                            {
+                                outputteststep["value"] = "";
+                            }
                             outputteststep["locatorproperty"] = "OR." + keyName;
                             res.Add(outputteststep);
                             SaveElementPropertyinOR(keyName, PrimaryXpath, SecondaryXPath, OrJsonFormat, path, action);

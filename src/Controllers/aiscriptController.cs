@@ -34,7 +34,7 @@ namespace AutomationStudioAPI.Controllers
             }
             catch (Exception ex)
             {
-                System.Windows.Forms.MessageBox.Show("I m getting Error");
+                responseJson["servermessage"] = "Unable to convert the steps: " + ex.Message;
             }
             return Request.CreateResponse(HttpStatusCode.OK, responseJson, "application/json");
         }

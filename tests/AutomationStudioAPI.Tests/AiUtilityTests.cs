@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -67,6 +68,23 @@ namespace AutomationStudioAPI.Tests
             Assert.Equal("", (string)step["value"]);
             Assert.Empty((JObject)res["TestData"]);
             Assert.Null(JObject.Parse(File.ReadAllText(AiOr))["ABOUTAI10SKY"]);
+        }
+
+        [Fact]
+        public void StepsKeepTheirKeysDataAndRepeatsAndABrokenBodyIsAnswered()
+        {
+            JObject res = JObject.Parse(StudioApi.PostForm("api/aiscript",
+                "{\"1\":{\"StepDesc\":\"Select by index Ai19Country\",\"testdata\":\"2\"},\"2\":{\"StepDesc\":\"Press tab key on Ai19Name\"},"
+                + "\"3\":{\"StepDesc\":\"Match title text\",\"testdata\":\"Home Page\"},\"4\":{\"StepDesc\":\"Switch to frame Ai19Main\"},"
+                + "\"5\":{\"StepDesc\":\"Enter Ai19Pass\",\"testdata\":\"a\"},\"6\":{\"StepDesc\":\"Enter Ai19Pass\",\"testdata\":\"b\"},"
+                + "\"7\":{\"StepDesc\":\"Get text of Ai19Hi\"},\"8\":{\"StepDesc\":\"Get text of Ai19Hi\"}}").Text());
+
+            JArray steps = (JArray)res["AllTestStep"];
+            Assert.Equal(new[] { "2", "TAB", "Home Page", "", "t.AI19PASS", "t.AI19PASS6", "", "Session.OFAI19HI", "", "Session.OFAI19HI" }, steps.Select(s => (string)s["value"]));
+            Assert.Equal("SwithToFrame", (string)steps[3]["action"]);
+            Assert.Equal("b", (string)res["TestData"]["AI19PASS6"]);
+
+            Assert.StartsWith("Unable to convert the steps", (string)JObject.Parse(StudioApi.PostForm("api/aiscript", "{\"1\":").Text())["servermessage"]);
         }
 
         [Fact]
