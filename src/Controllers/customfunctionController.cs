@@ -23,7 +23,7 @@ namespace AutomationStudioAPI.Controllers
             try
             {
                 string fullFolder = Path.GetFullPath(folder).TrimEnd('\\', '/') + Path.DirectorySeparatorChar;
-                string fullPath = Path.GetFullPath(path);
+                string fullPath = Path.GetFullPath(path).TrimEnd('\\', '/');
                 return fullPath.StartsWith(fullFolder, StringComparison.OrdinalIgnoreCase);
             }
             catch (Exception)
@@ -116,8 +116,12 @@ namespace AutomationStudioAPI.Controllers
                     json = JObject.Parse(original);
                     return Request.CreateResponse(HttpStatusCode.OK, json, JsonMediaTypeFormatter.DefaultMediaType);
                 }
-                catch (Exception) { }
-                return Request.CreateResponse(HttpStatusCode.OK, json, JsonMediaTypeFormatter.DefaultMediaType);
+                catch (Exception e)
+                {
+                    data["success"] = false;
+                    data["servermessage"] = "Unable to read Custom function '" + customfunctionName.Trim() + "' because of " + e.Message;
+                }
+                return Request.CreateResponse(HttpStatusCode.OK, data, JsonMediaTypeFormatter.DefaultMediaType);
             }
             else if (id == 2)
             {
@@ -186,7 +190,7 @@ namespace AutomationStudioAPI.Controllers
                 return Request.CreateResponse(HttpStatusCode.OK, data, JsonMediaTypeFormatter.DefaultMediaType);
             }
 
-            if (File.Exists(customfunctionpath))
+            if (File.Exists(customfunctionpath) && new FileInfo(customfunctionpath).Length > 0)
             {
                 jsonvariable = JObject.Parse(File.ReadAllText(customfunctionpath));
             }

@@ -88,6 +88,8 @@ namespace AutomationStudioAPI.Tests
             Assert.True(Ok(StudioApi.Get("api/customfunction?module=AuM2&testid=AuT2")));
             Assert.Empty(J(StudioApi.Get("api/execution"))["AuM2"] ?? new JArray());
             Assert.False(Directory.Exists(StudioApi.Web + "Modules/AuM2/AuT2"));
+            Assert.False(Ok(StudioApi.Get("api/customfunction?module=&testid=")));
+            Assert.True(Directory.Exists(StudioApi.Web + "Modules/AuM9/AuT5"));
         }
 
         [Fact]
@@ -176,6 +178,7 @@ namespace AutomationStudioAPI.Tests
         public void CustomFunctionsFromBothWritersAreListedReadAndDeleted()
         {
             string body = "{\"Objective\":\"Open it\",\"Parameter\":\"url\",\"F\":{\"1\":" + Step + ",\"2\":" + Step + "}}";
+            Assert.False(Ok(StudioApi.PostForm("api/customfunction?customfunction=AuFn1", "{\"Objective\":\"Open it\"}")));
             Assert.True(Ok(StudioApi.PostForm("api/customfunction?customfunction=AuFn1", body.Replace("\"F\"", "\"AuFn1\""))));
             Assert.True(Ok(StudioApi.PostForm("api/testscript?customfunctionName=AuFn2&test=1", body.Replace("\"F\"", "\"AuFn2\""))));
 
