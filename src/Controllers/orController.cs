@@ -30,8 +30,8 @@ namespace AutomationStudioAPI.Controllers
         /// <returns></returns>
         public HttpResponseMessage Get(string ilocatorname,int id)
         {
-            // The "success" flag is set to true even in the catch below, so callers cannot detect
-            // a failure from it. Only a missing "locatorlist" shows that something went wrong.
+            // The "success" flag is false when the file cannot be read or the screen is missing;
+            // then there is no "locatorlist".
             JObject flag_dict =new JObject();
             flag_dict["success"] = false;
             JObject p_dict = new JObject();
@@ -43,13 +43,13 @@ namespace AutomationStudioAPI.Controllers
                 string path = dirpath + "OR\\OR.json";
                 string f = File.ReadAllText(path);
                 // This rewrite runs only when the text contains three consecutive backslashes. It
-                // also removes every lowercase letter "s" from the text, then cuts 18 characters
-                // from the front and 14 from the end and prepends "[".
+                // also removes all whitespace from the text, then cuts 18 characters from the
+                // front and 14 from the end and prepends "[".
                 if (f.Contains("\\\\\\"))
                 {
                     f = f.ToString().Replace("\\\\\\", "");
                     f = f.ToString().Replace("\\", "");
-                    f = System.Text.RegularExpressions.Regex.Replace(f, "s", "");
+                    f = System.Text.RegularExpressions.Regex.Replace(f, @"\s", "");
                     f = f.Substring(18, f.Length - 32);
                     f = "[" + f;
                 }
@@ -94,7 +94,7 @@ namespace AutomationStudioAPI.Controllers
             }
             catch (Exception e)
             {
-                flag_dict["success"] = true;
+                flag_dict["success"] = false;
             }
             return Request.CreateResponse(HttpStatusCode.OK, flag_dict, "application/json");
         }
@@ -121,9 +121,8 @@ namespace AutomationStudioAPI.Controllers
                 {
                     content = content.ToString().Replace("\\\\\\","");
                     content = content.ToString().Replace("\\", "");
-                    // This removes every lowercase letter "s", not only whitespace, once the
-                    // triple-backslash form is detected.
-                    content = System.Text.RegularExpressions.Regex.Replace(content, "s", "");
+                    // This removes all whitespace once the triple-backslash form is detected.
+                    content = System.Text.RegularExpressions.Regex.Replace(content, @"\s", "");
                     content = content.Substring(18, content.Length - 32);
                     content = "[" + content;
                 }
