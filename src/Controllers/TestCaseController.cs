@@ -82,7 +82,7 @@ namespace AutomationStudioAPI.Controllers
         public HttpResponseMessage Post(string ExistingModuleName, [FromBody]JObject json)
         {
             //trim the input
-            string input = json.ToString();
+            string input = (json ?? new JObject()).ToString();
             if (input.Contains("\\"))
             {
                 input = json.ToString().Replace(@"\", "");
@@ -142,7 +142,7 @@ namespace AutomationStudioAPI.Controllers
         {
             AutomationStudioAPI.Models.AutomationStudio automationObject = new AutomationStudioAPI.Models.AutomationStudio();
             //trim the input
-            string input = json.ToString();
+            string input = (json ?? new JObject()).ToString();
             if (input.Contains("\\"))
             {
                 input = json.ToString().Replace(@"\", "");

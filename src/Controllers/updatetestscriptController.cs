@@ -35,6 +35,7 @@ namespace AutomationStudioAPI.Controllers
             }
             catch (Exception x)
             {
+                return Request.CreateResponse(HttpStatusCode.OK, new Dictionary<string, string> { { "success", false.ToString() }, { "servermessage", "Unable to read test script file on server. " + x.Message } }, "application/json");
             }
             return Request.CreateResponse(HttpStatusCode.OK, json, "application/json");
         }
