@@ -168,6 +168,7 @@ namespace AutomationStudioAPI.Controllers
             }
             catch (Exception)
             {
+                return Request.CreateResponse(HttpStatusCode.OK, keyValueConfigurationandCommonTestDataTable, "application/json");
             }
 
             keyValueConfigurationandCommonTestDataTable["success"] = true;

@@ -216,6 +216,9 @@ namespace AutomationStudioAPI.Tests
                 Assert.Equal(new[] { "3", "9", "4999", "Au Studio", "#445566", "b@127.0.0.1" },
                     new[] { "DashboardHistoryCount", "DashboardTotalDayCount", "HUBPort", "ReportingHeaderName", "SubHeaderColorCode", "ReceiverEmail" }.Select(k => (string)saved[k]));
                 Assert.Contains(J(StudioApi.Get("api/dashboard"))["CommonTestData"], e => (string)e["Environment"] == "QA");
+                Assert.True((bool)J(StudioApi.Get("api/dashboard"))["success"]);
+                File.WriteAllText(config, "{\"DefaultEnvironment\":");
+                Assert.False((bool)J(StudioApi.Get("api/dashboard"))["success"]);
             }
             finally
             {
