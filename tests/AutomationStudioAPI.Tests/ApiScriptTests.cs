@@ -103,6 +103,8 @@ namespace AutomationStudioAPI.Tests
             Assert.False((bool)Json("api/apipregbscripts?name=I9ENone&env=I9T&execution=true")["success"]);
 
             Assert.Equal("FAIL", (string)JObject.Parse(Client("api/apiexecution?env=I9T", "{\"0\":\"I9E@I9ELow\"}").Text())["I9ELow"]);
+            Ok(Client("api/apiscripts?name=I9ENoVar", "{\"APIComponent\":\"I9E\",\"API\":\"Tgt\",\"relativeURL\":\"give\",\"HttpMethod\":\"GET\",\"HttpHeader\":{},\"Body\":{\"1\":{}},\"Assertion\":{\"1\":{\"ResponseCode\":\"404\"}}}"));
+            Assert.Equal("FAIL", (string)JObject.Parse(Client("api/apiexecution?env=I9T", "{\"0\":\"I9E@I9ENoVar\"}").Text())["I9ENoVar"]);
             JObject tried = JObject.Parse(Client("api/apigbscripts/0?env=I9T", "{\"API\":\"" + Target + "\",\"HttpMethod\":\"get\",\"HttpHeader\":{},\"Body\":{}}").Text());
             Assert.Null(tried["ResponseCode"]);
         }
