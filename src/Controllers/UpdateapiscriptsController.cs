@@ -163,7 +163,7 @@ namespace AutomationStudioAPI.Controllers
                             return Request.CreateResponse(HttpStatusCode.OK, results, "application/json");
                         }
                     default:
-                        results["success"] = true;
+                        results["success"] = false;
                         results["output"] = "Unable to Update because of ";
                         return Request.CreateResponse(HttpStatusCode.OK, results, "application/json");
                 }

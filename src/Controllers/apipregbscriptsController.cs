@@ -73,9 +73,11 @@ namespace AutomationStudioAPI.Controllers
                         }
                         catch (Exception)
                         {
+                            result["success"] = false;
+                            result["servermessage"] = "API Script " + name + " failed for data row " + loop + ".";
                         }
                     }
-                    result["success"] = true;
+                    result["success"] = result["success"] ?? true;
                     return Request.CreateResponse(System.Net.HttpStatusCode.OK, result, "application/json");
                 }
                 else

@@ -120,6 +120,9 @@ namespace AutomationStudioAPI.Controllers
             }
             catch (Exception ex)
             {
+                output["status"] = "FAIL";
+                output["htmlPath"] = "";
+                output["testRunDuration"] = "00:00:00";
             }
             return Request.CreateResponse(HttpStatusCode.OK, output, "application/json");
         }
