@@ -129,13 +129,13 @@ namespace AutomationStudioAPI.Controllers
                 // Replace with formate that accepted while parse on C#.
                 if (testdatacontent.Contains("\\"))
                 {
-                    testdatacontent = testdatacontent.ToString().Replace("\\", "");
-                    // The strip-and-cut step runs twice. After the first pass no backslash is
-                    // left, so the second block never runs.
+                    // Undoes the escaping of the posted text, keeping a value's own escapes; the
+                    // second block never runs.
+                    testdatacontent = System.Text.RegularExpressions.Regex.Unescape(testdatacontent);
                     testdatacontent = testdatacontent.Substring(GenericClass.BodyCutStart, testdatacontent.Length - GenericClass.BodyCutLength);
                 }
                 // Replace with formate that accepted while parse on C#.
-                if (testdatacontent.Contains("\\"))
+                else if (testdatacontent.Contains("\\"))
                 {
                     testdatacontent = testdatacontent.ToString().Replace("\\", "");
                     testdatacontent = testdatacontent.Substring(GenericClass.BodyCutStart, testdatacontent.Length - GenericClass.BodyCutLength);

@@ -112,9 +112,9 @@ namespace AutomationStudioAPI.Tests
             Assert.True(Ok(StudioApi.PostForm("api/testscript?environment=AuA&module=AuM&testId=AuT1", "{\"1\":{\"Col\":\"v\"}}")));
             Assert.Equal("v", (string)J(StudioApi.Get("api/updatetestscript?env=AuA&module=AuM&testid=AuT1"))[0]["1"]["Col"]);
             // The grid's rows: the first two columns (row id, TESTID) are not test data.
-            string rows = "{\"id\":0,\"TESTID\":\"AuT1\",\"Col\":\"x\"},{\"id\":1,\"TESTID\":\"AuT1\",\"Col\":\"y\"},{\"id\":2,\"TESTID\":\"AuT2\",\"Col\":\"z\"}";
+            string rows = "{\"id\":0,\"TESTID\":\"AuT1\",\"Col\":\"x\"},{\"id\":1,\"TESTID\":\"AuT1\",\"Col\":\"y\"},{\"id\":2,\"TESTID\":\"AuT2\",\"Col\":\"C:\\\\z\"}";
             Assert.True(Ok(StudioApi.PostForm("api/testdata?env=AuA&module=AuM", "{[" + rows + "]}")));
-            Assert.Equal("{\"AuT1\":[{\"1\":{\"Col\":\"x\"},\"2\":{\"Col\":\"y\"}}],\"AuT2\":[{\"1\":{\"Col\":\"z\"}}]}", StudioApi.Get("api/testdata?env=AuA&module=AuM").Text());
+            Assert.Equal("{\"AuT1\":[{\"1\":{\"Col\":\"x\"},\"2\":{\"Col\":\"y\"}}],\"AuT2\":[{\"1\":{\"Col\":\"C:\\\\z\"}}]}", StudioApi.Get("api/testdata?env=AuA&module=AuM").Text());
 
             Summary("AuA", "PASS");
             Assert.True(Ok(StudioApi.Get("api/or/1?oldname=AuA&newname=AuB")));
