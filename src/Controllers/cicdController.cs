@@ -434,6 +434,13 @@ namespace AutomationStudioAPI.Controllers
                         string hubname = hub_data["HUBMachineName"].ToString();
                         string hubport = hub_data["HUBPort"].ToString();
 
+                        if (!new Uri(baseAPI).Authority.Equals(Request.Headers.Host, StringComparison.OrdinalIgnoreCase))
+                        {
+                            responseJson["status"] = "Fail";
+                            responseJson["ResponseMessage"] = "Base API " + baseAPI + " is not the address of this API.";
+                            return Request.CreateResponse(HttpStatusCode.OK, responseJson, "application/json");
+                        }
+
                         string hub_url = baseAPI + "segrid?hubname=" + hubname + "&portnumber=" + hubport + "&browser=" + browser;
                         GenericClass common = new GenericClass();
                         string client_machine_id = common.fnGenerateRandomString(20);

@@ -124,6 +124,7 @@ namespace AutomationStudioAPI.Tests
                     // No hub yet, then a suite that does not exist.
                     Assert.Contains("is not UP on Port Number 4452", program.Send(run + "GridSuite8"));
                     Assert.Contains("does not exist on the server", program.Send(run + "NoSuch8"));
+                    Assert.Contains("is not the address of this API", program.Send("cicd?env=GRIDCI8&browser=chrome&baseAPI=http://127.0.0.1:" + StudioApi.FreePort() + "/api/&testsuitename=GridSuite8"));
 
                     Ok(program.Send("segrid", "{\"HubName\":\"127.0.0.1\",\"HubPort\":\"4452\"}"));
                     Ok(program.Send("segrid?hubname=127.0.0.1&hubport=4452&nodename=127.0.0.1&nodeport=5562", NodeBody("4452", "5562")));
