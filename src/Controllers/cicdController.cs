@@ -65,6 +65,7 @@ namespace AutomationStudioAPI.Controllers
                     if (IsInsideFolder(testsuitepath, fpath) && System.IO.File.Exists(fpath))
                     {
                         Newtonsoft.Json.Linq.JObject testsuite = Newtonsoft.Json.Linq.JObject.Parse(System.IO.File.ReadAllText(fpath));
+                        testsuite.Remove("FEmailPassword");
                         return Request.CreateResponse(HttpStatusCode.OK, testsuite, "application/json");
                     }
                 }

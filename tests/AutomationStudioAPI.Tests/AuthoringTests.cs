@@ -211,6 +211,8 @@ namespace AutomationStudioAPI.Tests
                 Assert.True(Ok(StudioApi.PostForm("api/configuration/2", "{\"ReportingHeaderName\":\"Au Studio\",\"HeaderColorCode\":\"#112233\",\"SubHeaderColorCode\":\"#445566\"}")));
                 Assert.True(Ok(StudioApi.PostForm("api/configuration/3", "{\"SenderEmail\":\"a@127.0.0.1\",\"SenderPassword\":\"pw\",\"ReceiverEmail\":\"b@127.0.0.1\"}")));
                 Assert.Equal("YES", (string)JObject.Parse(File.ReadAllText(suite))["EmailOption"]);
+                JObject read = (JObject)J(StudioApi.Get("api/cicd?TestSuiteName=RegressionSuite"));
+                Assert.True((string)read["FormEmailAddress"] == "a@127.0.0.1" && read["FEmailPassword"] == null, read.ToString());
 
                 JToken saved = J(StudioApi.Get("api/dashboard"))["Configuration"];
                 Assert.Equal(new[] { "3", "9", "4999", "Au Studio", "#445566", "b@127.0.0.1" },
