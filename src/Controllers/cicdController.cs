@@ -430,7 +430,7 @@ namespace AutomationStudioAPI.Controllers
                             return Request.CreateResponse(HttpStatusCode.OK, responseJson, "application/json");
                         }
 
-                        string start_time = System.DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss");
+                        string start_time = System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss tt", System.Globalization.CultureInfo.InvariantCulture);
                         Newtonsoft.Json.Linq.JObject hub_data = Newtonsoft.Json.Linq.JObject.Parse(System.IO.File.ReadAllText(ConfigPath));
                         string hubname = hub_data["HUBMachineName"].ToString();
                         string hubport = hub_data["HUBPort"].ToString();
@@ -473,7 +473,7 @@ namespace AutomationStudioAPI.Controllers
                         jsonData["ReceiverEmailAddress"] = testsuite["ReceiverEmailAddress"].ToString();
                         jsonData["Browser"] = browser;
                         jsonData["StartTime"] = start_time;
-                        jsonData["EndTime"] = System.DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss");
+                        jsonData["EndTime"] = System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss tt", System.Globalization.CultureInfo.InvariantCulture);
 
                         Newtonsoft.Json.Linq.JObject statusresponse = common.API_PostMethod(save_result_url, jsonData);
                         if (statusresponse.Count == 0)

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
@@ -130,6 +131,8 @@ namespace AutomationStudioAPI.Tests
                     Ok(program.Send("segrid?hubname=127.0.0.1&hubport=4452&nodename=127.0.0.1&nodeport=5562", NodeBody("4452", "5562")));
                     JObject result = JObject.Parse(program.Send(run + "GridSuite8"));
                     Assert.True((string)result["1"]["status"] == "PASS" && (string)result["2"]["status"] == "PASS", result.ToString());
+                    DateTime start = DateTime.Parse((string)result["StartTime"], new CultureInfo("en-US"));
+                    Assert.True(Math.Abs((DateTime.Now - start).TotalMinutes) < 10, (string)result["StartTime"]);
 
                     string summary = Directory.GetFiles(program.Data + "WEB/Reports/TestSuiteSummaryfile", "TestSummary_GRIDCI8_*.html").Single();
                     string text = File.ReadAllText(summary);
