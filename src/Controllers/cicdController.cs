@@ -467,10 +467,10 @@ namespace AutomationStudioAPI.Controllers
                         jsonData = responseJson;
 
                         string save_result_url = baseAPI + "execution?env=" + env + "&executionnature=Functional&clientmachineid=" + client_machine_id;
-                        jsonData["EmailOption"] = testsuite["EmailOption"].ToString();
-                        jsonData["FormEmailAddress"] = testsuite["FormEmailAddress"].ToString();
-                        jsonData["FEmailPassword"] = testsuite["FEmailPassword"].ToString();
-                        jsonData["ReceiverEmailAddress"] = testsuite["ReceiverEmailAddress"].ToString();
+                        jsonData["EmailOption"] = (string)testsuite["EmailOption"];
+                        jsonData["FormEmailAddress"] = (string)testsuite["FormEmailAddress"];
+                        jsonData["FEmailPassword"] = (string)testsuite["FEmailPassword"];
+                        jsonData["ReceiverEmailAddress"] = (string)testsuite["ReceiverEmailAddress"];
                         jsonData["Browser"] = browser;
                         jsonData["StartTime"] = start_time;
                         jsonData["EndTime"] = System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss tt", System.Globalization.CultureInfo.InvariantCulture);
@@ -496,8 +496,9 @@ namespace AutomationStudioAPI.Controllers
                     }
                     catch (Exception sw)
                     {
+                        responseJson = new Newtonsoft.Json.Linq.JObject();
                         responseJson["status"] = "Fail";
-                        responseJson["ResponseMessage"] = "Test Suite file " + testsuitename + " is not in correct Json array Format.";
+                        responseJson["ResponseMessage"] = "Test Suite file " + testsuitename + " is not in correct Json array Format or " + sw.Message;
                         return Request.CreateResponse(HttpStatusCode.OK, responseJson, "application/json");
                     }
                 }

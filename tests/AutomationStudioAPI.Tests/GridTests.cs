@@ -138,6 +138,12 @@ namespace AutomationStudioAPI.Tests
                     string text = File.ReadAllText(summary);
                     Assert.True(text.Contains("G8TC01") && text.Contains("G8TC02") && !text.Contains("FAIL"), text);
                     Assert.True(File.Exists(program.Data + "WEB/Reports/TestSuiteSummaryfile/GRIDCI8/" + Path.GetFileName(summary)));
+
+                    // The regression suite made by adding a test case alone, with no mail settings.
+                    Ok(program.Send("cicd", "{\"Module\":\"GridM8\",\"TestID\":\"G8TC01\",\"TestCaseName\":\"Title\"}"));
+                    result = JObject.Parse(program.Send(run + "RegressionSuite"));
+                    Assert.True(result["ResponseMessage"] == null && (string)result["1"]["status"] == "PASS", result.ToString());
+                    Assert.Equal(2, Directory.GetFiles(program.Data + "WEB/Reports/TestSuiteSummaryfile", "TestSummary_GRIDCI8_*.html").Length);
                 }
                 finally
                 {
