@@ -139,7 +139,9 @@ namespace AutomationStudioAPI.Controllers
             {
                 objConfiguration = JObject.Parse(File.ReadAllText(filepath));
             }
-            catch (Exception) {
+            catch (Exception e) {
+                objConfiguration["success"] = false;
+                objConfiguration["servermessage"] = "Unable to read configuration file because of " + e.Message;
             }
             return Request.CreateResponse(HttpStatusCode.OK, objConfiguration, JsonMediaTypeFormatter.DefaultMediaType);
         }
@@ -159,7 +161,12 @@ namespace AutomationStudioAPI.Controllers
                 }
                 jsonvariable = JObject.Parse(original);
                 JObject json = JObject.Parse(jsonvariable["ENVIRONMENTSETUP"].ToString());
-                json.Remove(env);
+                if (!json.Remove(env))
+                {
+                    data["success"] = false;
+                    data["servermessage"] = "Environment " + env + " does not exist on server.";
+                    return Request.CreateResponse(HttpStatusCode.OK, data, JsonMediaTypeFormatter.DefaultMediaType);
+                }
 
                 jsonvariable["ENVIRONMENTSETUP"] = json;
 

@@ -44,7 +44,8 @@ namespace AutomationStudioAPI.Controllers
             }
             catch (Exception ex)
             {
-
+                responseJson["success"] = false;
+                responseJson["servermessage"] = "Unable to list Test Suite files because of " + ex.Message;
             }
 
             return Request.CreateResponse(HttpStatusCode.OK, responseJson, "application/json");

@@ -48,12 +48,11 @@ namespace AutomationStudioAPI.Controllers
                 keyValuePairs.Add("servermessage", "Execution setup configuration is successfully updated.");
                 return Request.CreateResponse(HttpStatusCode.OK, keyValuePairs, "application/json");
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                keyValuePairs.Add("success", false.ToString());
+                keyValuePairs.Add("servermessage", "Unable to update Execution setup configuration because of " + ex.Message);
             }
-            keyValuePairs.Add("success", false.ToString());
-            keyValuePairs.Add("servermessage", "Unable to update Execution setup configuration");
             return Request.CreateResponse(HttpStatusCode.OK, keyValuePairs, "application/json");
         }
 

@@ -207,7 +207,7 @@ namespace AutomationStudioAPI.Controllers
                     if (value.Trim() != "")
                     {
                        
-                        string stringToCheck = "chrome.png";
+                        string stringToCheck = nodename + ":" + nodeport;
                         int substringOccurrences = GC.fnGetSubstringCount(value, stringToCheck);
                         if (substringOccurrences == 0)
                         {
@@ -230,12 +230,11 @@ namespace AutomationStudioAPI.Controllers
                 return Request.CreateResponse(HttpStatusCode.OK, keyValuePairs, "application/json");
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                keyValuePairs.Add("success", false.ToString());
+                keyValuePairs.Add("servermessage", "Unable to register Node because of " + ex.Message);
             }
-            keyValuePairs.Add("success", false.ToString());
-            keyValuePairs.Add("servermessage", "Unable to register Node,Input parameter is not correct.");
             return Request.CreateResponse(HttpStatusCode.OK, keyValuePairs, "application/json");
 
         }
