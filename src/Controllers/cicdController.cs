@@ -44,7 +44,8 @@ namespace AutomationStudioAPI.Controllers
             }
             catch (Exception ex)
             {
-
+                responseJson["success"] = false;
+                responseJson["servermessage"] = "Unable to list Test Suite files because of " + ex.Message;
             }
 
             return Request.CreateResponse(HttpStatusCode.OK, responseJson, "application/json");
@@ -65,6 +66,7 @@ namespace AutomationStudioAPI.Controllers
                     if (IsInsideFolder(testsuitepath, fpath) && System.IO.File.Exists(fpath))
                     {
                         Newtonsoft.Json.Linq.JObject testsuite = Newtonsoft.Json.Linq.JObject.Parse(System.IO.File.ReadAllText(fpath));
+                        testsuite.Remove("FEmailPassword");
                         return Request.CreateResponse(HttpStatusCode.OK, testsuite, "application/json");
                     }
                 }
@@ -425,10 +427,17 @@ namespace AutomationStudioAPI.Controllers
                             return Request.CreateResponse(HttpStatusCode.OK, responseJson, "application/json");
                         }
 
-                        string start_time = System.DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss");
+                        string start_time = System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss tt", System.Globalization.CultureInfo.InvariantCulture);
                         Newtonsoft.Json.Linq.JObject hub_data = Newtonsoft.Json.Linq.JObject.Parse(System.IO.File.ReadAllText(ConfigPath));
                         string hubname = hub_data["HUBMachineName"].ToString();
                         string hubport = hub_data["HUBPort"].ToString();
+
+                        if (!new Uri(baseAPI).Authority.Equals(Request.Headers.Host, StringComparison.OrdinalIgnoreCase))
+                        {
+                            responseJson["status"] = "Fail";
+                            responseJson["ResponseMessage"] = "Base API " + baseAPI + " is not the address of this API.";
+                            return Request.CreateResponse(HttpStatusCode.OK, responseJson, "application/json");
+                        }
 
                         string hub_url = baseAPI + "segrid?hubname=" + hubname + "&portnumber=" + hubport + "&browser=" + browser;
                         GenericClass common = new GenericClass();
@@ -455,13 +464,13 @@ namespace AutomationStudioAPI.Controllers
                         jsonData = responseJson;
 
                         string save_result_url = baseAPI + "execution?env=" + env + "&executionnature=Functional&clientmachineid=" + client_machine_id;
-                        jsonData["EmailOption"] = testsuite["EmailOption"].ToString();
-                        jsonData["FormEmailAddress"] = testsuite["FormEmailAddress"].ToString();
-                        jsonData["FEmailPassword"] = testsuite["FEmailPassword"].ToString();
-                        jsonData["ReceiverEmailAddress"] = testsuite["ReceiverEmailAddress"].ToString();
+                        jsonData["EmailOption"] = (string)testsuite["EmailOption"];
+                        jsonData["FormEmailAddress"] = (string)testsuite["FormEmailAddress"];
+                        jsonData["FEmailPassword"] = (string)testsuite["FEmailPassword"];
+                        jsonData["ReceiverEmailAddress"] = (string)testsuite["ReceiverEmailAddress"];
                         jsonData["Browser"] = browser;
                         jsonData["StartTime"] = start_time;
-                        jsonData["EndTime"] = System.DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss");
+                        jsonData["EndTime"] = System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss tt", System.Globalization.CultureInfo.InvariantCulture);
 
                         Newtonsoft.Json.Linq.JObject statusresponse = common.API_PostMethod(save_result_url, jsonData);
                         if (statusresponse.Count == 0)
@@ -484,8 +493,9 @@ namespace AutomationStudioAPI.Controllers
                     }
                     catch (Exception sw)
                     {
+                        responseJson = new Newtonsoft.Json.Linq.JObject();
                         responseJson["status"] = "Fail";
-                        responseJson["ResponseMessage"] = "Test Suite file " + testsuitename + " is not in correct Json array Format.";
+                        responseJson["ResponseMessage"] = "Test Suite file " + testsuitename + " is not in correct Json array Format or " + sw.Message;
                         return Request.CreateResponse(HttpStatusCode.OK, responseJson, "application/json");
                     }
                 }

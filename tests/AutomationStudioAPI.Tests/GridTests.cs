@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
@@ -124,16 +125,25 @@ namespace AutomationStudioAPI.Tests
                     // No hub yet, then a suite that does not exist.
                     Assert.Contains("is not UP on Port Number 4452", program.Send(run + "GridSuite8"));
                     Assert.Contains("does not exist on the server", program.Send(run + "NoSuch8"));
+                    Assert.Contains("is not the address of this API", program.Send("cicd?env=GRIDCI8&browser=chrome&baseAPI=http://127.0.0.1:" + StudioApi.FreePort() + "/api/&testsuitename=GridSuite8"));
 
                     Ok(program.Send("segrid", "{\"HubName\":\"127.0.0.1\",\"HubPort\":\"4452\"}"));
                     Ok(program.Send("segrid?hubname=127.0.0.1&hubport=4452&nodename=127.0.0.1&nodeport=5562", NodeBody("4452", "5562")));
                     JObject result = JObject.Parse(program.Send(run + "GridSuite8"));
                     Assert.True((string)result["1"]["status"] == "PASS" && (string)result["2"]["status"] == "PASS", result.ToString());
+                    DateTime start = DateTime.Parse((string)result["StartTime"], new CultureInfo("en-US"));
+                    Assert.True(Math.Abs((DateTime.Now - start).TotalMinutes) < 10, (string)result["StartTime"]);
 
                     string summary = Directory.GetFiles(program.Data + "WEB/Reports/TestSuiteSummaryfile", "TestSummary_GRIDCI8_*.html").Single();
                     string text = File.ReadAllText(summary);
                     Assert.True(text.Contains("G8TC01") && text.Contains("G8TC02") && !text.Contains("FAIL"), text);
                     Assert.True(File.Exists(program.Data + "WEB/Reports/TestSuiteSummaryfile/GRIDCI8/" + Path.GetFileName(summary)));
+
+                    // The regression suite made by adding a test case alone, with no mail settings.
+                    Ok(program.Send("cicd", "{\"Module\":\"GridM8\",\"TestID\":\"G8TC01\",\"TestCaseName\":\"Title\"}"));
+                    result = JObject.Parse(program.Send(run + "RegressionSuite"));
+                    Assert.True(result["ResponseMessage"] == null && (string)result["1"]["status"] == "PASS", result.ToString());
+                    Assert.Equal(2, Directory.GetFiles(program.Data + "WEB/Reports/TestSuiteSummaryfile", "TestSummary_GRIDCI8_*.html").Length);
                 }
                 finally
                 {
