@@ -2149,6 +2149,7 @@ namespace AutomationStudioAPI
                     string testfunction = fnGet_UtilityFunctionName(value);
                     List<string> argument = fnGet_UtilityFunctionArguments(value);
                     JObject status = CallingUtility(testfunction, argument.ToArray());
+                    value = (string)status["status"] == "Pass" ? status["message"].ToString() : "";
                 }
                 else if (value.ToLower().StartsWith("session."))
                 {

@@ -1079,10 +1079,9 @@ namespace AutomationStudioAPI
                     string wETxt = allelementWE[i].Text;
                     if (wETxt.ToLower().Trim().Contains(appValue.ToLower().Trim()))
                     {
-                        // Stored index is 1-based: the third match in FindElements order (i = 2)
-                        // is reported as 3. Nothing is clicked here; only the position is
-                        // recorded.
-                        dictTestParameters["Element-Index"] = i + 1;
+                        // Only the first match is clicked; later elements with matching text are
+                        // ignored.
+                        allelementWE[i].Click();
                         return functionStatus;
                     }
 
@@ -1105,9 +1104,8 @@ namespace AutomationStudioAPI
         }//end of function
 
         /// <summary>
-        /// Despite its name this clicks the first located element whose text contains appValue
-        /// (case-insensitive, trimmed) and reports no index; its error text reuses the
-        /// ClickOnDynamicObject label.
+        /// Records the 1-based index of the first located element whose text contains appValue
+        /// (case-insensitive, trimmed); its error text reuses the ClickOnDynamicObject label.
         /// </summary>
         public JObject GetElementIndex(IWebDriver driver, IWebElement element, By Locator, string appValue)
         {
@@ -1131,9 +1129,10 @@ namespace AutomationStudioAPI
                     string wETxt = allelementWE[i].Text;
                     if (wETxt.ToLower().Trim().Contains(appValue.ToLower().Trim()))
                     {
-                        // Only the first match is clicked; later elements with matching text are
-                        // ignored.
-                        allelementWE[i].Click();
+                        // Stored index is 1-based: the third match in FindElements order (i = 2)
+                        // is reported as 3. Nothing is clicked here; only the position is
+                        // recorded.
+                        dictTestParameters["Element-Index"] = i + 1;
                         return functionStatus;
                     }
 
