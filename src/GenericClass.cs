@@ -1941,6 +1941,7 @@ namespace AutomationStudioAPI
             {
                 errorobj["SelError"] = "Method '" + methodName +"' has unexpected error "+ ex.Message;
                 errorobj["status"] = "Fail";
+                errorobj["dictTestParameters"] = new JObject();
             }
             return errorobj;
 

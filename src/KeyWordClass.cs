@@ -354,11 +354,19 @@ namespace AutomationStudioAPI
 
             functionStatus["message"] = appValue;
 
-            //start action on object
-            bool iselementpresent = element.Displayed;
-            if (!iselementpresent)
+            try
             {
-                functionStatus["SelError"] = "Element is not exist on the page.";
+                //start action on object
+                bool iselementpresent = element.Displayed;
+                if (!iselementpresent)
+                {
+                    functionStatus["SelError"] = "Element is not exist on the page.";
+                    functionStatus["status"] = "Fail";
+                }
+            }
+            catch (Exception ex)
+            {
+                functionStatus["SelError"] = "Unable to perform <b>Exist</b> action because of " + ex.Message;
                 functionStatus["status"] = "Fail";
             }
 
