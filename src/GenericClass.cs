@@ -3450,8 +3450,9 @@ namespace AutomationStudioAPI
 
         }
 
-        public JArray GetStepsFromFunction(string CustomFunctionDirectory, string cusFun)
+        public JArray GetStepsFromFunction(string CustomFunctionDirectory, string cusFun, List<string> callers = null)
         {
+            callers = new List<string>(callers ?? new List<string>()) { cusFun };
             JArray lststepToReturn = new JArray();
             JObject jsonresult = new JObject();
             int Joindex = 1;
@@ -3469,12 +3470,18 @@ namespace AutomationStudioAPI
                     {
                         
                         string newAction = Steps[(i+1).ToString()]["action"].ToString();
-                        if (File.Exists(CustomFunctionDirectory + newAction + ".json"))
+                        // A nested function's steps take this step's place and the remaining steps
+                        // follow; a function already being expanded stays a step of its own.
+                        if (File.Exists(CustomFunctionDirectory + newAction + ".json") && !callers.Contains(newAction))
                         {
-                            stepcontent = JObject.Parse(File.ReadAllText(CustomFunctionDirectory + newAction + ".json"));
-                            Steps = JObject.Parse(stepcontent[newAction].ToString());
-                            restartSteps = true;
-                            break;
+                            JObject nestedsteps = (JObject)GetStepsFromFunction(CustomFunctionDirectory, newAction, callers).LastOrDefault() ?? new JObject();
+                            foreach (JProperty nestedstep in nestedsteps.Properties())
+                            {
+                                nestedstep.Value["teststepid"] = Joindex;
+                                lsto[Joindex.ToString()] = nestedstep.Value;
+                                lststepToReturn.Add(lsto);
+                                Joindex++;
+                            }
                         }
                         else
                         {
