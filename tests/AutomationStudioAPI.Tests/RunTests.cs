@@ -80,6 +80,43 @@ namespace AutomationStudioAPI.Tests
             Assert.Equal("PASS", (string)run["status"]);
             Assert.Equal("4|0", Counts(Report(run)));
 
+            // A function nested in a nested function keeps the steps that follow it.
+            Assert.Contains("true", StudioApi.PostForm("api/customfunction?customfunction=I21Type", "{\"Objective\":\"o\",\"Parameter\":\"user\",\"I21Type\":" + Steps("Type|id|user|t.User|no") + "}").Text());
+            Assert.Contains("true", StudioApi.PostForm("api/customfunction?customfunction=I21Mid", "{\"Objective\":\"o\",\"Parameter\":\"user\",\"I21Mid\":" + Steps("I21Type|||t.User|no", "Click|id|go||no") + "}").Text());
+            Assert.Contains("true", StudioApi.PostForm("api/customfunction?customfunction=I21Top", "{\"Objective\":\"o\",\"Parameter\":\"user\",\"I21Top\":" + Steps("I21Mid|||t.User|no") + "}").Text());
+            Save("I7Br", "Nested", "Nested", "LaunchApplication|||c.ApplicationURL|no", "I21Top|||erin|no", "MatchTitleText|||Welcome erin|no");
+            run = Run("I7Br", "Nested", "Nested", env, "For each step");
+            Assert.Equal("PASS", (string)run["status"]);
+            Assert.Equal("4|0", Counts(Report(run)));
+
+            // A utility in the locator property gives the locator; GetElementIndex only records the
+            // index, ClickOnDynamicObject clicks.
+            Data(env, "I7Br", "Dynamic", "{\"1\":{\"User\":\"fay\"}}");
+            Save("I7Br", "Dynamic", "Dynamic", "LaunchApplication|||c.ApplicationURL|no", "Type|id|utility.SelectCurrentDate('user')|t.User|no",
+                 "GetElementIndex|tagname|button|Go|no", "MatchTitleText|||Login|no", "ClickOnDynamicObject|tagname|button|Go|no", "MatchTitleText|||Welcome fay|no");
+            run = Run("I7Br", "Dynamic", "Dynamic", env, "For each step");
+            Assert.Equal("PASS", (string)run["status"]);
+            report = Report(run);
+            Assert.Equal("6|0", Counts(report));
+            Assert.Contains("Element-Index", report);
+
+            // Exist on a step that locates no element fails its step.
+            Save("I7Br", "Exist", "Exist", "LaunchApplication|||c.ApplicationURL|no", "Exist||x||no");
+            run = Run("I7Br", "Exist", "Exist", env, "For each step");
+            Assert.Equal("FAIL", (string)run["status"]);
+            report = Report(run);
+            Assert.Equal("1|1", Counts(report));
+            Assert.Contains("Unable to perform <b>Exist</b>", report);
+
+            // A custom function's step naming no keyword fails its step.
+            Assert.Contains("true", StudioApi.PostForm("api/customfunction?customfunction=I21Typo", "{\"Objective\":\"o\",\"Parameter\":\"\",\"I21Typo\":" + Steps("Clik|id|go||no") + "}").Text());
+            Save("I7Br", "Typo", "Typo", "LaunchApplication|||c.ApplicationURL|no", "I21Typo|||x|no");
+            run = Run("I7Br", "Typo", "Typo", env, "For each step");
+            Assert.Equal("FAIL", (string)run["status"]);
+            report = Report(run);
+            Assert.Equal("1|1", Counts(report));
+            Assert.Contains("Method 'Clik' has unexpected error", report);
+
             // A step spelled as the repository's key ("Id") reaches the locator its entry is redirected to.
             Assert.Contains("True", StudioApi.PostForm("api/or", "{\"0\":{\"oldName\":\"Id\",\"oldValue\":\"old\",\"newName\":\"XPath\",\"newValue\":\"//inputaubigopenbracketau@idauequalsignau'user'aubigclosebracketau\"}}").Text());
             Data(env, "I7Br", "Redirect", "{\"1\":{\"User\":\"dan\"}}");
