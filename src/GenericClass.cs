@@ -3079,7 +3079,7 @@ namespace AutomationStudioAPI
                         {
                             iFailStepCount++;
                             resultToReturn["iFailStepCount"] = iFailStepCount;
-                            resultToReturn["TotalFailStepCount"] = iFailStepCount;
+                            resultToReturn["TotalFailStepCount"] = resultToReturn["TotalFailStepCount"] + 1;
                             return resultToReturn;
                         }
 
@@ -3106,7 +3106,7 @@ namespace AutomationStudioAPI
                                 ReportParam.Add("Exception Message", e.Message);
                                 iFailStepCount++;
                                 resultToReturn["iFailStepCount"] = iFailStepCount;
-                                resultToReturn["TotalFailStepCount"] = resultToReturn["TotalFailStepCount"] + iFailStepCount;
+                                resultToReturn["TotalFailStepCount"] = resultToReturn["TotalFailStepCount"] + 1;
                                 ReportStepNew(screenShotOption, (HTMLStepCounter).ToString(), Iteration, StepDescription, "Unable to perform Action  '" + Action + "'.",
                                     "Fail", TestReportFolder, oReportWriter, driver, ReportParam);
                                 isElementException = true;
@@ -3123,7 +3123,7 @@ namespace AutomationStudioAPI
                                     ReportParam.Add("Exception Message", e1.Message);
                                     iFailStepCount++;
                                     resultToReturn["iFailStepCount"] = iFailStepCount;
-                                    resultToReturn["TotalFailStepCount"] = resultToReturn["TotalFailStepCount"] + iFailStepCount;
+                                    resultToReturn["TotalFailStepCount"] = resultToReturn["TotalFailStepCount"] + 1;
                                     ReportStepNew(screenShotOption, (HTMLStepCounter).ToString(), Iteration, StepDescription, "Unable to perform Action  '" + Action + "'.",
                                         "Fail", TestReportFolder, oReportWriter, driver, ReportParam);
                                     HTMLStepCounter++;
@@ -3151,7 +3151,7 @@ namespace AutomationStudioAPI
 
                                 iFailStepCount++;
                                 resultToReturn["iFailStepCount"] = iFailStepCount;
-                                resultToReturn["TotalFailStepCount"] = resultToReturn["TotalFailStepCount"] + iFailStepCount;
+                                resultToReturn["TotalFailStepCount"] = resultToReturn["TotalFailStepCount"] + 1;
                                 ReportStepNew(screenShotOption, (HTMLStepCounter).ToString(), Iteration, StepDescription, jsonresult["SelError"].ToString(),
                                     "Fail", TestReportFolder, oReportWriter, driver, ReportParam);
                                 HTMLStepCounter++;
@@ -3229,7 +3229,7 @@ namespace AutomationStudioAPI
                                 {
                                     iFailStepCount++;
                                     resultToReturn["iFailStepCount"] = iFailStepCount;
-                                    resultToReturn["TotalFailStepCount"] = iFailStepCount;
+                                    resultToReturn["TotalFailStepCount"] = resultToReturn["TotalFailStepCount"] + 1;
                                     return resultToReturn;
                                 }
 
@@ -3256,7 +3256,7 @@ namespace AutomationStudioAPI
                                         ReportParam.Add("Exception Message", e.Message);
                                         iFailStepCount++;
                                         resultToReturn["iFailStepCount"] = iFailStepCount;
-                                        resultToReturn["TotalFailStepCount"] = resultToReturn["TotalFailStepCount"] + iFailStepCount;
+                                        resultToReturn["TotalFailStepCount"] = resultToReturn["TotalFailStepCount"] + 1;
                                         ReportStepNew(screenShotOption, (HTMLStepCounter).ToString(), Iteration, StepDescription, "Unable to perform Action  '" + Action + "'.",
                                             "Fail", TestReportFolder, oReportWriter, driver, ReportParam);
                                         isElementException = true;
@@ -3273,7 +3273,7 @@ namespace AutomationStudioAPI
                                             ReportParam.Add("Exception Message", e1.Message);
                                             iFailStepCount++;
                                             resultToReturn["iFailStepCount"] = iFailStepCount;
-                                            resultToReturn["TotalFailStepCount"] = resultToReturn["TotalFailStepCount"] + iFailStepCount;
+                                            resultToReturn["TotalFailStepCount"] = resultToReturn["TotalFailStepCount"] + 1;
                                             ReportStepNew(screenShotOption, (HTMLStepCounter).ToString(), Iteration, StepDescription, "Unable to perform Action  '" + Action + "'.",
                                                 "Fail", TestReportFolder, oReportWriter, driver, ReportParam);
                                             HTMLStepCounter++;
@@ -3300,7 +3300,7 @@ namespace AutomationStudioAPI
                                         
                                         iFailStepCount++;
                                         resultToReturn["iFailStepCount"] = iFailStepCount;
-                                        resultToReturn["TotalFailStepCount"] = resultToReturn["TotalFailStepCount"] + iFailStepCount;
+                                        resultToReturn["TotalFailStepCount"] = resultToReturn["TotalFailStepCount"] + 1;
                                         ReportStepNew(screenShotOption, (HTMLStepCounter).ToString(), Iteration, StepDescription, jsonresult["SelError"].ToString(),
                                             "Fail", TestReportFolder, oReportWriter, driver, ReportParam);
 
@@ -3330,7 +3330,7 @@ namespace AutomationStudioAPI
                         {
                             iFailStepCount++;
                             resultToReturn["iFailStepCount"] = iFailStepCount;
-                            resultToReturn["TotalFailStepCount"] = resultToReturn["TotalFailStepCount"] + iFailStepCount;
+                            resultToReturn["TotalFailStepCount"] = resultToReturn["TotalFailStepCount"] + 1;
 
                             jsonresult["SelError"] = "Custom function <b>" + Action + "</b> does not exist on server.";
                             ReportStepNew(screenShotOption, (HTMLStepCounter).ToString(), Iteration, StepDescription, jsonresult["SelError"].ToString(),
