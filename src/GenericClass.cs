@@ -95,12 +95,12 @@ namespace AutomationStudioAPI
                                              .GetDirectories())
                 {
                     var modified = d.LastWriteTime;
+                    lstfoldernameCount.Add(d.Name);
 
                     if (modified > newest)
                     {
                         dir = d.FullName;
                         newest = modified;
-                        lstfoldernameCount.Add(d.Name);
                     }
                 }
             }
