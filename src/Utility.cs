@@ -239,8 +239,9 @@ namespace AutomationStudioAPI
                 catch (Exception)
                 {
                 }
-                var hash1 = GetHash(new System.Drawing.Bitmap(Image1));
-                var hash2 = GetHash(new System.Drawing.Bitmap(Image2));
+                List<bool> hash1, hash2;
+                using (System.Drawing.Bitmap bmp1 = new System.Drawing.Bitmap(Image1)) { hash1 = GetHash(bmp1); }
+                using (System.Drawing.Bitmap bmp2 = new System.Drawing.Bitmap(Image2)) { hash2 = GetHash(bmp2); }
                 // Zip pairs the bits position by position. Both hashes always have 256 entries
                 // because both images are scaled to 16x16.
                 int equal = hash1.Zip(hash2, (i, j) => i == j).Count(eq => eq);
@@ -285,6 +286,7 @@ namespace AutomationStudioAPI
                     lResult.Add(bmpMin.GetPixel(i, j).GetBrightness() < 0.5f);
                 }
             }
+            bmpMin.Dispose();
             return lResult;
         }
     }
