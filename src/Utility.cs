@@ -96,10 +96,9 @@ namespace AutomationStudioAPI
             FinalResult["status"] = "Pass";
             try
             {
-                // "hh" is the 12-hour clock with no AM/PM marker, so 01:05 and 13:05 on the same
-                // day give the same value. Two calls within the same second also give the same
-                // value.
-                FinalResult["message"] = DateTime.Now.ToString("ddMMyyyyhhmmss").ToString();
+                // "HH" is the 24-hour clock, so 01:05 and 13:05 on the same day give different
+                // values. Two calls within the same second give the same value.
+                FinalResult["message"] = DateTime.Now.ToString("ddMMyyyyHHmmss").ToString();
             }
             catch (Exception)
             {
@@ -117,8 +116,8 @@ namespace AutomationStudioAPI
             try
             {
                 // This uses the same timestamp as GenerateUniqueNumber, so addresses repeat within
-                // a second and across the AM/PM pair of each hour.
-                string GeneratedEmail = "QAAutomator" + DateTime.Now.ToString("ddMMyyyyhhmmss").ToString() + "@test.com";
+                // a second.
+                string GeneratedEmail = "QAAutomator" + DateTime.Now.ToString("ddMMyyyyHHmmss").ToString() + "@test.com";
                 FinalResult["message"] = GeneratedEmail;
             }
             catch (Exception)
