@@ -746,15 +746,14 @@ namespace AutomationStudioAPI
             }
             functionStatus["message"] = appValue;
 
-            // A non-numeric appValue throws here, outside the try, so the exception reaches the
-            // caller rather than becoming a Fail result. Trim is only used in the test above; " 20
-            // " still converts because Convert.ToInt32 accepts surrounding white space.
-            wait = Convert.ToInt32(appValue);
-
             //working on keyword
 
             try
             {
+                // A non-numeric appValue throws here and becomes a Fail result. Trim is only used
+                // in the test above; " 20 " still converts because Convert.ToInt32 accepts
+                // surrounding white space.
+                wait = Convert.ToInt32(appValue);
                 //setup location wait. -> Better to wait for an element to be visible
                 WebDriverWait webwait = new WebDriverWait(driver, TimeSpan.FromSeconds(wait));
                 // Waits by Locator rather than using the passed element, so the condition is
@@ -1309,19 +1308,20 @@ namespace AutomationStudioAPI
                 functionStatus["message"] = appValue;
 
 
-                // Five rapid set and clear cycles with no pause between them; the final script
-                // leaves the style attribute empty, which also removes any inline style the
-                // element had before.
+                // Five set and restore cycles with a short pause after each; the element's own
+                // inline style is put back after each flash.
+                string style = element.GetAttribute("style") ?? "";
                 for (int i = 0; i < 5; i++)
                 {
                     IJavaScriptExecutor js = (IJavaScriptExecutor)driver;
                     js.ExecuteScript("arguments[0].setAttribute('style', arguments[1]);", element, "color: yellow; border: 10px solid yellow;");
-                    js.ExecuteScript("arguments[0].setAttribute('style', arguments[1]);", element, "");
+                    Thread.Sleep(100);
+                    js.ExecuteScript("arguments[0].setAttribute('style', arguments[1]);", element, style);
+                    Thread.Sleep(100);
 
                 }
 
-                // Single pause after the flashing, so the whole step takes about a second
-                // regardless of the loop count.
+                // One more pause after the flashing.
                 Thread.Sleep(1000);
 
             }

@@ -21,6 +21,7 @@ namespace AutomationStudioAPI.Models
         public Dictionary<string, string> AutomationExecutionScriptFlow(string DatasheetPath, string Env, string Module, string TestID, string TestName, string ReportPath, string testscriptPath, string browserName, string ORPath, string ScreenShotOption, string RunAt, string HubMachine, string PortNumber)
         {
             Dictionary<string, string> values = new Dictionary<string, string>();
+            StreamWriter wrt = null;
             try
             {
                 GenericClass gc = new GenericClass();
@@ -52,7 +53,6 @@ namespace AutomationStudioAPI.Models
                     iLoopCoint = TestibteratePointsforTest.Count<JToken>();
                 }
                 string htmlReportPath = "";
-                StreamWriter wrt = null;
                 string reportval = ReportPath;
                 // The run folder is nested by date, module, test ID and time, so each run gets its
                 // own directory and report. The time uses a 12-hour clock, which is why the AM/PM
@@ -116,6 +116,7 @@ namespace AutomationStudioAPI.Models
             }
             catch (Exception)
             {
+                if (wrt != null) { wrt.Close(); }
             }
             // This is reached when any exception occurs. The report path is empty even if a
             // partial report file was already written.
