@@ -104,12 +104,12 @@ namespace AutomationStudioAPI
                                              .GetDirectories())
                 {
                     var modified = d.LastWriteTime;
+                    lstfoldernameCount.Add(d.Name);
 
                     if (modified > newest)
                     {
                         dir = d.FullName;
                         newest = modified;
-                        lstfoldernameCount.Add(d.Name);
                     }
                 }
             }
@@ -1945,6 +1945,7 @@ namespace AutomationStudioAPI
             {
                 errorobj["SelError"] = "Method '" + methodName +"' has unexpected error "+ ex.Message;
                 errorobj["status"] = "Fail";
+                errorobj["dictTestParameters"] = new JObject();
             }
             return errorobj;
 
@@ -2153,6 +2154,7 @@ namespace AutomationStudioAPI
                     string testfunction = fnGet_UtilityFunctionName(value);
                     List<string> argument = fnGet_UtilityFunctionArguments(value);
                     JObject status = CallingUtility(testfunction, argument.ToArray());
+                    value = (string)status["status"] == "Pass" ? status["message"].ToString() : "";
                 }
                 else if (value.ToLower().StartsWith("session."))
                 {
@@ -3078,7 +3080,7 @@ namespace AutomationStudioAPI
                         {
                             iFailStepCount++;
                             resultToReturn["iFailStepCount"] = iFailStepCount;
-                            resultToReturn["TotalFailStepCount"] = iFailStepCount;
+                            resultToReturn["TotalFailStepCount"] = resultToReturn["TotalFailStepCount"] + 1;
                             return resultToReturn;
                         }
 
@@ -3105,7 +3107,7 @@ namespace AutomationStudioAPI
                                 ReportParam.Add("Exception Message", e.Message);
                                 iFailStepCount++;
                                 resultToReturn["iFailStepCount"] = iFailStepCount;
-                                resultToReturn["TotalFailStepCount"] = resultToReturn["TotalFailStepCount"] + iFailStepCount;
+                                resultToReturn["TotalFailStepCount"] = resultToReturn["TotalFailStepCount"] + 1;
                                 ReportStepNew(screenShotOption, (HTMLStepCounter).ToString(), Iteration, StepDescription, "Unable to perform Action  '" + Action + "'.",
                                     "Fail", TestReportFolder, oReportWriter, driver, ReportParam);
                                 isElementException = true;
@@ -3122,7 +3124,7 @@ namespace AutomationStudioAPI
                                     ReportParam.Add("Exception Message", e1.Message);
                                     iFailStepCount++;
                                     resultToReturn["iFailStepCount"] = iFailStepCount;
-                                    resultToReturn["TotalFailStepCount"] = resultToReturn["TotalFailStepCount"] + iFailStepCount;
+                                    resultToReturn["TotalFailStepCount"] = resultToReturn["TotalFailStepCount"] + 1;
                                     ReportStepNew(screenShotOption, (HTMLStepCounter).ToString(), Iteration, StepDescription, "Unable to perform Action  '" + Action + "'.",
                                         "Fail", TestReportFolder, oReportWriter, driver, ReportParam);
                                     HTMLStepCounter++;
@@ -3150,7 +3152,7 @@ namespace AutomationStudioAPI
 
                                 iFailStepCount++;
                                 resultToReturn["iFailStepCount"] = iFailStepCount;
-                                resultToReturn["TotalFailStepCount"] = resultToReturn["TotalFailStepCount"] + iFailStepCount;
+                                resultToReturn["TotalFailStepCount"] = resultToReturn["TotalFailStepCount"] + 1;
                                 ReportStepNew(screenShotOption, (HTMLStepCounter).ToString(), Iteration, StepDescription, jsonresult["SelError"].ToString(),
                                     "Fail", TestReportFolder, oReportWriter, driver, ReportParam);
                                 HTMLStepCounter++;
@@ -3228,7 +3230,7 @@ namespace AutomationStudioAPI
                                 {
                                     iFailStepCount++;
                                     resultToReturn["iFailStepCount"] = iFailStepCount;
-                                    resultToReturn["TotalFailStepCount"] = iFailStepCount;
+                                    resultToReturn["TotalFailStepCount"] = resultToReturn["TotalFailStepCount"] + 1;
                                     return resultToReturn;
                                 }
 
@@ -3255,7 +3257,7 @@ namespace AutomationStudioAPI
                                         ReportParam.Add("Exception Message", e.Message);
                                         iFailStepCount++;
                                         resultToReturn["iFailStepCount"] = iFailStepCount;
-                                        resultToReturn["TotalFailStepCount"] = resultToReturn["TotalFailStepCount"] + iFailStepCount;
+                                        resultToReturn["TotalFailStepCount"] = resultToReturn["TotalFailStepCount"] + 1;
                                         ReportStepNew(screenShotOption, (HTMLStepCounter).ToString(), Iteration, StepDescription, "Unable to perform Action  '" + Action + "'.",
                                             "Fail", TestReportFolder, oReportWriter, driver, ReportParam);
                                         isElementException = true;
@@ -3272,7 +3274,7 @@ namespace AutomationStudioAPI
                                             ReportParam.Add("Exception Message", e1.Message);
                                             iFailStepCount++;
                                             resultToReturn["iFailStepCount"] = iFailStepCount;
-                                            resultToReturn["TotalFailStepCount"] = resultToReturn["TotalFailStepCount"] + iFailStepCount;
+                                            resultToReturn["TotalFailStepCount"] = resultToReturn["TotalFailStepCount"] + 1;
                                             ReportStepNew(screenShotOption, (HTMLStepCounter).ToString(), Iteration, StepDescription, "Unable to perform Action  '" + Action + "'.",
                                                 "Fail", TestReportFolder, oReportWriter, driver, ReportParam);
                                             HTMLStepCounter++;
@@ -3299,7 +3301,7 @@ namespace AutomationStudioAPI
                                         
                                         iFailStepCount++;
                                         resultToReturn["iFailStepCount"] = iFailStepCount;
-                                        resultToReturn["TotalFailStepCount"] = resultToReturn["TotalFailStepCount"] + iFailStepCount;
+                                        resultToReturn["TotalFailStepCount"] = resultToReturn["TotalFailStepCount"] + 1;
                                         ReportStepNew(screenShotOption, (HTMLStepCounter).ToString(), Iteration, StepDescription, jsonresult["SelError"].ToString(),
                                             "Fail", TestReportFolder, oReportWriter, driver, ReportParam);
 
@@ -3329,7 +3331,7 @@ namespace AutomationStudioAPI
                         {
                             iFailStepCount++;
                             resultToReturn["iFailStepCount"] = iFailStepCount;
-                            resultToReturn["TotalFailStepCount"] = resultToReturn["TotalFailStepCount"] + iFailStepCount;
+                            resultToReturn["TotalFailStepCount"] = resultToReturn["TotalFailStepCount"] + 1;
 
                             jsonresult["SelError"] = "Custom function <b>" + Action + "</b> does not exist on server.";
                             ReportStepNew(screenShotOption, (HTMLStepCounter).ToString(), Iteration, StepDescription, jsonresult["SelError"].ToString(),
@@ -3449,8 +3451,9 @@ namespace AutomationStudioAPI
 
         }
 
-        public JArray GetStepsFromFunction(string CustomFunctionDirectory, string cusFun)
+        public JArray GetStepsFromFunction(string CustomFunctionDirectory, string cusFun, List<string> callers = null)
         {
+            callers = new List<string>(callers ?? new List<string>()) { cusFun };
             JArray lststepToReturn = new JArray();
             JObject jsonresult = new JObject();
             int Joindex = 1;
@@ -3468,12 +3471,18 @@ namespace AutomationStudioAPI
                     {
                         
                         string newAction = Steps[(i+1).ToString()]["action"].ToString();
-                        if (File.Exists(CustomFunctionDirectory + newAction + ".json"))
+                        // A nested function's steps take this step's place and the remaining steps
+                        // follow; a function already being expanded stays a step of its own.
+                        if (File.Exists(CustomFunctionDirectory + newAction + ".json") && !callers.Contains(newAction))
                         {
-                            stepcontent = JObject.Parse(File.ReadAllText(CustomFunctionDirectory + newAction + ".json"));
-                            Steps = JObject.Parse(stepcontent[newAction].ToString());
-                            restartSteps = true;
-                            break;
+                            JObject nestedsteps = (JObject)GetStepsFromFunction(CustomFunctionDirectory, newAction, callers).LastOrDefault() ?? new JObject();
+                            foreach (JProperty nestedstep in nestedsteps.Properties())
+                            {
+                                nestedstep.Value["teststepid"] = Joindex;
+                                lsto[Joindex.ToString()] = nestedstep.Value;
+                                lststepToReturn.Add(lsto);
+                                Joindex++;
+                            }
                         }
                         else
                         {

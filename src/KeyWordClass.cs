@@ -354,11 +354,19 @@ namespace AutomationStudioAPI
 
             functionStatus["message"] = appValue;
 
-            //start action on object
-            bool iselementpresent = element.Displayed;
-            if (!iselementpresent)
+            try
             {
-                functionStatus["SelError"] = "Element is not exist on the page.";
+                //start action on object
+                bool iselementpresent = element.Displayed;
+                if (!iselementpresent)
+                {
+                    functionStatus["SelError"] = "Element is not exist on the page.";
+                    functionStatus["status"] = "Fail";
+                }
+            }
+            catch (Exception ex)
+            {
+                functionStatus["SelError"] = "Unable to perform <b>Exist</b> action because of " + ex.Message;
                 functionStatus["status"] = "Fail";
             }
 
@@ -738,15 +746,14 @@ namespace AutomationStudioAPI
             }
             functionStatus["message"] = appValue;
 
-            // A non-numeric appValue throws here, outside the try, so the exception reaches the
-            // caller rather than becoming a Fail result. Trim is only used in the test above; " 20
-            // " still converts because Convert.ToInt32 accepts surrounding white space.
-            wait = Convert.ToInt32(appValue);
-
             //working on keyword
 
             try
             {
+                // A non-numeric appValue throws here and becomes a Fail result. Trim is only used
+                // in the test above; " 20 " still converts because Convert.ToInt32 accepts
+                // surrounding white space.
+                wait = Convert.ToInt32(appValue);
                 //setup location wait. -> Better to wait for an element to be visible
                 WebDriverWait webwait = new WebDriverWait(driver, TimeSpan.FromSeconds(wait));
                 // Waits by Locator rather than using the passed element, so the condition is
@@ -1079,10 +1086,9 @@ namespace AutomationStudioAPI
                     string wETxt = allelementWE[i].Text;
                     if (wETxt.ToLower().Trim().Contains(appValue.ToLower().Trim()))
                     {
-                        // Stored index is 1-based: the third match in FindElements order (i = 2)
-                        // is reported as 3. Nothing is clicked here; only the position is
-                        // recorded.
-                        dictTestParameters["Element-Index"] = i + 1;
+                        // Only the first match is clicked; later elements with matching text are
+                        // ignored.
+                        allelementWE[i].Click();
                         return functionStatus;
                     }
 
@@ -1105,9 +1111,8 @@ namespace AutomationStudioAPI
         }//end of function
 
         /// <summary>
-        /// Despite its name this clicks the first located element whose text contains appValue
-        /// (case-insensitive, trimmed) and reports no index; its error text reuses the
-        /// ClickOnDynamicObject label.
+        /// Records the 1-based index of the first located element whose text contains appValue
+        /// (case-insensitive, trimmed); its error text reuses the ClickOnDynamicObject label.
         /// </summary>
         public JObject GetElementIndex(IWebDriver driver, IWebElement element, By Locator, string appValue)
         {
@@ -1131,9 +1136,10 @@ namespace AutomationStudioAPI
                     string wETxt = allelementWE[i].Text;
                     if (wETxt.ToLower().Trim().Contains(appValue.ToLower().Trim()))
                     {
-                        // Only the first match is clicked; later elements with matching text are
-                        // ignored.
-                        allelementWE[i].Click();
+                        // Stored index is 1-based: the third match in FindElements order (i = 2)
+                        // is reported as 3. Nothing is clicked here; only the position is
+                        // recorded.
+                        dictTestParameters["Element-Index"] = i + 1;
                         return functionStatus;
                     }
 
@@ -1302,19 +1308,20 @@ namespace AutomationStudioAPI
                 functionStatus["message"] = appValue;
 
 
-                // Five rapid set and clear cycles with no pause between them; the final script
-                // leaves the style attribute empty, which also removes any inline style the
-                // element had before.
+                // Five set and restore cycles with a short pause after each; the element's own
+                // inline style is put back after each flash.
+                string style = element.GetAttribute("style") ?? "";
                 for (int i = 0; i < 5; i++)
                 {
                     IJavaScriptExecutor js = (IJavaScriptExecutor)driver;
                     js.ExecuteScript("arguments[0].setAttribute('style', arguments[1]);", element, "color: yellow; border: 10px solid yellow;");
-                    js.ExecuteScript("arguments[0].setAttribute('style', arguments[1]);", element, "");
+                    Thread.Sleep(100);
+                    js.ExecuteScript("arguments[0].setAttribute('style', arguments[1]);", element, style);
+                    Thread.Sleep(100);
 
                 }
 
-                // Single pause after the flashing, so the whole step takes about a second
-                // regardless of the loop count.
+                // One more pause after the flashing.
                 Thread.Sleep(1000);
 
             }
