@@ -28,176 +28,176 @@ namespace AutomationStudioAPI
             obj["action"] = "";
             obj["value"] = "";
             obj["locatorproperty"] = "";
-            string length = "";
+            string matchedKeyword = "";
             try
             {
                 bool isCheckIfNotContains = true;
                 // Only ASCII letters, digits and spaces survive, lowercased. "Get-Text" becomes
                 // "gettext", which misses the two-word "get text" case and is picked up later by
                 // the single-word "gettext" branch.
-                string a = fnRemoveSpecialCharacters(stepInfo).ToLower();
+                string cleanedStep = fnRemoveSpecialCharacters(stepInfo).ToLower();
                 // Cases are tried top to bottom and the first match wins, so a longer phrase must
                 // stay above any shorter phrase it contains. For example, "match element text"
                 // sits above "element text", and "match url text" above "url text".
-                switch (a)
+                switch (cleanedStep)
                 {
                     case string s when s.Contains("js click"):
                         {
                             obj["action"] = "JSClick";
-                            length = "js click";
+                            matchedKeyword = "js click";
                             break;
                         }
                     case string s when s.Contains("get text"):
                         {
                             obj["action"] = "GetText";
-                            length = "get text";
+                            matchedKeyword = "get text";
                             break;
                         }
                     case string s when s.Contains("element count"):
                         {
                             obj["action"] = "GetElementCount";
-                            length = "element count";
+                            matchedKeyword = "element count";
                             break;
                         }
                     case string s when s.Contains("get attribute"):
                         {
                             obj["action"] = "GetAttribute";
-                            length = "get attribute";
+                            matchedKeyword = "get attribute";
                             break;
                         }
                     case string s when s.Contains("right click"):
                         {
                             obj["action"] = "RightClick";
-                            length = "right click";
+                            matchedKeyword = "right click";
                             break;
                         }
                     case string s when s.Contains("select by value"):
                         {
                             obj["action"] = "SelectByValue";
-                            length = "select by value";
+                            matchedKeyword = "select by value";
                             break;
                         }
                     case string s when s.Contains("select by index"):
                         {
                             obj["action"] = "SelectByIndex";
-                            length = "select by index";
+                            matchedKeyword = "select by index";
                             break;
                         }
                     case string s when s.Contains("double click"):
                         {
                             obj["action"] = "DoubleClick";
-                            length = "double click";
+                            matchedKeyword = "double click";
                             break;
                         }
                     case string s when s.Contains("wait for element"):
                         {
                             obj["action"] = "WaitForElement";
-                            length = "wait for element";
+                            matchedKeyword = "wait for element";
                             break;
                         }
                     case string s when s.Contains("match element text"):
                         {
                             obj["action"] = "MatchElementText";
-                            length = "match element text";
+                            matchedKeyword = "match element text";
                             break;
                         }
                     case string s when s.Contains("element text"):
                         {
                             obj["action"] = "MatchElementText";
-                            length = "element text";
+                            matchedKeyword = "element text";
                             break;
                         }
                     case string s when s.Contains("switch to frame"):
                         {
                             obj["action"] = "SwithToFrame";
-                            length = "switch to frame";
+                            matchedKeyword = "switch to frame";
                             break;
                         }
                     case string s when s.Contains("switch to window"):
                         {
                             obj["action"] = "SwitchToWindow";
-                            length = "switch to window";
+                            matchedKeyword = "switch to window";
                             break;
                         }
                     case string s when s.Contains("match url text"):
                         {
                             obj["action"] = "MatchURLText";
-                            length = "match url text";
+                            matchedKeyword = "match url text";
                             break;
                         }
                     case string s when s.Contains("url text"):
                         {
                             obj["action"] = "MatchURLText";
-                            length = "url text";
+                            matchedKeyword = "url text";
                             break;
                         }
                     case string s when s.Contains("url value"):
                         {
                             obj["action"] = "MatchURLText";
-                            length = "url value";
+                            matchedKeyword = "url value";
                             break;
                         }
                     case string s when s.Contains("match title text"):
                         {
                             obj["action"] = "MatchTitleText";
-                            length = "match title text";
+                            matchedKeyword = "match title text";
                             break;
                         }
                     case string s when s.Contains("browser title"):
                         {
                             obj["action"] = "MatchTitleText";
-                            length = "browser title";
+                            matchedKeyword = "browser title";
                             break;
                         }
                     case string s when s.Contains("get element index"):
                         {
                             obj["action"] = "GetElementIndex";
-                            length = "get element index";
+                            matchedKeyword = "get element index";
                             break;
                         }
                     case string s when s.Contains("element index"):
                         {
                             obj["action"] = "GetElementIndex";
-                            length = "element index";
+                            matchedKeyword = "element index";
                             break;
                         }
                     case string s when s.Contains("click on dynamic element"):
                         {
                             obj["action"] = "ClickOnDynamicObject";
-                            length = "click on dynamic element";
+                            matchedKeyword = "click on dynamic element";
                             break;
                         }
                     case string s when s.Contains("is selected"):
                         {
                             obj["action"] = "IsSelected";
-                            length = "is selected";
+                            matchedKeyword = "is selected";
                             break;
                         }
                     case string s when s.Contains("tab key"):
                         {
                             obj["action"] = "KeyBoradAction";
-                            length = "tab key";
+                            matchedKeyword = "tab key";
                             obj["value"] = "TAB";
                             break;
                         }
                     case string s when s.Contains("enter key"):
                         {
                             obj["action"] = "KeyBoradAction";
-                            length = "enter key";
+                            matchedKeyword = "enter key";
                             obj["value"] = "ENTER";
                             break;
                         }
                     case string s when s.Contains("escape key"):
                         {
                             obj["action"] = "KeyBoradAction";
-                            length = "escape key";
+                            matchedKeyword = "escape key";
                             obj["value"] = "escape";
                             break;
                         }
                     case string s when s.Contains("esc key"):
                         {
                             obj["action"] = "KeyBoradAction";
-                            length = "esc key";
+                            matchedKeyword = "esc key";
                             obj["value"] = "escape";
                             break;
                         }
@@ -210,239 +210,239 @@ namespace AutomationStudioAPI
                     {
                         string keyword = stepInfo;
                         keyword = keyword.ToLower();
-                        string[] len = keyword.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                        string[] words = keyword.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
                         // Words are split from the raw lowercased step, not the stripped one, so a
                         // word with punctuation attached ("click,") is not a key here. Distinct is
                         // needed because ToDictionary throws on a duplicate key. Each key and
                         // value is simply the word itself.
-                        Dictionary<string, string> gettesttypes = (from s in len select s).Distinct().ToDictionary((string s) => s.Split(new char[] { ' ' })[0], (string s) => s.Split(new char[] { ' ' })[0]);
+                        Dictionary<string, string> gettesttypes = words.Distinct().ToDictionary(s => s.Split(new char[] { ' ' })[0], s => s.Split(new char[] { ' ' })[0]);
                         // Whole words are checked in this fixed order and the first hit wins. A
                         // step holding both "click" and "check" becomes Click, and one holding
                         // "enter" and "enterkey" becomes Type.
                         if (gettesttypes.ContainsKey("launch"))
                         {
-                            // length stays empty here, so the locator split below has no keyword
+                            // matchedKeyword stays empty here, so the locator split below has no keyword
                             // to split on.
                             obj["action"] = "LaunchApplication";
                         }
                         else if (gettesttypes.ContainsKey("click"))
                         {
                             obj["action"] = "Click";
-                            length = "click";
+                            matchedKeyword = "click";
                         }
                         else if (gettesttypes.ContainsKey("jsclick"))
                         {
                             obj["action"] = "JSClick";
-                            length = "jsclick";
+                            matchedKeyword = "jsclick";
                         }
                         else if (gettesttypes.ContainsKey("gettext"))
                         {
                             obj["action"] = "GetText";
-                            length = "gettext";
+                            matchedKeyword = "gettext";
                         }
                         else if (gettesttypes.ContainsKey("count"))
                         {
                             obj["action"] = "GetElementCount";
-                            length = "count";
+                            matchedKeyword = "count";
                         }
                         else if (gettesttypes.ContainsKey("attribute"))
                         {
                             obj["action"] = "GetAttribute";
-                            length = "attribute";
+                            matchedKeyword = "attribute";
                         }
                         else if (gettesttypes.ContainsKey("type"))
                         {
                             obj["action"] = "Type";
-                            length = "type";
+                            matchedKeyword = "type";
                         }
                         else if (gettesttypes.ContainsKey("fill"))
                         {
                             obj["action"] = "Type";
-                            length = "fill";
+                            matchedKeyword = "fill";
                         }
                         else if (gettesttypes.ContainsKey("enter"))
                         {
                             obj["action"] = "Type";
-                            length = "enter";
+                            matchedKeyword = "enter";
                         }
                         else if (gettesttypes.ContainsKey("select"))
                         {
                             obj["action"] = "SelectByText";
-                            length = "select";
+                            matchedKeyword = "select";
                         }
                         else if (gettesttypes.ContainsKey("verify"))
                         {
                             obj["action"] = "Exist";
-                            length = "verify";
+                            matchedKeyword = "verify";
                         }
                         else if (gettesttypes.ContainsKey("display"))
                         {
                             obj["action"] = "Exist";
-                            length = "display";
+                            matchedKeyword = "display";
                         }
                         else if (gettesttypes.ContainsKey("exist"))
                         {
                             obj["action"] = "Exist";
-                            length = "exist";
+                            matchedKeyword = "exist";
                         }
                         else if (gettesttypes.ContainsKey("rightclick"))
                         {
                             obj["action"] = "RightClick";
-                            length = "rightclick";
+                            matchedKeyword = "rightclick";
                         }
                         else if (gettesttypes.ContainsKey("getelementcount"))
                         {
                             obj["action"] = "GetElementCount";
-                            length = "getelementcount";
+                            matchedKeyword = "getelementcount";
                         }
                         else if (gettesttypes.ContainsKey("elementcount"))
                         {
                             obj["action"] = "GetElementCount";
-                            length = "elementcount";
+                            matchedKeyword = "elementcount";
                         }
                         else if (gettesttypes.ContainsKey("getattribute"))
                         {
                             obj["action"] = "GetAttribute";
-                            length = "getattribute";
+                            matchedKeyword = "getattribute";
                         }
                         else if (gettesttypes.ContainsKey("selectbyvalue"))
                         {
                             obj["action"] = "SelectByValue";
-                            length = "selectbyvalue";
+                            matchedKeyword = "selectbyvalue";
                         }
                         else if (gettesttypes.ContainsKey("selectbyindex"))
                         {
                             obj["action"] = "SelectByIndex";
-                            length = "selectbyindex";
+                            matchedKeyword = "selectbyindex";
                         }
                         else if (gettesttypes.ContainsKey("doubleclick"))
                         {
                             obj["action"] = "DoubleClick";
-                            length = "doubleclick";
+                            matchedKeyword = "doubleclick";
                         }
                         else if (gettesttypes.ContainsKey("focus"))
                         {
                             obj["action"] = "Focus";
-                            length = "focus";
+                            matchedKeyword = "focus";
                         }
                         else if (gettesttypes.ContainsKey("waitforelement"))
                         {
                             obj["action"] = "WaitForElement";
-                            length = "waitforelement";
+                            matchedKeyword = "waitforelement";
                         }
                         else if (gettesttypes.ContainsKey("matchelementtext"))
                         {
                             obj["action"] = "MatchElementText";
-                            length = "matchelementtext";
+                            matchedKeyword = "matchelementtext";
                         }
                         else if (gettesttypes.ContainsKey("elementtext"))
                         {
                             obj["action"] = "MatchElementText";
-                            length = "elementtext";
+                            matchedKeyword = "elementtext";
                         }
                         else if (gettesttypes.ContainsKey("switchtoframe"))
                         {
                             obj["action"] = "SwithToFrame";
-                            length = "switchtoframe";
+                            matchedKeyword = "switchtoframe";
                         }
                         else if (gettesttypes.ContainsKey("switchtowindow"))
                         {
                             obj["action"] = "SwitchToWindow";
-                            length = "switchtowindow";
+                            matchedKeyword = "switchtowindow";
                         }
                         else if (gettesttypes.ContainsKey("matchurltext"))
                         {
                             obj["action"] = "MatchURLText";
-                            length = "matchurltext";
+                            matchedKeyword = "matchurltext";
                         }
                         else if (gettesttypes.ContainsKey("urltext"))
                         {
                             obj["action"] = "MatchURLText";
-                            length = "urltext";
+                            matchedKeyword = "urltext";
                         }
                         else if (gettesttypes.ContainsKey("urlvalue"))
                         {
                             obj["action"] = "MatchURLText";
-                            length = "urlvalue";
+                            matchedKeyword = "urlvalue";
                         }
                         else if (gettesttypes.ContainsKey("matchtitletext"))
                         {
                             obj["action"] = "MatchTitleText";
-                            length = "matchtitletext";
+                            matchedKeyword = "matchtitletext";
                         }
                         else if (gettesttypes.ContainsKey("titletext"))
                         {
                             obj["action"] = "MatchTitleText";
-                            length = "titletext";
+                            matchedKeyword = "titletext";
                         }
                         else if (gettesttypes.ContainsKey("clickondynamicelement"))
                         {
                             obj["action"] = "ClickOnDynamicObject";
-                            length = "clickondynamicelement";
+                            matchedKeyword = "clickondynamicelement";
                         }
                         else if (gettesttypes.ContainsKey("getelementindex"))
                         {
                             obj["action"] = "GetElementIndex";
-                            length = "getelementindex";
+                            matchedKeyword = "getelementindex";
                         }
                         else if (gettesttypes.ContainsKey("elementindex"))
                         {
                             obj["action"] = "GetElementIndex";
-                            length = "elementindex";
+                            matchedKeyword = "elementindex";
                         }
                         else if (gettesttypes.ContainsKey("isselected"))
                         {
                             obj["action"] = "IsSelected";
-                            length = "isselected";
+                            matchedKeyword = "isselected";
                         }
                         else if (gettesttypes.ContainsKey("check"))
                         {
                             obj["action"] = "Check";
-                            length = "check";
+                            matchedKeyword = "check";
                         }
                         else if (gettesttypes.ContainsKey("uncheck"))
                         {
                             obj["action"] = "UnCheck";
-                            length = "uncheck";
+                            matchedKeyword = "uncheck";
                         }
                         else if (gettesttypes.ContainsKey("highlight"))
                         {
                             obj["action"] = "HighLight";
-                            length = "highlight";
+                            matchedKeyword = "highlight";
                         }
                         else if (gettesttypes.ContainsKey("mouseover"))
                         {
                             obj["action"] = "Mousehover";
-                            length = "mouseover";
+                            matchedKeyword = "mouseover";
                         }
                         else if (gettesttypes.ContainsKey("tabkey"))
                         {
                             obj["action"] = "KeyBoradAction";
-                            length = "tabkey";
+                            matchedKeyword = "tabkey";
                             obj["value"] = "TAB";
                         }
                         else if (gettesttypes.ContainsKey("enterkey"))
                         {
                             obj["action"] = "KeyBoradAction";
-                            length = "enterkey";
+                            matchedKeyword = "enterkey";
                             obj["value"] = "ENTER";
                         }
                         else if (gettesttypes.ContainsKey("escapekey"))
                         {
                             obj["action"] = "KeyBoradAction";
-                            length = "escape";
+                            matchedKeyword = "escape";
                             obj["value"] = "escape";
                         }
                         else if (gettesttypes.ContainsKey("esckey"))
                         {
                             obj["action"] = "KeyBoradAction";
-                            length = "esckey";
+                            matchedKeyword = "esckey";
                             obj["value"] = "escape";
                         }
                         else
                         {
                             obj["action"] = "";
-                            length = "";
+                            matchedKeyword = "";
                             IsCheckDefaultAction = false;
                         }
                     }
@@ -456,19 +456,17 @@ namespace AutomationStudioAPI
                         // removals below leave "login". If the keyword was matched in the stripped
                         // text but does not occur in the raw text (e.g. "get, text"), index 1 does
                         // not exist. The exception is swallowed and locatorproperty stays empty.
-                        string str3 = (from s in stepInfo.Split(new string[] { length }, StringSplitOptions.None)
-                                       select s)
-                                                .ToList<string>()[1];
+                        string locatorText = stepInfo.Split(new string[] { matchedKeyword }, StringSplitOptions.None).ToList()[1];
                         // Each removal matches a space plus the word anywhere, not only whole
                         // words, so " on" is also cut from the front of " online".
-                        str3 = str3.Replace(" on", "").Replace(" from", "");
-                        str3 = str3.Replace(" the", "").Replace(" button", "");
-                        str3 = str3.Replace(" link", "").Replace(" textbox", "");
-                        str3 = str3.Replace(" listbox", "").Replace(" textbox", "");
-                        str3 = str3.Replace(" page", "");
-                        str3 = str3.Replace(" section", "");
-                        str3 = str3.Trim();
-                        obj["locatorproperty"] = str3;
+                        locatorText = locatorText.Replace(" on", "").Replace(" from", "");
+                        locatorText = locatorText.Replace(" the", "").Replace(" button", "");
+                        locatorText = locatorText.Replace(" link", "").Replace(" textbox", "");
+                        locatorText = locatorText.Replace(" listbox", "").Replace(" textbox", "");
+                        locatorText = locatorText.Replace(" page", "");
+                        locatorText = locatorText.Replace(" section", "");
+                        locatorText = locatorText.Trim();
+                        obj["locatorproperty"] = locatorText;
                     }
             }
             catch (Exception)
@@ -480,8 +478,7 @@ namespace AutomationStudioAPI
         public string fnRemoveSpecialCharacters(string str)
         {
             // A new string is returned and the input is unchanged. A null input throws.
-            string str1 = Regex.Replace(str, "[^0-9a-zA-Z ]+", "", RegexOptions.Compiled);
-            return str1;
+            return Regex.Replace(str, "[^0-9a-zA-Z ]+", "", RegexOptions.Compiled);
         }
 
         public JObject AI_ConvertAISteps(JObject TestStepItem)
