@@ -436,8 +436,7 @@ namespace AutomationStudioAPI
             try
             {
                 //start action on object.
-                IWebElement ele = element;
-                SelectElement select = new SelectElement(ele);
+                SelectElement select = new SelectElement(element);
                 // The false argument asks for an exact visible-text match rather than partial
                 // matching.
                 select.SelectByText(appValue, false);
@@ -531,8 +530,7 @@ namespace AutomationStudioAPI
 
             try
             {
-                IWebElement ele = element;
-                SelectElement select = new SelectElement(ele);
+                SelectElement select = new SelectElement(element);
                 // appValue must be a zero-based integer index; a non-numeric value throws in
                 // Convert and is reported as Fail, as is an out-of-range index.
                 select.SelectByIndex(Convert.ToInt32(appValue));
@@ -659,13 +657,12 @@ namespace AutomationStudioAPI
             IJavaScriptExecutor executor = (IJavaScriptExecutor)driver;
 
             // A null appValue makes ToLower throw inside the try, which is reported as Fail.
-            string keytext = appValue;
             try
             {
                 // The key name is matched lower-cased with all spaces removed, so "Arrow Down" and
                 // "arrowdown" both hit the same case. Unknown names fall through with no key sent
                 // and still report Pass.
-                switch (keytext.ToLower().Trim().Replace(" ", ""))
+                switch (appValue.ToLower().Trim().Replace(" ", ""))
                 {
                     case "tab":
                         element.SendKeys(Keys.Tab);
@@ -979,17 +976,17 @@ namespace AutomationStudioAPI
             {
                 functionStatus["message"] = appValue;
 
-                String brwTitle = driver.Url.ToString();
+                String brwUrl = driver.Url;
                 // Containment check, case-insensitive and trimmed, so a fragment of the URL is
                 // enough to pass.
-                if (brwTitle.ToLower().Trim().Contains(appValue.ToLower().Trim()))
+                if (brwUrl.ToLower().Trim().Contains(appValue.ToLower().Trim()))
                 {
                     return functionStatus;
 
                 }
                 else
                 {
-                    functionStatus["SelError"] = "Application URL <b>" + brwTitle + "</b> is not matched with given Text value <b>" + appValue + "</b>.";
+                    functionStatus["SelError"] = "Application URL <b>" + brwUrl + "</b> is not matched with given Text value <b>" + appValue + "</b>.";
                     functionStatus["status"] = "Fail";
 
                 }

@@ -31,7 +31,7 @@ namespace AutomationStudioAPI.Models
                 JToken lstORData = new JArray();
                 JObject O_AI_MainOR = new JObject();
                 MainTestCase = gc.AS_GetJsonArray(testscriptPath);
-                if (MainTestCase.Count<JToken>() == 0) { values.Add("status", "FAIL"); values.Add("htmlPath", ""); return values; }
+                if (MainTestCase.Count() == 0) { values.Add("status", "FAIL"); values.Add("htmlPath", ""); return values; }
                 string ORPathFile = (ORPath + @"OR.json");
                 lstORData = gc.AS_GetJsonArray(ORPathFile);
                 // The AI_OR.json file is required. A missing file throws, and the outer catch
@@ -40,7 +40,7 @@ namespace AutomationStudioAPI.Models
                 string Browser = browserName;
                 string commonDatasheeetpath = (DatasheetPath + @"CommonTestData.json");
                 lstTestData = gc.AS_GetCommonTestDataArray(commonDatasheeetpath, Env);
-                if (lstTestData.Count<JToken>() == 0) { values.Add("status", "FAIL"); values.Add("htmlPath", ""); values.Add("testRunDuration", "00:00:00"); return values; }
+                if (lstTestData.Count() == 0) { values.Add("status", "FAIL"); values.Add("htmlPath", ""); values.Add("testRunDuration", "00:00:00"); return values; }
                 string applicationURL = lstTestData["ApplicationURL"].ToString();
                 KeyWordClass.Browsername = Browser;
                 KeyWordClass.ApplicationURl = applicationURL;
@@ -48,16 +48,15 @@ namespace AutomationStudioAPI.Models
                 // ID.
                 int iLoopCoint = 1;
                 TestibteratePointsforTest = gc.AS_TestIterationCoint(DatasheetPath, Env, Module, TestID);
-                if (TestibteratePointsforTest.Count<JToken>() > 0)
+                if (TestibteratePointsforTest.Count() > 0)
                 {
-                    iLoopCoint = TestibteratePointsforTest.Count<JToken>();
+                    iLoopCoint = TestibteratePointsforTest.Count();
                 }
                 string htmlReportPath = "";
-                string reportval = ReportPath;
                 // The run folder is nested by date, module, test ID and time, so each run gets its
                 // own directory and report. The time uses a 12-hour clock, which is why the AM/PM
                 // marker is included.
-                string path = (reportval + DateAndTime.DateString + @"\" + Module + @"\" + TestID + @"\" + DateAndTime.Now.ToString("hh-mm-ss-tt") + @"\");
+                string path = (ReportPath + DateAndTime.DateString + @"\" + Module + @"\" + TestID + @"\" + DateAndTime.Now.ToString("hh-mm-ss-tt") + @"\");
 
                 if (!Directory.Exists(path))
                 {
