@@ -1190,8 +1190,7 @@ namespace AutomationStudioAPI
                 {
                     DYLinkName = DYLinkName.Replace(" ", "%20");
                 }
-                string url = DYLinkName;
-                oReportWriter.WriteLine("<td class ='tdborder_1' width ='12%' ><a class ='tdborder_1' href=" + url + ">Refer Detailed Report </td>");
+                oReportWriter.WriteLine("<td class ='tdborder_1' width ='12%' ><a class ='tdborder_1' href=" + DYLinkName + ">Refer Detailed Report </td>");
 
                 oReportWriter.WriteLine("<td class ='tdborder_1' width ='14%' >" + FailureReson + "</td>");
             }
@@ -1278,8 +1277,7 @@ namespace AutomationStudioAPI
 
         public string fnRemoveSpecialCharacters(string str)
         {
-            string a = Regex.Replace(str, @"[^0-9a-zA-Z_ -]+", "", RegexOptions.Compiled);
-            return a;
+            return Regex.Replace(str, @"[^0-9a-zA-Z_ -]+", "", RegexOptions.Compiled);
         }
 
         public bool DeleteFolder(string FolderNameWithPath)
@@ -1705,17 +1703,17 @@ namespace AutomationStudioAPI
 
         public string fnGet_UtilityFunctionName(string FunctionNamewithArg)
         {
-            string rescriptMethodname = "";
+            string utilityFunctionName = "";
             try
             {
-                rescriptMethodname = FunctionNamewithArg.Split('.')[1].Split('(')[0];
+                utilityFunctionName = FunctionNamewithArg.Split('.')[1].Split('(')[0];
             }
             catch (Exception)
             {
 
                 
             }
-            return rescriptMethodname;
+            return utilityFunctionName;
         }
 
         public List<string> fnGet_UtilityFunctionArguments(string FunctionNamewithArg)
@@ -2001,7 +1999,7 @@ namespace AutomationStudioAPI
                     }
                     catch (Exception)
                     {
-                        ReportStepNew(screenshotOption, (HTMLStepCounter).ToString(), Iteration.ToString(), CusStepDescrition,
+                        ReportStepNew(screenshotOption, HTMLStepCounter.ToString(), Iteration.ToString(), CusStepDescrition,
                                                   "Column '" + value.Substring(2) + "' does not exist in Common test Data.", "Fail", TestReportFolder, oReportWriter, driver,ReportParam);
                         return "testdatacolumnisnotfound";
                     }
@@ -2014,7 +2012,7 @@ namespace AutomationStudioAPI
                     }
                     catch (Exception)
                     {
-                        ctgeneric.ReportStepNew(screenshotOption, (HTMLStepCounter).ToString(), Iteration.ToString(), CusStepDescrition,
+                        ctgeneric.ReportStepNew(screenshotOption, HTMLStepCounter.ToString(), Iteration.ToString(), CusStepDescrition,
                             "Column header '" + value.Substring(2) + "' does not exist in test Data.Please update test data.", "Fail", TestReportFolder, oReportWriter, driver,ReportParam);
                         return "testdatacolumnisnotfound";
                     }
@@ -2263,8 +2261,7 @@ namespace AutomationStudioAPI
 
             try
             {
-                string filename = FilePath;
-                string testdatacontent = File.ReadAllText(filename);
+                string testdatacontent = File.ReadAllText(FilePath);
                 if (testdatacontent.Contains(@"\"))
                 {
                     testdatacontent = GenericClass.PostedText(testdatacontent);
@@ -2287,8 +2284,7 @@ namespace AutomationStudioAPI
 
             try
             {
-                string filename = FilePath;
-                string testdatacontent = File.ReadAllText(filename);
+                string testdatacontent = File.ReadAllText(FilePath);
                 if (testdatacontent.Contains(@"\"))
                 {
                     testdatacontent = GenericClass.PostedText(testdatacontent);
@@ -3108,7 +3104,7 @@ namespace AutomationStudioAPI
                                 iFailStepCount++;
                                 resultToReturn["iFailStepCount"] = iFailStepCount;
                                 resultToReturn["TotalFailStepCount"] = resultToReturn["TotalFailStepCount"] + 1;
-                                ReportStepNew(screenShotOption, (HTMLStepCounter).ToString(), Iteration, StepDescription, "Unable to perform Action  '" + Action + "'.",
+                                ReportStepNew(screenShotOption, HTMLStepCounter.ToString(), Iteration, StepDescription, "Unable to perform Action  '" + Action + "'.",
                                     "Fail", TestReportFolder, oReportWriter, driver, ReportParam);
                                 isElementException = true;
                                 HTMLStepCounter++;
@@ -3125,7 +3121,7 @@ namespace AutomationStudioAPI
                                     iFailStepCount++;
                                     resultToReturn["iFailStepCount"] = iFailStepCount;
                                     resultToReturn["TotalFailStepCount"] = resultToReturn["TotalFailStepCount"] + 1;
-                                    ReportStepNew(screenShotOption, (HTMLStepCounter).ToString(), Iteration, StepDescription, "Unable to perform Action  '" + Action + "'.",
+                                    ReportStepNew(screenShotOption, HTMLStepCounter.ToString(), Iteration, StepDescription, "Unable to perform Action  '" + Action + "'.",
                                         "Fail", TestReportFolder, oReportWriter, driver, ReportParam);
                                     HTMLStepCounter++;
                                     isElementException = true;
@@ -3153,7 +3149,7 @@ namespace AutomationStudioAPI
                                 iFailStepCount++;
                                 resultToReturn["iFailStepCount"] = iFailStepCount;
                                 resultToReturn["TotalFailStepCount"] = resultToReturn["TotalFailStepCount"] + 1;
-                                ReportStepNew(screenShotOption, (HTMLStepCounter).ToString(), Iteration, StepDescription, jsonresult["SelError"].ToString(),
+                                ReportStepNew(screenShotOption, HTMLStepCounter.ToString(), Iteration, StepDescription, jsonresult["SelError"].ToString(),
                                     "Fail", TestReportFolder, oReportWriter, driver, ReportParam);
                                 HTMLStepCounter++;
                             }
@@ -3161,7 +3157,7 @@ namespace AutomationStudioAPI
                             {
                                 iPassStepCount++;
                                 resultToReturn["iPassStepCount"] = iPassStepCount;
-                                ReportStepNew(screenShotOption, (HTMLStepCounter).ToString(), Iteration, StepDescription, "Action  <b>" + Action + "</b> perform successfully.",
+                                ReportStepNew(screenShotOption, HTMLStepCounter.ToString(), Iteration, StepDescription, "Action  <b>" + Action + "</b> perform successfully.",
                                 "Pass", TestReportFolder, oReportWriter, driver, ReportParam);
 
                                 HTMLStepCounter++;
@@ -3183,9 +3179,7 @@ namespace AutomationStudioAPI
                         {
                             int Datacount = 0;
                             List<string> lsttestdata = new List<string>();
-                            List<string> lsttestdatasimple = new List<string>();
-                            string[] lsttest = value.Split(',');
-                            lsttestdatasimple = lsttest.OfType<string>().ToList();
+                            List<string> lsttestdatasimple = value.Split(',').ToList();
                             JArray joCustomfunctionData = GetAllStepsStepsFunction(CustomFunctionDirectory, Action);
                             for (int jk = 0; jk < joCustomfunctionData.Count; jk++)
                             {
@@ -3258,7 +3252,7 @@ namespace AutomationStudioAPI
                                         iFailStepCount++;
                                         resultToReturn["iFailStepCount"] = iFailStepCount;
                                         resultToReturn["TotalFailStepCount"] = resultToReturn["TotalFailStepCount"] + 1;
-                                        ReportStepNew(screenShotOption, (HTMLStepCounter).ToString(), Iteration, StepDescription, "Unable to perform Action  '" + Action + "'.",
+                                        ReportStepNew(screenShotOption, HTMLStepCounter.ToString(), Iteration, StepDescription, "Unable to perform Action  '" + Action + "'.",
                                             "Fail", TestReportFolder, oReportWriter, driver, ReportParam);
                                         isElementException = true;
                                         HTMLStepCounter++;
@@ -3275,7 +3269,7 @@ namespace AutomationStudioAPI
                                             iFailStepCount++;
                                             resultToReturn["iFailStepCount"] = iFailStepCount;
                                             resultToReturn["TotalFailStepCount"] = resultToReturn["TotalFailStepCount"] + 1;
-                                            ReportStepNew(screenShotOption, (HTMLStepCounter).ToString(), Iteration, StepDescription, "Unable to perform Action  '" + Action + "'.",
+                                            ReportStepNew(screenShotOption, HTMLStepCounter.ToString(), Iteration, StepDescription, "Unable to perform Action  '" + Action + "'.",
                                                 "Fail", TestReportFolder, oReportWriter, driver, ReportParam);
                                             HTMLStepCounter++;
                                             isElementException = true;
@@ -3302,7 +3296,7 @@ namespace AutomationStudioAPI
                                         iFailStepCount++;
                                         resultToReturn["iFailStepCount"] = iFailStepCount;
                                         resultToReturn["TotalFailStepCount"] = resultToReturn["TotalFailStepCount"] + 1;
-                                        ReportStepNew(screenShotOption, (HTMLStepCounter).ToString(), Iteration, StepDescription, jsonresult["SelError"].ToString(),
+                                        ReportStepNew(screenShotOption, HTMLStepCounter.ToString(), Iteration, StepDescription, jsonresult["SelError"].ToString(),
                                             "Fail", TestReportFolder, oReportWriter, driver, ReportParam);
 
 
@@ -3312,7 +3306,7 @@ namespace AutomationStudioAPI
                                     {
                                         iPassStepCount++;
                                         resultToReturn["iPassStepCount"] = iPassStepCount;
-                                        ReportStepNew(screenShotOption, (HTMLStepCounter).ToString(), Iteration, StepDescription, "Action  <b>" + Action + "</b> perform successfully.",
+                                        ReportStepNew(screenShotOption, HTMLStepCounter.ToString(), Iteration, StepDescription, "Action  <b>" + Action + "</b> perform successfully.",
                                         "Pass", TestReportFolder, oReportWriter, driver, ReportParam);
                                         HTMLStepCounter++;
                                     }
@@ -3334,7 +3328,7 @@ namespace AutomationStudioAPI
                             resultToReturn["TotalFailStepCount"] = resultToReturn["TotalFailStepCount"] + 1;
 
                             jsonresult["SelError"] = "Custom function <b>" + Action + "</b> does not exist on server.";
-                            ReportStepNew(screenShotOption, (HTMLStepCounter).ToString(), Iteration, StepDescription, jsonresult["SelError"].ToString(),
+                            ReportStepNew(screenShotOption, HTMLStepCounter.ToString(), Iteration, StepDescription, jsonresult["SelError"].ToString(),
                             "Fail", TestReportFolder, oReportWriter, driver, ReportParam);
                             HTMLStepCounter++;
                             return resultToReturn;
@@ -3370,7 +3364,7 @@ namespace AutomationStudioAPI
             if (Input.Contains("+"))
             {
                 int ikl = 0;
-                string[] inputSplit = Input.Split(('+'));
+                string[] inputSplit = Input.Split('+');
                 foreach (var item in inputSplit)
                 {
                     if(item.StartsWith("t."))
@@ -3463,45 +3457,40 @@ namespace AutomationStudioAPI
                 JObject Steps = JObject.Parse(stepcontent[cusFun].ToString());
                 JObject parentsteps = Steps;
                 JObject lsto = new JObject();
-                bool restartSteps = true;
-                while (restartSteps)
+                for (int i = 0; i < Steps.Count; i++)
                 {
-                    restartSteps = false;
-                    for (int i = 0; i < Steps.Count; i++)
+                    
+                    string newAction = Steps[(i+1).ToString()]["action"].ToString();
+                    // A nested function's steps take this step's place and the remaining steps
+                    // follow; a function already being expanded stays a step of its own.
+                    if (File.Exists(CustomFunctionDirectory + newAction + ".json") && !callers.Contains(newAction))
                     {
-                        
-                        string newAction = Steps[(i+1).ToString()]["action"].ToString();
-                        // A nested function's steps take this step's place and the remaining steps
-                        // follow; a function already being expanded stays a step of its own.
-                        if (File.Exists(CustomFunctionDirectory + newAction + ".json") && !callers.Contains(newAction))
+                        JObject nestedsteps = (JObject)GetStepsFromFunction(CustomFunctionDirectory, newAction, callers).LastOrDefault() ?? new JObject();
+                        foreach (JProperty nestedstep in nestedsteps.Properties())
                         {
-                            JObject nestedsteps = (JObject)GetStepsFromFunction(CustomFunctionDirectory, newAction, callers).LastOrDefault() ?? new JObject();
-                            foreach (JProperty nestedstep in nestedsteps.Properties())
-                            {
-                                nestedstep.Value["teststepid"] = Joindex;
-                                lsto[Joindex.ToString()] = nestedstep.Value;
-                                lststepToReturn.Add(lsto);
-                                Joindex++;
-                            }
-                        }
-                        else
-                        {
-                            JObject jonew = new JObject();
-                            jonew["teststepid"] = Joindex;
-                            jonew["stepdescription"] = Steps[(i + 1).ToString()]["stepdescription"].ToString();
-                            jonew["action"] = newAction;
-
-                            jonew["locator"] = Steps[(i + 1).ToString()]["locator"].ToString();
-                            jonew["locatorproperty"] = Steps[(i + 1).ToString()]["locatorproperty"].ToString();
-                            jonew["value"] = Steps[(i + 1).ToString()]["value"].ToString();
-                            jonew["exitIfFail"] = Steps[(i + 1).ToString()]["exitIfFail"].ToString();
-                            lsto[Joindex.ToString()] = jonew;
+                            nestedstep.Value["teststepid"] = Joindex;
+                            lsto[Joindex.ToString()] = nestedstep.Value;
                             lststepToReturn.Add(lsto);
                             Joindex++;
                         }
-
-
                     }
+                    else
+                    {
+                        JObject jonew = new JObject();
+                        jonew["teststepid"] = Joindex;
+                        jonew["stepdescription"] = Steps[(i + 1).ToString()]["stepdescription"].ToString();
+                        jonew["action"] = newAction;
+
+                        jonew["locator"] = Steps[(i + 1).ToString()]["locator"].ToString();
+                        jonew["locatorproperty"] = Steps[(i + 1).ToString()]["locatorproperty"].ToString();
+                        jonew["value"] = Steps[(i + 1).ToString()]["value"].ToString();
+                        jonew["exitIfFail"] = Steps[(i + 1).ToString()]["exitIfFail"].ToString();
+                        lsto[Joindex.ToString()] = jonew;
+                        lststepToReturn.Add(lsto);
+                        Joindex++;
+                    }
+
+
                 }
             }
             catch (Exception)
