@@ -76,8 +76,7 @@ namespace AutomationStudioAPI.Controllers
         public async Task<String> PostRawBufferManual()
         {
 
-            var filestream = await Request.Content.ReadAsStringAsync();
-            return filestream;
+            return await Request.Content.ReadAsStringAsync();
         }
         public HttpResponseMessage Post(string ExistingModuleName, [FromBody]JObject json)
         {
@@ -92,8 +91,8 @@ namespace AutomationStudioAPI.Controllers
             Dictionary<string, string> output = new Dictionary<string, string>();
             try
             {
-                string existingModuleName = dirpath + "Modules\\" + ExistingModuleName;
-                if (IsInsideFolder(existingModuleName, dirpath + "Modules") && Directory.Exists(existingModuleName))
+                string existingModuleNamePath = dirpath + "Modules\\" + ExistingModuleName;
+                if (IsInsideFolder(existingModuleNamePath, dirpath + "Modules") && Directory.Exists(existingModuleNamePath))
                 {
                     string newModuleName = rss["newModuleName"].ToString();
                     string newModuleNamePath = dirpath +  "Modules\\" + newModuleName;
@@ -111,7 +110,7 @@ namespace AutomationStudioAPI.Controllers
                     {
                         try
                         {
-                            Directory.Move(existingModuleName, newModuleNamePath);
+                            Directory.Move(existingModuleNamePath, newModuleNamePath);
                             output.Add("success", true.ToString());
                             output.Add("servermessage", "Module Name " + ExistingModuleName + " is successfully updated with new name " + newModuleName +".");
                         }

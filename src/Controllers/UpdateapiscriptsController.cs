@@ -28,7 +28,7 @@ namespace AutomationStudioAPI.Controllers
 
             string apipath = apidirpath + "APIScripts\\";
             string finallfilename = "";
-            string extension = "";
+            string newfilename = "";
             try
             {
                 string Param = testDataContent.ToString();
@@ -132,18 +132,18 @@ namespace AutomationStudioAPI.Controllers
                         string ScriptName = Param_json["APIName"].ToString();
                         string ScriptCompName_new = Param_json["NewAPIComponentName"].ToString();
                         finallfilename = ScriptCompName + "@" + ScriptName + ".json";
-                        extension = ScriptCompName_new + "@" + ScriptName + ".json";
-                        if (!IsFileInFolder(apipath, apipath + finallfilename) || !IsFileInFolder(apipath, apipath + extension))
+                        newfilename = ScriptCompName_new + "@" + ScriptName + ".json";
+                        if (!IsFileInFolder(apipath, apipath + finallfilename) || !IsFileInFolder(apipath, apipath + newfilename))
                         {
                             throw new ArgumentException("Invalid API component or script name.");
                         }
                         bool Sceencheck = File.Exists(apipath + finallfilename);
                         if (Sceencheck)
                         {
-                            bool Sceencheck_1 = File.Exists(apipath + extension);
+                            bool Sceencheck_1 = File.Exists(apipath + newfilename);
                             if (!Sceencheck_1)
                             {
-                                File.Move(apipath + finallfilename, apipath + extension);
+                                File.Move(apipath + finallfilename, apipath + newfilename);
                                 results["success"] = true;
                                 results["servermessage"] = "API script component is successfully updated.";
                                 return Request.CreateResponse(HttpStatusCode.OK, results, "application/json");

@@ -50,10 +50,10 @@ namespace AutomationStudioAPI.Controllers
             GenericClass Gc = new GenericClass();
             JObject Report = new JObject();
             string apipath = apidirpath + "APIScripts\\";
-            string regName = testDataContent.ToString();
-            regName = regName.Substring(GenericClass.BodyCutStart, regName.Length - GenericClass.BodyCutLength);
-            regName = Gc.ConvertJsoninactualFormat(regName);
-            JObject testDataContentj = JObject.Parse(regName);
+            string bodytext = testDataContent.ToString();
+            bodytext = bodytext.Substring(GenericClass.BodyCutStart, bodytext.Length - GenericClass.BodyCutLength);
+            bodytext = Gc.ConvertJsoninactualFormat(bodytext);
+            JObject testDataContentj = JObject.Parse(bodytext);
             for (int i = 0; i < testDataContentj.Count; i++)
             {
                 int TestDatacount = 1;

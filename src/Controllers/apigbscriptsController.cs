@@ -134,20 +134,16 @@ namespace AutomationStudioAPI.Controllers
         {
             var generic = new GenericClass();
             JObject Result = new JObject();
-            JObject Result1 = new JObject();
-            JObject Result2 = new JObject();
-            string dirpath1 = dirpath + "APIScripts\\";
+            string scriptsdirpath = dirpath + "APIScripts\\";
             try
             {
-                Result1 = generic.GetFileNameBaseonPrefixandExtension(dirpath1, "Global@*.json");
-                Result["Global"] = Result1;
-                Result2 = generic.GetFileNamewhichNotStartedwithprefix(dirpath1);
-                Result["API"] = Result2;
+                Result["Global"] = generic.GetFileNameBaseonPrefixandExtension(scriptsdirpath, "Global@*.json");
+                Result["API"] = generic.GetFileNamewhichNotStartedwithprefix(scriptsdirpath);
             }
             catch (Exception)
             {
             }
-            return this.Request.CreateResponse(System.Net.HttpStatusCode.OK, Result, "application/json");
+            return Request.CreateResponse(System.Net.HttpStatusCode.OK, Result, "application/json");
         }
 
         private static bool IsInsideFolder(string path, string folder)

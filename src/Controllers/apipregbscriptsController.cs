@@ -47,8 +47,8 @@ namespace AutomationStudioAPI.Controllers
                     string BaseAPI = scriptjson["API"].ToString();
                     string configfilepath = apidirpath + "TestData\\Configuration.json";
                     JObject APIs = JObject.Parse(File.ReadAllText(configfilepath));
-                    string APIwithRelativePath = APIs["ENVIRONMENTSETUP"][env][BaseAPI].ToString();
-                    string ENVAPI = APIwithRelativePath + relativeurl;
+                    string baseurl = APIs["ENVIRONMENTSETUP"][env][BaseAPI].ToString();
+                    string ENVAPI = baseurl + relativeurl;
                     JObject resultcontent = new JObject();
                     for (int loop = 1; loop <= testdatacount; loop++)
                     {

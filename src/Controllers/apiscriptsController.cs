@@ -61,10 +61,10 @@ namespace AutomationStudioAPI.Controllers
             string apipath = apidirpath + "APIScripts\\";
             try
             {
-                string regName = testDataContent.ToString();
-                regName = regName.Substring(GenericClass.BodyCutStart, regName.Length - GenericClass.BodyCutLength);
-                regName = Gc.ConvertJsoninactualFormat(regName);
-                JObject testDataContentj = JObject.Parse(regName);
+                string bodytext = testDataContent.ToString();
+                bodytext = bodytext.Substring(GenericClass.BodyCutStart, bodytext.Length - GenericClass.BodyCutLength);
+                bodytext = Gc.ConvertJsoninactualFormat(bodytext);
+                JObject testDataContentj = JObject.Parse(bodytext);
 
                 string url = testDataContentj["relativeURL"].ToString();
                 JObject Body = new JObject();

@@ -30,8 +30,8 @@ namespace AutomationStudioAPI.Controllers
                     {
                         if (list[i].ToLower().Contains(".json"))
                         {
-                            string ymlname = list[i].Replace(".json", "");
-                            if (ymlname != "RegressionSuite")
+                            string suitename = list[i].Replace(".json", "");
+                            if (suitename != "RegressionSuite")
                             {
                                 responseJson[(i + 1).ToString()] = list[i].Replace(".json", "");
                             }
@@ -529,10 +529,9 @@ namespace AutomationStudioAPI.Controllers
         public async Task<string> CallAPIForexecution(string url)
         {
             WebClient wc = new WebClient();
-            var DownloadG = await wc.DownloadStringTaskAsync(url);
-            var resultG = DownloadG;
+            var result = await wc.DownloadStringTaskAsync(url);
             wc.DownloadStringCompleted += (sender, args) => wc_DownloadStringCompleted(sender, args);
-            return resultG;
+            return result;
         }
     }
 }

@@ -71,18 +71,18 @@ namespace AutomationStudioAPI.Controllers
             GenericClass genericObject = new GenericClass();
             try
             {
-                string Reportpath = "";
+                string runReportpath = "";
                 string reportPath = dirpath + "Reports\\";
 
                 //String Path of the Reports
                 switch (executionnature.Trim().ToLower())
                 {
                     case ("debugging"):
-                        Reportpath = dirpath + "Reports\\LocalExecution\\" + clientmachineid + "\\";
+                        runReportpath = dirpath + "Reports\\LocalExecution\\" + clientmachineid + "\\";
                         break;
 
                     case ("functional"):
-                        Reportpath = dirpath + "Reports\\";
+                        runReportpath = dirpath + "Reports\\";
                         break;
 
                     default:
@@ -97,7 +97,7 @@ namespace AutomationStudioAPI.Controllers
                 string ORPath = dirpath + "OR\\";
                 string TestDataPath = dirpath + "TestData\\";
                 string testfilepath = dirpath + "Modules\\" + module + "\\" + testid + "\\" + testcasename + ".json";
-                if (!IsInsideFolder(Reportpath, reportPath) || !IsInsideFolder(testfilepath, dirpath + "Modules") || !File.Exists(testfilepath))
+                if (!IsInsideFolder(runReportpath, reportPath) || !IsInsideFolder(testfilepath, dirpath + "Modules") || !File.Exists(testfilepath))
                 {
                     output["status"] = "FAIL";
                     output["htmlPath"] = "";
@@ -106,7 +106,7 @@ namespace AutomationStudioAPI.Controllers
                 }
 
                 Dictionary<string, string> responseoutput = new Dictionary<string, string>();
-                responseoutput = ExecutionScriptFlow.AutomationExecutionScriptFlow(TestDataPath, env, module, testid, testcasename, Reportpath, testfilepath, browser, ORPath, screenshot, runat, hubmachine, portnumber);
+                responseoutput = ExecutionScriptFlow.AutomationExecutionScriptFlow(TestDataPath, env, module, testid, testcasename, runReportpath, testfilepath, browser, ORPath, screenshot, runat, hubmachine, portnumber);
                 string testRunDuration = responseoutput["testRunDuration"];
                 string testRunPath = responseoutput["htmlPath"];
                 if (testRunPath.Contains(reportPath))
@@ -138,15 +138,13 @@ namespace AutomationStudioAPI.Controllers
             JObject output = new JObject();
             try
             {
-                int num = Convert.ToInt32(delay);
-                Thread.Sleep(num);
+                Thread.Sleep(Convert.ToInt32(delay));
             }
             catch (Exception ex)
             {
                 try
                 {
-                    int num = Convert.ToInt32(delay);
-                    Thread.Sleep(num);
+                    Thread.Sleep(Convert.ToInt32(delay));
                 }
                 catch (Exception dx)
                 { }
@@ -209,12 +207,9 @@ namespace AutomationStudioAPI.Controllers
                 string testsummaryfilename = "";
 
                 //creating file name with timestamp
-                string env1 = env;
                 string Timestamp = DateTime.Now.ToString("HH-mm-ss-tt");
                 string todayDate = DateTime.Now.ToString("MM-dd-yyyy");
-                string tString = "TestSummary" + "_" + env + "_" + todayDate + "_"  + Timestamp ;
-
-                testsummaryfilename = tString + ".html";
+                testsummaryfilename = "TestSummary" + "_" + env + "_" + todayDate + "_" + Timestamp + ".html";
                 string FileWritePath = suitereportfolderpath + '\\' + testsummaryfilename;
                 if (!IsInsideFolder(FileWritePath, suitereportfolderpath))
                 {

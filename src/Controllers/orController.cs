@@ -53,7 +53,7 @@ namespace AutomationStudioAPI.Controllers
                     f = f.Substring(18, f.Length - 32);
                     f = "[" + f;
                 }
-                JObject p_dictatory;
+                JObject v_dict;
                 try
                 {
                     k_arr = JArray.Parse(f);
@@ -70,8 +70,8 @@ namespace AutomationStudioAPI.Controllers
                 // Only the first array element is read. A missing screen name gives a null token,
                 // which makes the parse fail and sends the request to the catch.
                 key = k_arr[0][ilocatorname];
-                p_dictatory = JObject.Parse(key.ToString());
-                foreach (var prop in p_dictatory.Properties())
+                v_dict = JObject.Parse(key.ToString());
+                foreach (var prop in v_dict.Properties())
                 {
                     try
                     {
@@ -195,10 +195,10 @@ namespace AutomationStudioAPI.Controllers
                 }
                 // The body must hold under "0" the keys oldName, oldValue, newName and newValue. A
                 // missing key throws and is reported with the exception message.
-                String oldName_new = jsonObj["0"]["oldName"].ToString().Trim();
-                String oldValue_new = jsonObj["0"]["oldValue"].ToString();
-                String newNameIn_new = jsonObj["0"]["newName"].ToString().Trim();
-                String newValue_new = jsonObj["0"]["newValue"].ToString();
+                String oldName = jsonObj["0"]["oldName"].ToString().Trim();
+                String oldValue = jsonObj["0"]["oldValue"].ToString();
+                String newName = jsonObj["0"]["newName"].ToString().Trim();
+                String newValue = jsonObj["0"]["newValue"].ToString();
 
                  string path = dirpath + "OR\\OR.json";
                 string fcontent = File.ReadAllText(path);
@@ -213,14 +213,14 @@ namespace AutomationStudioAPI.Controllers
                 }
                 // The old entry is kept and set to "newName||newValue". For example, with oldName
                 // A, oldValue x, newName B and newValue y, this gives A.x = "B||y" and B.y = "".
-                locatordata[0][oldName_new][oldValue_new] = newNameIn_new + "||" + newValue_new;
+                locatordata[0][oldName][oldValue] = newName + "||" + newValue;
                 // This throws if newName is not already a screen under element 0, and then nothing
                 // is written. The old entry was changed only in memory.
-                locatordata[0][newNameIn_new][newValue_new] = "";
+                locatordata[0][newName][newValue] = "";
                 // Format to data.
-                var orpath = JsonConvert.SerializeObject(locatordata, Newtonsoft.Json.Formatting.Indented);
+                var orjson = JsonConvert.SerializeObject(locatordata, Newtonsoft.Json.Formatting.Indented);
                 //Write Updated data to file.
-                File.WriteAllText(path, orpath);
+                File.WriteAllText(path, orjson);
                 save_flag_dict.Add("success", true.ToString());
                 save_flag_dict.Add("servermessage", "Locator property is successfully updated.");
                 return Request.CreateResponse(HttpStatusCode.OK, save_flag_dict, "application/json");

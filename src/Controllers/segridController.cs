@@ -112,9 +112,9 @@ namespace AutomationStudioAPI.Controllers
                     string output = JsonConvert.SerializeObject(jsonObject, Newtonsoft.Json.Formatting.Indented);
                     System.IO.File.WriteAllText(path, output);
                 }
-                string batcontent = dirpath+ @"Selenium_Grid_Configuration\jsonHubRegister.bat";
+                string batfilepath = dirpath+ @"Selenium_Grid_Configuration\jsonHubRegister.bat";
                 
-                bool Execution = GC.ExecuteanyFile(batcontent);
+                bool Execution = GC.ExecuteanyFile(batfilepath);
                 if (Execution)
                 {
                     Thread.Sleep(10000);
@@ -161,7 +161,7 @@ namespace AutomationStudioAPI.Controllers
                 JObject jsonObjectRecievedData = JObject.Parse(jsoncontent);
                 string nodeSession = jsonObjectRecievedData["maxSession"].ToString();
                 string nodePort = jsonObjectRecievedData["port"].ToString(); 
-                string hubportnumber = jsonObjectRecievedData["hub"].ToString();
+                string hubaddress = jsonObjectRecievedData["hub"].ToString();
                 string chromemaxInstances= jsonObjectRecievedData["chromemaxInstances"].ToString();
                 string firefoxmaxInstances = jsonObjectRecievedData["firefoxmaxInstances"].ToString();
                 string json = System.IO.File.ReadAllText(path);
@@ -176,9 +176,9 @@ namespace AutomationStudioAPI.Controllers
                     jsonObject["maxSession"] = nodeSession.Trim();
                   
                 }
-                if (!jsonObject["hub"].ToString().Equals(hubportnumber.Trim()))
+                if (!jsonObject["hub"].ToString().Equals(hubaddress.Trim()))
                 {
-                    jsonObject["hub"] = hubportnumber.Trim();
+                    jsonObject["hub"] = hubaddress.Trim();
                     
                 }
                 if (!jsonObject["capabilities"][0]["maxInstances"].ToString().Equals(chromemaxInstances.Trim()))
@@ -195,9 +195,9 @@ namespace AutomationStudioAPI.Controllers
                 string output = JsonConvert.SerializeObject(jsonObject, Newtonsoft.Json.Formatting.Indented);
                 System.IO.File.WriteAllText(path, output);
 
-                string batcontent = dirpath+@"Selenium_Grid_Configuration\jsonNodeRegister.bat";
+                string batfilepath = dirpath+@"Selenium_Grid_Configuration\jsonNodeRegister.bat";
              
-                bool Execution = GC.ExecuteanyFile(batcontent);
+                bool Execution = GC.ExecuteanyFile(batfilepath);
                 if (Execution)
                 {
                     Thread.Sleep(10000);

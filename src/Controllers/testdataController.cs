@@ -182,9 +182,9 @@ namespace AutomationStudioAPI.Controllers
                     }
                 }
                 // Format to data.
-                var testdatapath = JsonConvert.SerializeObject(jsonObj, Newtonsoft.Json.Formatting.Indented);
+                var newtestdatajson = JsonConvert.SerializeObject(jsonObj, Newtonsoft.Json.Formatting.Indented);
                 //Write Updated data to file.
-                File.WriteAllText(path, testdatapath);
+                File.WriteAllText(path, newtestdatajson);
                 // Set Json response to return
                 save_flag_dict.Add("success", true.ToString());
                 save_flag_dict.Add("servermessage", "Test data is updated for Module " + module + " on environment " + env);

@@ -75,12 +75,12 @@ namespace AutomationStudioAPI.Controllers
                 MethodInfo[] methodInfos = typeKW.GetMethods(BindingFlags.DeclaredOnly | BindingFlags.Public | BindingFlags.Instance);
                 foreach (MethodInfo methodInfo in methodInfos)
                 {
-                    string downstreamMethodName = methodInfo.Name.ToString();
+                    string methodName = methodInfo.Name;
                     // Overloaded keyword methods share a name; the check keeps one entry per name
                     // instead of letting Add throw.
-                    if (!lstscriptname.ContainsKey(downstreamMethodName))
+                    if (!lstscriptname.ContainsKey(methodName))
                     {
-                        lstscriptname.Add(downstreamMethodName, downstreamMethodName);
+                        lstscriptname.Add(methodName, methodName);
                     }
                 }
 
@@ -131,8 +131,7 @@ namespace AutomationStudioAPI.Controllers
 
             int envirindex = -1;
             string environmentname = "";
-            string json1 = File.ReadAllText(path);
-            JArray array = JArray.Parse(json1);
+            JArray array = JArray.Parse(File.ReadAllText(path));
 
             for (int i = 0; i < array.Count; i++)
             {

@@ -69,7 +69,7 @@ namespace AutomationStudioAPI.Controllers
         public HttpResponseMessage Post(string module, string testId, String testcasename, string test, [FromBody]JObject json)
         {
             Dictionary<string, string> messagedata = new Dictionary<string, string>();
-            GenericClass parsetext = new GenericClass();
+            GenericClass genericObject = new GenericClass();
             string filepath = dirpath + "Modules\\" + module + "\\" + testId;
             if (!IsInsideFolder(filepath, dirpath + "Modules"))
             {
@@ -79,7 +79,7 @@ namespace AutomationStudioAPI.Controllers
             }
             if (testcasename == null)
             {
-                testcasename = parsetext.GetLatestFilefromFolder(filepath);
+                testcasename = genericObject.GetLatestFilefromFolder(filepath);
                 if (testcasename.Contains(".json"))
                 {
                     testcasename = testcasename.Replace(".json", "");
@@ -100,7 +100,7 @@ namespace AutomationStudioAPI.Controllers
                 {
                     rss = GenericClass.PostedText(rss);
                 }
-                rss = parsetext.ConvertJsoninactualFormat(rss);
+                rss = genericObject.ConvertJsoninactualFormat(rss);
                 rss = "[" + rss + "]";
 
                 JArray parseObject = new JArray();
