@@ -140,8 +140,8 @@ namespace AutomationStudioAPI.Controllers
                         bool Sceencheck = File.Exists(apipath + finallfilename);
                         if (Sceencheck)
                         {
-                            bool Sceencheck_1 = File.Exists(apipath + newfilename);
-                            if (!Sceencheck_1)
+                            bool newfileexists = File.Exists(apipath + newfilename);
+                            if (!newfileexists)
                             {
                                 File.Move(apipath + finallfilename, apipath + newfilename);
                                 results["success"] = true;
