@@ -4,7 +4,6 @@
 // endpoint as a Web API route handler. It is not the real library.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Net;
 using AuthenticationManager = Microsoft.Owin.Security.AuthenticationManager;
 using System.Net.Http;
