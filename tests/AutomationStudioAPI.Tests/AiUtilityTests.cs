@@ -7,7 +7,7 @@ using Xunit;
 
 namespace AutomationStudioAPI.Tests
 {
-    /// <summary>Jobs 18 (AI step conversion) and 19 (utilities and the keyword catalogue).</summary>
+    /// <summary>AI step conversion, the utilities and the keyword catalogue.</summary>
     public class AiUtilityTests
     {
         private static readonly string AiOr = StudioApi.Web + "OR/AI_OR.json";
@@ -21,18 +21,18 @@ namespace AutomationStudioAPI.Tests
         public void AiConvertsStepsAndAddsTheirKeysToTheRepositoryKeepingOldOnes()
         {
             JObject or = JObject.Parse(File.ReadAllText(AiOr));
-            or["AI10KEPT"] = new JArray("kept");
+            or["AIKEPT"] = new JArray("kept");
             File.WriteAllText(AiOr, or.ToString());
 
             JObject res = JObject.Parse(StudioApi.PostForm("api/aiscript",
-                "{\"1\":{\"StepDesc\":\"Launch application\"},\"2\":{\"StepDesc\":\"Enter Ai10User name\",\"testdata\":\"C:\\\\bob\"},"
-                + "\"3\":{\"StepDesc\":\"Click Ai10Login button\"},\"4\":{\"StepDesc\":\"Get text of Ai10Welcome\"}}").Text());
+                "{\"1\":{\"StepDesc\":\"Launch application\"},\"2\":{\"StepDesc\":\"Enter AiUser name\",\"testdata\":\"C:\\\\bob\"},"
+                + "\"3\":{\"StepDesc\":\"Click AiLogin button\"},\"4\":{\"StepDesc\":\"Get text of AiWelcome\"}}").Text());
 
             JArray steps = (JArray)res["AllTestStep"];
             Assert.Equal(5, steps.Count);
             string[] actions = { "LaunchApplication", "Type", "Click", "GetText", "SaveYourSessionVariable" };
-            string[] props = { "", "OR.AI10USERNAME", "OR.AI10LOGIN", "OR.OFAI10WELCOME", "" };
-            string[] values = { "c.ApplicationURL", "t.AI10USERNAME", "", "", "Session.OFAI10WELCOME" };
+            string[] props = { "", "OR.AIUSERNAME", "OR.AILOGIN", "OR.OFAIWELCOME", "" };
+            string[] values = { "c.ApplicationURL", "t.AIUSERNAME", "", "", "Session.OFAIWELCOME" };
             for (int i = 0; i < 5; i++)
             {
                 JObject step = (JObject)steps[i];
@@ -46,43 +46,43 @@ namespace AutomationStudioAPI.Tests
                 Assert.Equal(props[i], (string)step["locatorproperty"]);
                 Assert.Equal(values[i], (string)step["value"]);
             }
-            Assert.Equal("C:\\bob", (string)res["TestData"]["AI10USERNAME"]);
+            Assert.Equal("C:\\bob", (string)res["TestData"]["AIUSERNAME"]);
 
             or = JObject.Parse(File.ReadAllText(AiOr));
-            Assert.Equal("kept", (string)or["AI10KEPT"][0]);
-            Assert.Equal("//label[contains(translate(text(), 'ABCDEFGHIJKLMNOPQRSTUVWXYZ', 'abcdefghijklmnopqrstuvwxyz'),'ai10user name')]/..//input",
-                (string)or["AI10USERNAME"][0]["Primary"]["XPath"]);
-            Assert.StartsWith("//button[", (string)or["AI10LOGIN"][0]["Primary"]["XPath"]);
-            Assert.EndsWith("'ai10login')]/input", (string)or["AI10LOGIN"][1]["Secondary"]["XPath"]);
-            Assert.NotNull(or["OFAI10WELCOME"][1]["Secondary"]["XPath"]);
+            Assert.Equal("kept", (string)or["AIKEPT"][0]);
+            Assert.Equal("//label[contains(translate(text(), 'ABCDEFGHIJKLMNOPQRSTUVWXYZ', 'abcdefghijklmnopqrstuvwxyz'),'aiuser name')]/..//input",
+                (string)or["AIUSERNAME"][0]["Primary"]["XPath"]);
+            Assert.StartsWith("//button[", (string)or["AILOGIN"][0]["Primary"]["XPath"]);
+            Assert.EndsWith("'ailogin')]/input", (string)or["AILOGIN"][1]["Secondary"]["XPath"]);
+            Assert.NotNull(or["OFAIWELCOME"][1]["Secondary"]["XPath"]);
         }
 
         [Fact]
         public void AStepNamingNoKeywordGetsNoActionAndNoRepositoryKey()
         {
             JObject res = JObject.Parse(StudioApi.PostForm("api/aiscript",
-                "{\"1\":{\"StepDesc\":\"Wonder about Ai10Sky\",\"testdata\":\"blue\"}}").Text());
+                "{\"1\":{\"StepDesc\":\"Wonder about AiSky\",\"testdata\":\"blue\"}}").Text());
 
             JObject step = (JObject)res["AllTestStep"][0];
             Assert.Equal("", (string)step["action"]);
             Assert.Equal("", (string)step["value"]);
             Assert.Empty((JObject)res["TestData"]);
-            Assert.Null(JObject.Parse(File.ReadAllText(AiOr))["ABOUTAI10SKY"]);
+            Assert.Null(JObject.Parse(File.ReadAllText(AiOr))["ABOUTAISKY"]);
         }
 
         [Fact]
         public void StepsKeepTheirKeysDataAndRepeatsAndABrokenBodyIsAnswered()
         {
             JObject res = JObject.Parse(StudioApi.PostForm("api/aiscript",
-                "{\"1\":{\"StepDesc\":\"Select by index Ai19Country\",\"testdata\":\"2\"},\"2\":{\"StepDesc\":\"Press tab key on Ai19Name\"},"
-                + "\"3\":{\"StepDesc\":\"Match title text\",\"testdata\":\"Home Page\"},\"4\":{\"StepDesc\":\"Switch to frame Ai19Main\"},"
-                + "\"5\":{\"StepDesc\":\"Enter Ai19Pass\",\"testdata\":\"a\"},\"6\":{\"StepDesc\":\"Enter Ai19Pass\",\"testdata\":\"b\"},"
-                + "\"7\":{\"StepDesc\":\"Get text of Ai19Hi\"},\"8\":{\"StepDesc\":\"Get text of Ai19Hi\"}}").Text());
+                "{\"1\":{\"StepDesc\":\"Select by index AiCountry\",\"testdata\":\"2\"},\"2\":{\"StepDesc\":\"Press tab key on AiName\"},"
+                + "\"3\":{\"StepDesc\":\"Match title text\",\"testdata\":\"Home Page\"},\"4\":{\"StepDesc\":\"Switch to frame AiMain\"},"
+                + "\"5\":{\"StepDesc\":\"Enter AiPass\",\"testdata\":\"a\"},\"6\":{\"StepDesc\":\"Enter AiPass\",\"testdata\":\"b\"},"
+                + "\"7\":{\"StepDesc\":\"Get text of AiHi\"},\"8\":{\"StepDesc\":\"Get text of AiHi\"}}").Text());
 
             JArray steps = (JArray)res["AllTestStep"];
-            Assert.Equal(new[] { "2", "TAB", "Home Page", "", "t.AI19PASS", "t.AI19PASS6", "", "Session.OFAI19HI", "", "Session.OFAI19HI" }, steps.Select(s => (string)s["value"]));
+            Assert.Equal(new[] { "2", "TAB", "Home Page", "", "t.AIPASS", "t.AIPASS6", "", "Session.OFAIHI", "", "Session.OFAIHI" }, steps.Select(s => (string)s["value"]));
             Assert.Equal("SwithToFrame", (string)steps[3]["action"]);
-            Assert.Equal("b", (string)res["TestData"]["AI19PASS6"]);
+            Assert.Equal("b", (string)res["TestData"]["AIPASS6"]);
 
             Assert.StartsWith("Unable to convert the steps", (string)JObject.Parse(StudioApi.PostForm("api/aiscript", "{\"1\":").Text())["servermessage"]);
         }
@@ -107,17 +107,17 @@ namespace AutomationStudioAPI.Tests
             JObject keywords = JObject.Parse(StudioApi.Get("api/customfunction?actionname=x").Text());
             Assert.Equal("SaveYourSessionVariable", (string)keywords["SaveYourSessionVariable"]);
             Directory.CreateDirectory(StudioApi.Web + "CustomFunction");
-            File.WriteAllText(StudioApi.Web + "CustomFunction/Ai10Fn.json", "{}");
+            File.WriteAllText(StudioApi.Web + "CustomFunction/AiFn.json", "{}");
             JObject actions = JObject.Parse(StudioApi.Get("api/testscript?actionname=x").Text());
-            File.Delete(StudioApi.Web + "CustomFunction/Ai10Fn.json");
+            File.Delete(StudioApi.Web + "CustomFunction/AiFn.json");
             Assert.Equal("Click", (string)actions["Click"]);
-            Assert.Equal("Ai10Fn", (string)actions["Ai10Fn"]);
+            Assert.Equal("AiFn", (string)actions["AiFn"]);
         }
 
         [Fact]
         public void EvaluatorFailsOnAnUnknownUtilityOrTooManyArguments()
         {
-            foreach (string call in new[] { "utility.Ai10NoSuchFn()", "utility.GenerateRandomNumber(1,2,3)" })
+            foreach (string call in new[] { "utility.AiNoSuchFn()", "utility.GenerateRandomNumber(1,2,3)" })
             {
                 JObject res = Evaluate(call);
                 Assert.Equal("Fail", (string)res["status"]);

@@ -8,7 +8,7 @@ using Xunit;
 namespace AutomationStudioAPI.Tests
 {
     /// <summary>
-    /// Jobs 16 and 17: API test scripts and global scripts. The scripts call a small target API on
+    /// API test scripts and global scripts. The scripts call a small target API on
     /// 127.0.0.1 started here; it answers every request with its method, path and a token.
     /// </summary>
     public class ApiScriptTests
@@ -17,63 +17,63 @@ namespace AutomationStudioAPI.Tests
 
         public ApiScriptTests()
         {
-            Ok(StudioApi.PostForm("api/apiconfig?env=I9T", "{\"Tgt\":\"" + Target + "\"}"));
+            Ok(StudioApi.PostForm("api/apiconfig?env=ApiT", "{\"Tgt\":\"" + Target + "\"}"));
         }
 
         [Fact]
         public void EnvironmentsAreConfiguredReadBackAndDeleted()
         {
-            Ok(StudioApi.PostForm("api/apiconfig/0", "{\"DefaultEnvironment\":\"I9T\",\"DashboardHistoryCount\":\"3\",\"DashboardTotalDayCount\":\"9\"}"));
-            Ok(StudioApi.PostForm("api/apiconfig/1", "{\"I9T\":{\"Tgt\":\"" + Target + "\"},\"I9Gone\":{\"Tgt\":\"x\"}}"));
+            Ok(StudioApi.PostForm("api/apiconfig/0", "{\"DefaultEnvironment\":\"ApiT\",\"DashboardHistoryCount\":\"3\",\"DashboardTotalDayCount\":\"9\"}"));
+            Ok(StudioApi.PostForm("api/apiconfig/1", "{\"ApiT\":{\"Tgt\":\"" + Target + "\"},\"ApiGone\":{\"Tgt\":\"x\"}}"));
             Ok(StudioApi.PostForm("api/apiconfig/2", "{\"Accept\":\"application/json\"}"));
-            Ok(StudioApi.PostForm("api/apiconfig/3", "{\"ReportingHeaderName\":\"I9\\\\Team\",\"HeaderColorCode\":\"#1\",\"SubHeaderColorCode\":\"#2\"}"));
+            Ok(StudioApi.PostForm("api/apiconfig/3", "{\"ReportingHeaderName\":\"Api\\\\Team\",\"HeaderColorCode\":\"#1\",\"SubHeaderColorCode\":\"#2\"}"));
             Ok(StudioApi.PostForm("api/apiconfig/4", "{\"SenderEmail\":\"a@b.c\",\"SenderPassword\":\"p\",\"ReceiverEmail\":\"d@e.f\"}"));
             JObject config = JObject.Parse(StudioApi.Get("api/apiconfig").Text());
             Assert.Equal("9", (string)config["EXECUTIONSETUP"]["DashboardTotalDayCount"]);
-            Assert.Equal(Target, (string)config["ENVIRONMENTSETUP"]["I9T"]["Tgt"]);
+            Assert.Equal(Target, (string)config["ENVIRONMENTSETUP"]["ApiT"]["Tgt"]);
             Assert.Equal("application/json", (string)config["HTTPHEADER"]["Accept"]);
             Assert.Equal("#2", (string)config["REPORTINGSETUP"]["SubHeaderColorCode"]);
-            Assert.Equal("I9\\Team", (string)config["REPORTINGSETUP"]["ReportingHeaderName"]);
+            Assert.Equal("Api\\Team", (string)config["REPORTINGSETUP"]["ReportingHeaderName"]);
             Assert.Equal("d@e.f", (string)config["EMAILSETUP"]["ReceiverEmail"]);
 
-            Ok(StudioApi.Get("api/apiconfig?env=I9Gone"));
+            Ok(StudioApi.Get("api/apiconfig?env=ApiGone"));
             config = JObject.Parse(StudioApi.Get("api/apiconfig").Text());
-            Assert.Null(config["ENVIRONMENTSETUP"]["I9Gone"]);
-            Assert.NotNull(config["ENVIRONMENTSETUP"]["I9T"]);
+            Assert.Null(config["ENVIRONMENTSETUP"]["ApiGone"]);
+            Assert.NotNull(config["ENVIRONMENTSETUP"]["ApiT"]);
         }
 
         [Fact]
         public void ScriptsAreSavedListedReadAndRenamed()
         {
-            Ok(SaveScript("I9SComp", "I9SOne", "one", "GET", "{}", "{}"));
-            Ok(SaveScript("I9SComp", "I9STmp", "tmp", "GET", "{}", "{}"));
-            Assert.Equal("I9SComp", (string)Json("api/apiscripts")["I9SComp"]);
-            Assert.True((bool)Json("api/apiscripts?Name=I9SOne")["success"]);
-            Assert.False((bool)Json("api/apiscripts?Name=I9SNone")["success"]);
-            Assert.Equal("I9SComp", (string)Json("api/Updateapiscripts")["I9SComp"]);
-            Assert.Equal(2, Json("api/Updateapiscripts?componentname=I9SComp").Count);
-            Assert.Equal("one", (string)Json("api/Updateapiscripts?componentname=I9SComp&apiname=I9SOne")["relativeURL"]);
+            Ok(SaveScript("ApiSComp", "ApiSOne", "one", "GET", "{}", "{}"));
+            Ok(SaveScript("ApiSComp", "ApiSTmp", "tmp", "GET", "{}", "{}"));
+            Assert.Equal("ApiSComp", (string)Json("api/apiscripts")["ApiSComp"]);
+            Assert.True((bool)Json("api/apiscripts?Name=ApiSOne")["success"]);
+            Assert.False((bool)Json("api/apiscripts?Name=ApiSNone")["success"]);
+            Assert.Equal("ApiSComp", (string)Json("api/Updateapiscripts")["ApiSComp"]);
+            Assert.Equal(2, Json("api/Updateapiscripts?componentname=ApiSComp").Count);
+            Assert.Equal("one", (string)Json("api/Updateapiscripts?componentname=ApiSComp&apiname=ApiSOne")["relativeURL"]);
 
-            Ok(Client("api/Updateapiscripts/0", "{\"scriptType\":\"I9SComp\",\"APIName\":\"I9STmp\",\"NewAPIName\":\"I9STwo\"}"));
-            Ok(Client("api/Updateapiscripts/1", "{\"APIComponentName\":\"I9SComp\",\"NewAPIComponentName\":\"I9SNew\"}"));
-            Ok(Client("api/Updateapiscripts/2", "{\"APIComponentName\":\"I9SNew\",\"APIName\":\"I9STwo\",\"NewAPIComponentName\":\"I9SOther\"}"));
-            Same(new JObject { ["I9SOne"] = "I9SOne" }, Json("api/Updateapiscripts?componentname=I9SNew"));
-            Assert.Equal("tmp", (string)Json("api/Updateapiscripts?componentname=I9SOther&apiname=I9STwo")["relativeURL"]);
-            Assert.Empty(Json("api/Updateapiscripts?componentname=I9SComp"));
+            Ok(Client("api/Updateapiscripts/0", "{\"scriptType\":\"ApiSComp\",\"APIName\":\"ApiSTmp\",\"NewAPIName\":\"ApiSTwo\"}"));
+            Ok(Client("api/Updateapiscripts/1", "{\"APIComponentName\":\"ApiSComp\",\"NewAPIComponentName\":\"ApiSNew\"}"));
+            Ok(Client("api/Updateapiscripts/2", "{\"APIComponentName\":\"ApiSNew\",\"APIName\":\"ApiSTwo\",\"NewAPIComponentName\":\"ApiSOther\"}"));
+            Same(new JObject { ["ApiSOne"] = "ApiSOne" }, Json("api/Updateapiscripts?componentname=ApiSNew"));
+            Assert.Equal("tmp", (string)Json("api/Updateapiscripts?componentname=ApiSOther&apiname=ApiSTwo")["relativeURL"]);
+            Assert.Empty(Json("api/Updateapiscripts?componentname=ApiSComp"));
         }
 
         [Fact]
         public void RunReportsPassAndFailAndUsesASavedPostVariable()
         {
-            Ok(SaveScript("I9R", "I9ROne", "give", "GET", "{\"ResponseCode\":\"200\",\"ResponseText\":\"t0k\"}", "{\"tk\":\"responsebody[token]\"}"));
-            Ok(SaveScript("I9R", "I9RTwo", "use/${{I9ROne.tk}}", "GET", "{\"ResponseText\":\"/use/t0k\"}", "{}"));
-            Ok(SaveScript("I9R", "I9RBad", "give", "GET", "{\"ResponseCode\":\"404\"}", "{}"));
+            Ok(SaveScript("ApiR", "ApiROne", "give", "GET", "{\"ResponseCode\":\"200\",\"ResponseText\":\"t0k\"}", "{\"tk\":\"responsebody[token]\"}"));
+            Ok(SaveScript("ApiR", "ApiRTwo", "use/${{ApiROne.tk}}", "GET", "{\"ResponseText\":\"/use/t0k\"}", "{}"));
+            Ok(SaveScript("ApiR", "ApiRBad", "give", "GET", "{\"ResponseCode\":\"404\"}", "{}"));
 
-            JObject report = JObject.Parse(Client("api/apiexecution?env=I9T", "{\"0\":\"I9R@I9ROne\",\"1\":\"I9R@I9RTwo\",\"2\":\"I9R@I9RBad\"}").Text());
-            Same(new JObject { ["I9ROne"] = "PASS", ["I9RTwo"] = "PASS", ["I9RBad"] = "FAIL" }, report);
-            Same(new JObject { ["tk"] = "t0k" }, Json("api/apipregbscripts?name=I9ROne&env=I9T"));
+            JObject report = JObject.Parse(Client("api/apiexecution?env=ApiT", "{\"0\":\"ApiR@ApiROne\",\"1\":\"ApiR@ApiRTwo\",\"2\":\"ApiR@ApiRBad\"}").Text());
+            Same(new JObject { ["ApiROne"] = "PASS", ["ApiRTwo"] = "PASS", ["ApiRBad"] = "FAIL" }, report);
+            Same(new JObject { ["tk"] = "t0k" }, Json("api/apipregbscripts?name=ApiROne&env=ApiT"));
 
-            JObject raw = Json("api/apipregbscripts?name=I9RTwo&env=I9T&execution=true");
+            JObject raw = Json("api/apipregbscripts?name=ApiRTwo&env=ApiT&execution=true");
             Assert.True((bool)raw["success"]);
             Assert.Equal("200", (string)raw["1"]["ResponseCode"]);
             Assert.Equal(Target + "use/t0k", (string)raw["1"]["URI"]);
@@ -82,13 +82,13 @@ namespace AutomationStudioAPI.Tests
         [Fact]
         public void GlobalScriptsAreSavedCheckedListedAndTried()
         {
-            Ok(Client("api/apigbscripts?name=I9Glob", "{\"API\":\"Tgt\",\"relativeURL\":\"g\",\"HttpMethod\":\"GET\",\"HttpHeader\":{},\"Body\":{\"1\":{}},\"PostVariable\":{\"1\":{\"gt\":\"responsebody[token]\"}}}"));
-            Assert.True((bool)Json("api/apigbscripts?name=I9Glob")["output"]);
-            Assert.False((bool)Json("api/apigbscripts?name=I9NoGlob")["output"]);
-            Assert.Contains("\"I9Glob\"", Json("api/apigbscripts")["Global"].ToString());
+            Ok(Client("api/apigbscripts?name=ApiGlob", "{\"API\":\"Tgt\",\"relativeURL\":\"g\",\"HttpMethod\":\"GET\",\"HttpHeader\":{},\"Body\":{\"1\":{}},\"PostVariable\":{\"1\":{\"gt\":\"responsebody[token]\"}}}"));
+            Assert.True((bool)Json("api/apigbscripts?name=ApiGlob")["output"]);
+            Assert.False((bool)Json("api/apigbscripts?name=ApiNoGlob")["output"]);
+            Assert.Contains("\"ApiGlob\"", Json("api/apigbscripts")["Global"].ToString());
             Assert.Null(Json("api/apiscripts")["Global"]);
 
-            JObject tried = JObject.Parse(Client("api/apigbscripts/0?env=I9T", "{\"API\":\"" + Target + "try\",\"HttpMethod\":\"PATCH\",\"HttpHeader\":{},\"Body\":{}}").Text());
+            JObject tried = JObject.Parse(Client("api/apigbscripts/0?env=ApiT", "{\"API\":\"" + Target + "try\",\"HttpMethod\":\"PATCH\",\"HttpHeader\":{},\"Body\":{}}").Text());
             Assert.Equal("200", (string)tried["ResponseCode"]);
             Assert.True((bool)tried["success"]);
             Assert.Equal("PATCH", (string)JObject.Parse((string)tried["ResponseBody"])["method"]);
@@ -98,15 +98,15 @@ namespace AutomationStudioAPI.Tests
         [Fact]
         public void UnknownEnvironmentOrScriptIsAnErrorAndALowerCaseMethodFails()
         {
-            Ok(SaveScript("I9E", "I9ELow", "give", "get", "{\"ResponseCode\":\"200\"}", "{}"));
-            Assert.Equal(HttpStatusCode.InternalServerError, Client("api/apiexecution?env=I9NoEnv", "{\"0\":\"I9E@I9ELow\"}").StatusCode);
-            Assert.Equal(HttpStatusCode.InternalServerError, Client("api/apiexecution?env=I9T", "{\"0\":\"I9E@I9ENone\"}").StatusCode);
-            Assert.False((bool)Json("api/apipregbscripts?name=I9ENone&env=I9T&execution=true")["success"]);
+            Ok(SaveScript("ApiE", "ApiELow", "give", "get", "{\"ResponseCode\":\"200\"}", "{}"));
+            Assert.Equal(HttpStatusCode.InternalServerError, Client("api/apiexecution?env=ApiNoEnv", "{\"0\":\"ApiE@ApiELow\"}").StatusCode);
+            Assert.Equal(HttpStatusCode.InternalServerError, Client("api/apiexecution?env=ApiT", "{\"0\":\"ApiE@ApiENone\"}").StatusCode);
+            Assert.False((bool)Json("api/apipregbscripts?name=ApiENone&env=ApiT&execution=true")["success"]);
 
-            Assert.Equal("FAIL", (string)JObject.Parse(Client("api/apiexecution?env=I9T", "{\"0\":\"I9E@I9ELow\"}").Text())["I9ELow"]);
-            Ok(Client("api/apiscripts?name=I9ENoVar", "{\"APIComponent\":\"I9E\",\"API\":\"Tgt\",\"relativeURL\":\"give\",\"HttpMethod\":\"GET\",\"HttpHeader\":{},\"Body\":{\"1\":{}},\"Assertion\":{\"1\":{\"ResponseCode\":\"404\"}}}"));
-            Assert.Equal("FAIL", (string)JObject.Parse(Client("api/apiexecution?env=I9T", "{\"0\":\"I9E@I9ENoVar\"}").Text())["I9ENoVar"]);
-            JObject tried = JObject.Parse(Client("api/apigbscripts/0?env=I9T", "{\"API\":\"" + Target + "\",\"HttpMethod\":\"get\",\"HttpHeader\":{},\"Body\":{}}").Text());
+            Assert.Equal("FAIL", (string)JObject.Parse(Client("api/apiexecution?env=ApiT", "{\"0\":\"ApiE@ApiELow\"}").Text())["ApiELow"]);
+            Ok(Client("api/apiscripts?name=ApiENoVar", "{\"APIComponent\":\"ApiE\",\"API\":\"Tgt\",\"relativeURL\":\"give\",\"HttpMethod\":\"GET\",\"HttpHeader\":{},\"Body\":{\"1\":{}},\"Assertion\":{\"1\":{\"ResponseCode\":\"404\"}}}"));
+            Assert.Equal("FAIL", (string)JObject.Parse(Client("api/apiexecution?env=ApiT", "{\"0\":\"ApiE@ApiENoVar\"}").Text())["ApiENoVar"]);
+            JObject tried = JObject.Parse(Client("api/apigbscripts/0?env=ApiT", "{\"API\":\"" + Target + "\",\"HttpMethod\":\"get\",\"HttpHeader\":{},\"Body\":{}}").Text());
             Assert.Null(tried["ResponseCode"]);
         }
 

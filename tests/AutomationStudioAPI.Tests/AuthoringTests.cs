@@ -9,7 +9,7 @@ using Xunit;
 
 namespace AutomationStudioAPI.Tests
 {
-    /// <summary>Jobs 5 to 10 of JOBS.md: the studio's own file keeping, posted the way the client posts.</summary>
+    /// <summary>The studio's own file keeping, posted the way the client posts.</summary>
     public class AuthoringTests
     {
         private const string Step = "{\"teststepid\":\"1\",\"stepdescription\":\"Open\",\"action\":\"LaunchApplication\",\"locator\":\"\",\"locatorproperty\":\"\",\"value\":\"c.ApplicationURL\",\"exitIfFail\":\"Yes\"}";

@@ -102,7 +102,7 @@ namespace AutomationStudioAPI.Tests
         }
     }
 
-    /// <summary>Issue 3: the Help page, through the program's route and area registration.</summary>
+    /// <summary>The Help page, through the program's route and area registration.</summary>
     public class HelpPageTests : IClassFixture<StartedProgram>
     {
         private readonly StartedProgram program;
@@ -131,7 +131,7 @@ namespace AutomationStudioAPI.Tests
         }
     }
 
-    /// <summary>Issue 4: sign-in at /Token, as WebApiConfig.Register wires it.</summary>
+    /// <summary>Sign-in at /Token, as WebApiConfig.Register wires it.</summary>
     public class SignInTests
     {
         private static HttpResponseMessage AskToken(params string[] form)
@@ -147,23 +147,23 @@ namespace AutomationStudioAPI.Tests
         [Fact]
         public void TokenForAStoredUserIsABearerTokenWithTheUserName()
         {
-            Assert.True(ApplicationUserManager.Create().CreateAsync(new ApplicationUser { UserName = "i345token" }, "Pass.word1").Result);
-            HttpResponseMessage response = AskToken("username", "i345token", "password", "Pass.word1");
+            Assert.True(ApplicationUserManager.Create().CreateAsync(new ApplicationUser { UserName = "plattoken" }, "Pass.word1").Result);
+            HttpResponseMessage response = AskToken("username", "plattoken", "password", "Pass.word1");
             JObject token = JObject.Parse(response.Text());
             Assert.Equal(HttpStatusCode.OK, response.StatusCode);
             Assert.False(string.IsNullOrEmpty((string)token["access_token"]));
             Assert.Equal("bearer", (string)token["token_type"]);
-            Assert.Equal("i345token", (string)token["userName"]);
+            Assert.Equal("plattoken", (string)token["userName"]);
         }
 
         [Fact]
         public void WrongPasswordIsInvalidGrantAndAClientIdIsNotValidated()
         {
-            Assert.True(ApplicationUserManager.Create().CreateAsync(new ApplicationUser { UserName = "i345refused" }, "Pass.word1").Result);
-            HttpResponseMessage wrong = AskToken("username", "i345refused", "password", "wrong");
+            Assert.True(ApplicationUserManager.Create().CreateAsync(new ApplicationUser { UserName = "platrefused" }, "Pass.word1").Result);
+            HttpResponseMessage wrong = AskToken("username", "platrefused", "password", "wrong");
             Assert.Equal(HttpStatusCode.BadRequest, wrong.StatusCode);
             Assert.Equal(JObject.Parse("{'error':'invalid_grant','error_description':'The user name or password is incorrect.'}"), JObject.Parse(wrong.Text()));
-            HttpResponseMessage client = AskToken("username", "i345refused", "password", "Pass.word1", "client_id", "self");
+            HttpResponseMessage client = AskToken("username", "platrefused", "password", "Pass.word1", "client_id", "self");
             Assert.Equal(HttpStatusCode.BadRequest, client.StatusCode);
             Assert.Equal("invalid_client", (string)JObject.Parse(client.Text())["error"]);
         }
@@ -179,7 +179,7 @@ namespace AutomationStudioAPI.Tests
         }
     }
 
-    /// <summary>Issue 5: form-posted bodies and inside-folder checks on this platform.</summary>
+    /// <summary>Form-posted bodies and inside-folder checks on this platform.</summary>
     public class LineEndAndSeparatorTests
     {
         private static bool Succeeded(HttpResponseMessage response)
@@ -191,34 +191,34 @@ namespace AutomationStudioAPI.Tests
         public void FormPostedBodiesAreSavedByAlwaysCutAndBackslashCutActions()
         {
             // Always cut: the client sends its quotes as tokens.
-            string script = "{\"APIComponent\":\"I345Comp\",\"relativeURL\":\"/i345\"}".Replace("\"", "audoublequotesau");
-            Assert.True((bool)JObject.Parse(StudioApi.PostForm("api/apiscripts?name=I345Script", script).Text())["success"]);
-            JObject saved = JObject.Parse(File.ReadAllText(StudioApi.Root + "API/APIScripts/I345Comp@I345Script.json"));
-            Assert.Equal("/i345", (string)saved["relativeURL"]);
+            string script = "{\"APIComponent\":\"PlatComp\",\"relativeURL\":\"/plat\"}".Replace("\"", "audoublequotesau");
+            Assert.True((bool)JObject.Parse(StudioApi.PostForm("api/apiscripts?name=PlatScript", script).Text())["success"]);
+            JObject saved = JObject.Parse(File.ReadAllText(StudioApi.Root + "API/APIScripts/PlatComp@PlatScript.json"));
+            Assert.Equal("/plat", (string)saved["relativeURL"]);
 
             // Cut when the text holds a backslash, which a form-posted body always does; a plain
             // JSON body is not cut. Each is kept under its test id.
-            Assert.True(Succeeded(StudioApi.PostForm("api/testscript?environment=I345Env&module=I345Form&testId=TC01", "{\"1\":{\"User\":\"form\"}}")));
-            Assert.True(Succeeded(StudioApi.Post("api/testscript?environment=I345Env&module=I345Form&testId=TC02",
+            Assert.True(Succeeded(StudioApi.PostForm("api/testscript?environment=PlatEnv&module=PlatForm&testId=TC01", "{\"1\":{\"User\":\"form\"}}")));
+            Assert.True(Succeeded(StudioApi.Post("api/testscript?environment=PlatEnv&module=PlatForm&testId=TC02",
                 new StringContent("{\"1\":{\"User\":\"plain\"}}", Encoding.UTF8, "application/json"))));
             Assert.Equal(JObject.Parse("{'TC01':[{'1':{'User':'form'}}],'TC02':[{'1':{'User':'plain'}}]}"),
-                JObject.Parse(File.ReadAllText(StudioApi.Web + "TestData/TestCaseData/I345Env/I345Form.json")));
+                JObject.Parse(File.ReadAllText(StudioApi.Web + "TestData/TestCaseData/PlatEnv/PlatForm.json")));
 
             // A backslash in a posted value is kept, in test data and in steps.
-            Assert.True(Succeeded(StudioApi.PostForm("api/testscript?environment=I345Env&module=I345Form&testId=TC03", "{\"1\":{\"Dir\":\"C:\\\\i345\"}}")));
-            Assert.Contains("C:\\\\i345", File.ReadAllText(StudioApi.Web + "TestData/TestCaseData/I345Env/I345Form.json"));
-            Assert.True(Succeeded(StudioApi.PostForm("api/testscript?module=I345Form&testId=TC01&testcasename=Dir&test=1", "{\"1\":{\"value\":\"C:\\\\i345\"}}")));
-            Assert.Contains("C:\\\\i345", File.ReadAllText(StudioApi.Web + "Modules/I345Form/TC01/Dir.json"));
+            Assert.True(Succeeded(StudioApi.PostForm("api/testscript?environment=PlatEnv&module=PlatForm&testId=TC03", "{\"1\":{\"Dir\":\"C:\\\\plat\"}}")));
+            Assert.Contains("C:\\\\plat", File.ReadAllText(StudioApi.Web + "TestData/TestCaseData/PlatEnv/PlatForm.json"));
+            Assert.True(Succeeded(StudioApi.PostForm("api/testscript?module=PlatForm&testId=TC01&testcasename=Dir&test=1", "{\"1\":{\"value\":\"C:\\\\plat\"}}")));
+            Assert.Contains("C:\\\\plat", File.ReadAllText(StudioApi.Web + "Modules/PlatForm/TC01/Dir.json"));
         }
 
         [Fact]
         public void APathOutsideTheDataRootIsRefusedAndOneInsideIsAccepted()
         {
-            string data = "{\"1\":{\"User\":\"i345\"}}";
-            Assert.False(Succeeded(StudioApi.PostForm("api/testscript?environment=I345Env&module=..%5C..%5C..%5CI345Out&testId=TC01", data)));
-            Assert.False(File.Exists(StudioApi.Web + "I345Out.json"));
-            Assert.True(Succeeded(StudioApi.PostForm("api/testscript?environment=I345Env&module=I345Mod&testId=TC01", data)));
-            Assert.True(File.Exists(StudioApi.Web + "TestData/TestCaseData/I345Env/I345Mod.json"));
+            string data = "{\"1\":{\"User\":\"plat\"}}";
+            Assert.False(Succeeded(StudioApi.PostForm("api/testscript?environment=PlatEnv&module=..%5C..%5C..%5CPlatOut&testId=TC01", data)));
+            Assert.False(File.Exists(StudioApi.Web + "PlatOut.json"));
+            Assert.True(Succeeded(StudioApi.PostForm("api/testscript?environment=PlatEnv&module=PlatMod&testId=TC01", data)));
+            Assert.True(File.Exists(StudioApi.Web + "TestData/TestCaseData/PlatEnv/PlatMod.json"));
         }
     }
 }

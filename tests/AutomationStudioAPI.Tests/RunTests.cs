@@ -11,7 +11,7 @@ using Xunit;
 namespace AutomationStudioAPI.Tests
 {
     /// <summary>
-    /// Jobs 11-13: a saved UI test case run in Chromium (under Xvfb) on a page of this machine,
+    /// A saved UI test case run in Chromium (under Xvfb) on a page of this machine,
     /// the suite summary, and the figures read back from the summaries.
     /// </summary>
     public class RunTests
@@ -21,13 +21,13 @@ namespace AutomationStudioAPI.Tests
         [Fact]
         public void UiRunWritesOneReportRowAStepWithScreenshots()
         {
-            string env = Env("I7UI");
+            string env = Env("RunUI");
             // "auplussignau" is the client's token for "+": the title check reads "Welcome " + t.User.
-            Save("I7Run", "TC01", "Login", "LaunchApplication|||c.ApplicationURL|yes", "Type|id|user|t.User|no",
+            Save("RunRun", "TC01", "Login", "LaunchApplication|||c.ApplicationURL|yes", "Type|id|user|t.User|no",
                  "Check|id|agree||no", "Click|id|go||no", "MatchTitleText|||Welcome auplussignaut.User|no");
-            Data(env, "I7Run", "TC01", "{\"1\":{\"User\":\"alice\"},\"2\":{\"User\":\"bob\"}}");
+            Data(env, "RunRun", "TC01", "{\"1\":{\"User\":\"alice\"},\"2\":{\"User\":\"bob\"}}");
 
-            JObject run = Run("I7Run", "TC01", "Login", env, "For each step");
+            JObject run = Run("RunRun", "TC01", "Login", env, "For each step");
             Assert.Equal("PASS", (string)run["status"]);
             string report = Report(run);
             Assert.Equal(10, Count(report, "tdborder_1_Pass"));
@@ -37,8 +37,8 @@ namespace AutomationStudioAPI.Tests
             Assert.Contains("2_STEP-5.png", report);
 
             // A step whose locator is not on the page fails; only its screenshot is saved.
-            Save("I7Run", "TC02", "Missing", "LaunchApplication|||c.ApplicationURL|yes", "Click|id|nothere||no");
-            run = Run("I7Run", "TC02", "Missing", env, "For step failure");
+            Save("RunRun", "TC02", "Missing", "LaunchApplication|||c.ApplicationURL|yes", "Click|id|nothere||no");
+            run = Run("RunRun", "TC02", "Missing", env, "For step failure");
             Assert.Equal("FAIL", (string)run["status"]);
             report = Report(run);
             Assert.Equal(1, Count(report, "tdborder_1_Pass"));
@@ -49,69 +49,69 @@ namespace AutomationStudioAPI.Tests
         [Fact]
         public void RunnerBranches()
         {
-            string env = Env("I7BR");
-            Data(env, "I7Br", "Custom", "{\"1\":{\"User\":\"carol\"}}");
+            string env = Env("RunBR");
+            Data(env, "RunBr", "Custom", "{\"1\":{\"User\":\"carol\"}}");
 
             // An unknown execution nature runs nothing.
-            JObject run = Run("I7Br", "Exit", "Exit", env, "For each step", "Weird");
+            JObject run = Run("RunBr", "Exit", "Exit", env, "For each step", "Weird");
             Assert.Equal("FAIL", (string)run["status"]);
             Assert.Equal("", (string)run["htmlPath"]);
 
             // A failing step marked exitIfFail ends the iteration.
-            Save("I7Br", "Exit", "Exit", "LaunchApplication|||c.ApplicationURL|no", "Click|id|nothere||yes", "MatchTitleText|||Login|no");
-            run = Run("I7Br", "Exit", "Exit", env, "For each step");
+            Save("RunBr", "Exit", "Exit", "LaunchApplication|||c.ApplicationURL|no", "Click|id|nothere||yes", "MatchTitleText|||Login|no");
+            run = Run("RunBr", "Exit", "Exit", env, "For each step");
             Assert.Equal("FAIL", (string)run["status"]);
             Assert.Equal("1|1", Counts(Report(run)));
 
             // A missing test-data column fails its step (counted once) and ends the iteration.
-            Save("I7Br", "NoCol", "NoCol", "LaunchApplication|||c.ApplicationURL|no", "Type|id|user|t.Nope|no", "MatchTitleText|||Login|no");
-            run = Run("I7Br", "NoCol", "NoCol", env, "For each step");
+            Save("RunBr", "NoCol", "NoCol", "LaunchApplication|||c.ApplicationURL|no", "Type|id|user|t.Nope|no", "MatchTitleText|||Login|no");
+            run = Run("RunBr", "NoCol", "NoCol", env, "For each step");
             Assert.Equal("FAIL", (string)run["status"]);
             string report = Report(run);
             Assert.Contains("Column header 'Nope' does not exist", report);
             Assert.Equal("1|1", Counts(report));
 
             // A custom function's steps run in place of the step, with the step's value as its t. data.
-            string function = "{\"Objective\":\"Open and sign in\",\"Parameter\":\"user\",\"I7Open\":"
+            string function = "{\"Objective\":\"Open and sign in\",\"Parameter\":\"user\",\"RunOpen\":"
                 + Steps("LaunchApplication|||c.ApplicationURL|no", "Type|id|user|t.User|no") + "}";
-            Assert.Contains("true", StudioApi.PostForm("api/customfunction?customfunction=I7Open", function).Text());
-            Save("I7Br", "Custom", "Custom", "I7Open|||t.User|no", "Click|id|go||no", "MatchTitleText|||Welcome carol|no");
-            run = Run("I7Br", "Custom", "Custom", env, "For each step");
+            Assert.Contains("true", StudioApi.PostForm("api/customfunction?customfunction=RunOpen", function).Text());
+            Save("RunBr", "Custom", "Custom", "RunOpen|||t.User|no", "Click|id|go||no", "MatchTitleText|||Welcome carol|no");
+            run = Run("RunBr", "Custom", "Custom", env, "For each step");
             Assert.Equal("PASS", (string)run["status"]);
             Assert.Equal("4|0", Counts(Report(run)));
 
             // A function nested in a nested function keeps the steps that follow it.
-            Assert.Contains("true", StudioApi.PostForm("api/customfunction?customfunction=I21Type", "{\"Objective\":\"o\",\"Parameter\":\"user\",\"I21Type\":" + Steps("Type|id|user|t.User|no") + "}").Text());
-            Assert.Contains("true", StudioApi.PostForm("api/customfunction?customfunction=I21Mid", "{\"Objective\":\"o\",\"Parameter\":\"user\",\"I21Mid\":" + Steps("I21Type|||t.User|no", "Click|id|go||no") + "}").Text());
-            Assert.Contains("true", StudioApi.PostForm("api/customfunction?customfunction=I21Top", "{\"Objective\":\"o\",\"Parameter\":\"user\",\"I21Top\":" + Steps("I21Mid|||t.User|no") + "}").Text());
-            Save("I7Br", "Nested", "Nested", "LaunchApplication|||c.ApplicationURL|no", "I21Top|||erin|no", "MatchTitleText|||Welcome erin|no");
-            run = Run("I7Br", "Nested", "Nested", env, "For each step");
+            Assert.Contains("true", StudioApi.PostForm("api/customfunction?customfunction=RunType", "{\"Objective\":\"o\",\"Parameter\":\"user\",\"RunType\":" + Steps("Type|id|user|t.User|no") + "}").Text());
+            Assert.Contains("true", StudioApi.PostForm("api/customfunction?customfunction=RunMid", "{\"Objective\":\"o\",\"Parameter\":\"user\",\"RunMid\":" + Steps("RunType|||t.User|no", "Click|id|go||no") + "}").Text());
+            Assert.Contains("true", StudioApi.PostForm("api/customfunction?customfunction=RunTop", "{\"Objective\":\"o\",\"Parameter\":\"user\",\"RunTop\":" + Steps("RunMid|||t.User|no") + "}").Text());
+            Save("RunBr", "Nested", "Nested", "LaunchApplication|||c.ApplicationURL|no", "RunTop|||erin|no", "MatchTitleText|||Welcome erin|no");
+            run = Run("RunBr", "Nested", "Nested", env, "For each step");
             Assert.Equal("PASS", (string)run["status"]);
             Assert.Equal("4|0", Counts(Report(run)));
 
             // A utility in the locator property gives the locator; GetElementIndex only records the
             // index, ClickOnDynamicObject clicks.
-            Data(env, "I7Br", "Dynamic", "{\"1\":{\"User\":\"fay\"}}");
-            Save("I7Br", "Dynamic", "Dynamic", "LaunchApplication|||c.ApplicationURL|no", "Type|id|utility.SelectCurrentDate('user')|t.User|no",
+            Data(env, "RunBr", "Dynamic", "{\"1\":{\"User\":\"fay\"}}");
+            Save("RunBr", "Dynamic", "Dynamic", "LaunchApplication|||c.ApplicationURL|no", "Type|id|utility.SelectCurrentDate('user')|t.User|no",
                  "GetElementIndex|tagname|button|Go|no", "MatchTitleText|||Login|no", "ClickOnDynamicObject|tagname|button|Go|no", "MatchTitleText|||Welcome fay|no");
-            run = Run("I7Br", "Dynamic", "Dynamic", env, "For each step");
+            run = Run("RunBr", "Dynamic", "Dynamic", env, "For each step");
             Assert.Equal("PASS", (string)run["status"]);
             report = Report(run);
             Assert.Equal("6|0", Counts(report));
             Assert.Contains("Element-Index", report);
 
             // Exist on a step that locates no element fails its step.
-            Save("I7Br", "Exist", "Exist", "LaunchApplication|||c.ApplicationURL|no", "Exist||x||no");
-            run = Run("I7Br", "Exist", "Exist", env, "For each step");
+            Save("RunBr", "Exist", "Exist", "LaunchApplication|||c.ApplicationURL|no", "Exist||x||no");
+            run = Run("RunBr", "Exist", "Exist", env, "For each step");
             Assert.Equal("FAIL", (string)run["status"]);
             report = Report(run);
             Assert.Equal("1|1", Counts(report));
             Assert.Contains("Unable to perform <b>Exist</b>", report);
 
             // A custom function's step naming no keyword fails its step.
-            Assert.Contains("true", StudioApi.PostForm("api/customfunction?customfunction=I21Typo", "{\"Objective\":\"o\",\"Parameter\":\"\",\"I21Typo\":" + Steps("Clik|id|go||no") + "}").Text());
-            Save("I7Br", "Typo", "Typo", "LaunchApplication|||c.ApplicationURL|no", "I21Typo|||x|no");
-            run = Run("I7Br", "Typo", "Typo", env, "For each step");
+            Assert.Contains("true", StudioApi.PostForm("api/customfunction?customfunction=RunTypo", "{\"Objective\":\"o\",\"Parameter\":\"\",\"RunTypo\":" + Steps("Clik|id|go||no") + "}").Text());
+            Save("RunBr", "Typo", "Typo", "LaunchApplication|||c.ApplicationURL|no", "RunTypo|||x|no");
+            run = Run("RunBr", "Typo", "Typo", env, "For each step");
             Assert.Equal("FAIL", (string)run["status"]);
             report = Report(run);
             Assert.Equal("1|1", Counts(report));
@@ -119,13 +119,13 @@ namespace AutomationStudioAPI.Tests
 
             // A step spelled as the repository's key ("Id") reaches the locator its entry is redirected to.
             Assert.Contains("True", StudioApi.PostForm("api/or", "{\"0\":{\"oldName\":\"Id\",\"oldValue\":\"old\",\"newName\":\"XPath\",\"newValue\":\"//inputaubigopenbracketau@idauequalsignau'user'aubigclosebracketau\"}}").Text());
-            Data(env, "I7Br", "Redirect", "{\"1\":{\"User\":\"dan\"}}");
-            Save("I7Br", "Redirect", "Redirect", "LaunchApplication|||c.ApplicationURL|no", "Type|Id|old|t.User|no", "Click|id|go||no", "MatchTitleText|||Welcome dan|no");
-            Assert.Equal("PASS", (string)Run("I7Br", "Redirect", "Redirect", env, "For each step")["status"]);
+            Data(env, "RunBr", "Redirect", "{\"1\":{\"User\":\"dan\"}}");
+            Save("RunBr", "Redirect", "Redirect", "LaunchApplication|||c.ApplicationURL|no", "Type|Id|old|t.User|no", "Click|id|go||no", "MatchTitleText|||Welcome dan|no");
+            Assert.Equal("PASS", (string)Run("RunBr", "Redirect", "Redirect", env, "For each step")["status"]);
 
             // A Mousehover step gets its row, and the steps after it still run.
-            Save("I7Br", "Hover", "Hover", "LaunchApplication|||c.ApplicationURL|no", "Mousehover|id|go||no", "MatchTitleText|||Nope|no");
-            run = Run("I7Br", "Hover", "Hover", env, "For each step");
+            Save("RunBr", "Hover", "Hover", "LaunchApplication|||c.ApplicationURL|no", "Mousehover|id|go||no", "MatchTitleText|||Nope|no");
+            run = Run("RunBr", "Hover", "Hover", env, "For each step");
             Assert.Equal("FAIL", (string)run["status"]);
             report = Report(run);
             Assert.Equal(3, Count(report, "tdborder_1_Pass") + Count(report, "tdborder_1_Fail"));
@@ -135,49 +135,49 @@ namespace AutomationStudioAPI.Tests
         [Fact]
         public void SuiteSummaryIsWrittenWithItsEnvironmentCopyWithMailOffAndOn()
         {
-            JObject done = Suite("I7SUM", "NO", "I7SumA|PASS|00:00:10", "I7SumB|FAIL|00:00:20");
+            JObject done = Suite("RunSUM", "NO", "RunSumA|PASS|00:00:10", "RunSumB|FAIL|00:00:20");
             Assert.Equal("PASS", (string)done["success"]);
             string name = ((string)done["testSuitePath"]).Split('/').Last();
             Assert.StartsWith(Published + "TestSuiteSummaryfile/", (string)done["testSuitePath"]);
             string summary = File.ReadAllText(StudioApi.Web + "Reports/TestSuiteSummaryfile/" + name);
-            Assert.Equal(summary, File.ReadAllText(StudioApi.Web + "Reports/TestSuiteSummaryfile/I7SUM/" + name));
+            Assert.Equal(summary, File.ReadAllText(StudioApi.Web + "Reports/TestSuiteSummaryfile/RunSUM/" + name));
             Assert.Equal(1, Count(summary, "tdborder_1_Pass"));
             Assert.Equal(1, Count(summary, "tdborder_1_Fail"));
-            Assert.Contains(">I7SumB</td>", summary);
-            Assert.Contains("I7SumB\\case", summary);
+            Assert.Contains(">RunSumB</td>", summary);
+            Assert.Contains("RunSumB\\case", summary);
 
             // Mail on: the mail is not sent here (an empty receiver stops it before any host is
             // called); the summary is written all the same.
             Thread.Sleep(1100);
-            done = Suite("I7SUM", "yes", "I7SumA|PASS|00:00:10");
+            done = Suite("RunSUM", "yes", "RunSumA|PASS|00:00:10");
             Assert.Equal("PASS", (string)done["success"]);
-            Assert.Equal(2, Directory.GetFiles(StudioApi.Web + "Reports/TestSuiteSummaryfile/I7SUM/").Length);
+            Assert.Equal(2, Directory.GetFiles(StudioApi.Web + "Reports/TestSuiteSummaryfile/RunSUM/").Length);
         }
 
         [Fact]
         public void FiguresMatchAPassingAndAFailingSuite()
         {
-            Save("I7FigA", "TC01", "A", "Exist|id|a||no");
-            Save("I7FigB", "TC01", "B", "Exist|id|b||no");
-            string first = ((string)Suite("I7FIG", "NO", "I7FigA|PASS|00:01:00", "I7FigB|FAIL|00:00:30")["testSuitePath"]).Split('/').Last();
+            Save("RunFigA", "TC01", "A", "Exist|id|a||no");
+            Save("RunFigB", "TC01", "B", "Exist|id|b||no");
+            string first = ((string)Suite("RunFIG", "NO", "RunFigA|PASS|00:01:00", "RunFigB|FAIL|00:00:30")["testSuitePath"]).Split('/').Last();
             Thread.Sleep(1100);
-            string last = ((string)Suite("I7FIG", "NO", "I7FigA|PASS|00:00:30")["testSuitePath"]).Split('/').Last();
+            string last = ((string)Suite("RunFIG", "NO", "RunFigA|PASS|00:00:30")["testSuitePath"]).Split('/').Last();
             string[] f = first.Replace(".html", "").Split('_'), l = last.Replace(".html", "").Split('_');
             string day = DateTime.ParseExact(f[2], "MM-dd-yyyy", null).ToString("dd MMM yyyy");
 
-            JObject runs = Json("api/summary?env=I7FIG&edate=Execution Results 5");
+            JObject runs = Json("api/summary?env=RunFIG&edate=Execution Results 5");
             Assert.Equal("1|0", (string)runs[day + "|" + l[3]]);
             Assert.Equal("1|1", (string)runs[day + "|" + f[3]]);
             Assert.Equal(("2", "1"), ((string)runs["SummaryPass"], (string)runs["SummaryFail"]));
-            JObject one = Json("api/summary?env=I7FIG&edate=" + f[2].Replace('-', '/') + "&etime=" + f[3]);
-            Assert.Equal("{\"I7FigA\":\"1|0\",\"I7FigB\":\"0|1\",\"SummaryPass\":\"1\",\"SummaryFail\":\"1\"}", one.ToString(Formatting.None));
+            JObject one = Json("api/summary?env=RunFIG&edate=" + f[2].Replace('-', '/') + "&etime=" + f[3]);
+            Assert.Equal("{\"RunFigA\":\"1|0\",\"RunFigB\":\"0|1\",\"SummaryPass\":\"1\",\"SummaryFail\":\"1\"}", one.ToString(Formatting.None));
             Assert.Equal(7, Json("api/summary?dashboardtotaldays=7").Count);
-            Assert.Equal(new[] { f[3], l[3] }.OrderBy(t => t), Json("api/summary?env=I7FIG&executiondate=" + f[2].Replace('-', '/')).Properties().Select(p => p.Name).OrderBy(t => t));
+            Assert.Equal(new[] { f[3], l[3] }.OrderBy(t => t), Json("api/summary?env=RunFIG&executiondate=" + f[2].Replace('-', '/')).Properties().Select(p => p.Name).OrderBy(t => t));
 
-            JObject passed = Json("api/dashboard/0?env=I7FIG&histortyCount=5"), failed = Json("api/dashboard/1?env=I7FIG&histortyCount=5");
-            Assert.Equal((2, 0), ((int)passed["I7FigA"], (int)passed["I7FigB"]));
-            Assert.Equal((0, 1), ((int)failed["I7FigA"], (int)failed["I7FigB"]));
-            JObject minutes = Json("api/dashboard?env=I7FIG&histortyCount=5");
+            JObject passed = Json("api/dashboard/0?env=RunFIG&histortyCount=5"), failed = Json("api/dashboard/1?env=RunFIG&histortyCount=5");
+            Assert.Equal((2, 0), ((int)passed["RunFigA"], (int)passed["RunFigB"]));
+            Assert.Equal((0, 1), ((int)failed["RunFigA"], (int)failed["RunFigB"]));
+            JObject minutes = Json("api/dashboard?env=RunFIG&histortyCount=5");
             Assert.Equal((1.5, 0.5), ((double)minutes[day + " | " + f[3]], (double)minutes[day + " | " + l[3]]));
 
             JToken overview = JArray.Parse(StudioApi.Get("api/AS").Text())[0];
@@ -188,7 +188,7 @@ namespace AutomationStudioAPI.Tests
         // An environment (copied from QA) whose ApplicationURL is a page this test writes.
         private static string Env(string env)
         {
-            string page = StudioApi.Root + "i7login.html";
+            string page = StudioApi.Root + "runlogin.html";
             File.WriteAllText(page, "<html><head><title>Login</title></head><body><input id='user'><input type='checkbox' id='agree'>"
                 + "<button id='go' onclick=\"document.title='Welcome '+document.getElementById('user').value\">Go</button></body></html>");
             string driver = StudioApi.Web + "SeleniumDLL/chromedriver";
@@ -228,7 +228,7 @@ namespace AutomationStudioAPI.Tests
         private static JObject Run(string module, string testId, string name, string env, string screenshot, string nature = "Functional")
         {
             return Json("api/execution?module=" + module + "&testid=" + testId + "&testcasename=" + name + "&env=" + env + "&browser=chrome&runat=local&screenshot="
-                + Uri.EscapeDataString(screenshot) + "&hubmachine=&portnumber=&executionnature=" + nature + "&clientmachineid=i7");
+                + Uri.EscapeDataString(screenshot) + "&hubmachine=&portnumber=&executionnature=" + nature + "&clientmachineid=run");
         }
 
         // Posts the results of a suite ("module|status|duration" each) for env.
@@ -242,7 +242,7 @@ namespace AutomationStudioAPI.Tests
                 body[(i + 1).ToString()] = new JObject { { "Module", r[0] }, { "testid", "TC01" }, { "testcasename", r[0] + "\\case" }, { "status", r[1] },
                     { "reportpath", Published + "run.html" }, { "duration", r[2] } };
             }
-            return JObject.Parse(StudioApi.PostForm("api/execution?env=" + env + "&executionnature=Functional&clientmachineid=i7", body.ToString(Formatting.None)).Text());
+            return JObject.Parse(StudioApi.PostForm("api/execution?env=" + env + "&executionnature=Functional&clientmachineid=run", body.ToString(Formatting.None)).Text());
         }
 
         private static string ReportFile(JObject run)
